@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Adds nothing to BaseEventHandler.
+/// </summary>
+public class BaronFootEventHandler : BaseEventHandler
+{
+}

@@ -1,0 +1,116 @@
+using UnityEngine;
+using Talvavan.BehaviorTree;
+
+public class FrightBruteAIController : AIController
+{
+    protected override void InitBehaviorTree()
+    {
+        // Root selector runs its single parallel branch; the listener conditions return failure
+        // when their event fires, and with kOneFail that aborts the whole parallel so the tree
+        // re-evaluates from the top.
+        Selector rootSelector = new Selector("Root",
+        BehaviorTreeController,
+        new Parallel("Interactive behaviors with conditions",
+                        BehaviorTreeController,
+                        Parallel.eFailurePolicy.kOneFail,
+                        Parallel.eCompletionPolicy.kOneComplete,
+                        new Condition("DamageListener", new DamageListener(this), BehaviorTreeController, eStatus.kFailure),
+                        new Condition("TargetNotVisibleListener", new TargetNotVisibleListener(this), BehaviorTreeController, eStatus.kFailure),
+                        new Condition("PauseListener", new PauseListener(this), BehaviorTreeController, eStatus.kFailure),
+                        new Condition("ResumeListener", new ResumeListener(this), BehaviorTreeController, eStatus.kFailure),
+                        new Condition("TargetDeadListener", new TargetDeadListener(this), BehaviorTreeController, eStatus.kFailure),
+                        new Selector("Behaviors",
+                        BehaviorTreeController,
+                        // Idle if target is not visible
+                        new Selector("Idle selector",
+                        BehaviorTreeController,
+                        new Parallel("Idle With Conditions",
+                                      BehaviorTreeController,
+                                      Parallel.eFailurePolicy.kOneFail,
+                                      Parallel.eCompletionPolicy.kOneComplete,
+                                      new Condition("TargetVisibleListener", new TargetVisibleListener(this), BehaviorTreeController, eStatus.kSuccess),
+                                      new Sequence("Idle Sequence",
+                                                   BehaviorTreeController,
+                                                   true,
+                                                   new Condition("Is Waiting", Perception.IsWaiting, eStatus.kFailure),
+                                                   new Condition("Is Target Not Visible", Perception.IsTargetVisible, eStatus.kFailure),
+                                                   new Selector("Idle or search Selector",
+                                                                BehaviorTreeController,
+                                                                new FrightBruteController.BruteSearchForTargetAction(Controller),
+                                                                new FrightBruteController.BruteIdleAction(Controller)))),
+                        // Idle if waiting
+                        new Sequence("AI Pausing",
+                                     BehaviorTreeController,
+                                     true,
+                                     new Selector("Idle selector",
+                                                  BehaviorTreeController,
+                                                  new Condition("Is Waiting", Perception.IsWaiting, eStatus.kSuccess),
+                                                  new Condition("Is Target Dead", Perception.IsTargetDead, eStatus.kSuccess)),
+                                     new FrightBruteController.BruteIdleAction(Controller))),
+                        // If safe from target listener success, retreat away until safe
+                        new Parallel("Retreat Parallel",
+                                     BehaviorTreeController,
+                                     Parallel.eFailurePolicy.kOneFail,
+                                     Parallel.eCompletionPolicy.kOneComplete,
+                                     new Condition("SafeFromTargetListener", new SafeFromTargetListener(this), BehaviorTreeController, eStatus.kSuccess),
+                                     new Sequence("Retreat until we are in a safe distance from target",
+                                                  BehaviorTreeController,
+                                                  true,
+                                                  new Condition("IsEnemyAttackingMe", Perception.IsTargetAttackingMe, eStatus.kSuccess),
+                                                  new Condition("Within Attack Distance", Perception.IsTargetWithinAttackDistance, eStatus.kSuccess),
+                                                  new Condition("IsSafeFromEnemy", Perception.IsSafeFromTarget, eStatus.kFailure),
+                                                  new FrightBruteController.BruteRetreatAwayFromTargetAction(Controller))),
+                        //Approach the player
+                        new Parallel("Pursue Parallel",
+                                     BehaviorTreeController,
+                                     Parallel.eFailurePolicy.kOneFail,
+                                     Parallel.eCompletionPolicy.kOneComplete,
+                                     new Condition("WithinAttackDistanceListener", new TargetWithinEngageDistanceListener(this), BehaviorTreeController, eStatus.kFailure),
+                                     new Sequence("Pursue",
+                                                  BehaviorTreeController,
+                                                  false,
+                                                  new Condition("IsNotWithinAttackDistance", Perception.IsTargetWithinEngageDistance, eStatus.kFailure),
+                                                  new Selector("Approach if you can or idle for a while",
+                                                               BehaviorTreeController,
+                                                               new FrightBruteController.BruteApproachTargetAction(Controller),
+                                                               new ProbabilitySelector("Idle or taunt selector",
+                                                                            BehaviorTreeController,
+                                                                            new ProbabilityBehavior("Idle", 0.5f, BehaviorTreeController, new FrightBruteController.BruteIdleAction(Controller)),
+                                                                            new ProbabilityBehavior("Taunt", 0.5f, BehaviorTreeController, new FrightBruteController.BruteTauntAction(Controller)))))),
+                        //Otherwise, attack nicely
+                        new Parallel("Attack Parallel",
+                                     BehaviorTreeController,
+                                     Parallel.eFailurePolicy.kOneFail,
+                                     Parallel.eCompletionPolicy.kOneComplete,
+                                     new Selector("Select attack branch", 
+                                                  BehaviorTreeController, 
+                                                  new Sequence("Same species attack sequence",
+                                                         BehaviorTreeController,
+                                                         false,
+                                                         new Condition("Same species?", Perception.IsTargetSameSpicies, eStatus.kSuccess),
+                                                         new FrightBruteController.ApproachAndAttackAction(Controller)),
+                                                  new Sequence("Attack sequence", 
+                                                               BehaviorTreeController,
+                                                               false,
+                                                               new Condition("PermissionToAttack", Perception.HavePermissionFromSquadToAttack, eStatus.kSuccess),
+                                                               new Selector("Attack or approach if not possible", 
+                                                                            BehaviorTreeController, 
+                                                                            new FrightBruteController.ApproachAndAttackAction(Controller),
+                                                                            new FrightBruteController.BruteApproachTargetAction(Controller))),
+                                                  new ProbabilitySelector("Taunt or retreat away selector",
+                                                                          BehaviorTreeController,
+                                                                          new ProbabilityBehavior("Get Into Position", 0.5f, BehaviorTreeController, new FrightBruteController.BruteGetIntoEngageFormationAction(Controller)),
+                                                                          new ProbabilityBehavior("Taunt", 0.5f, BehaviorTreeController, new FrightBruteController.BruteTauntAction(Controller))))),
+                        // I am in a different branch after hit and dead
+                        new Sequence("Hit Sequence",
+                                     BehaviorTreeController,
+                                     false,
+                                     new Condition("IsHit", Perception.IsHit, eStatus.kSuccess),
+                                     new FrightBruteController.BruteHitAction(Controller),
+                                     new Condition("IsDead", Perception.IsDead, eStatus.kSuccess),
+                                     new FrightBruteController.BruteDeathAction(Controller)))));
+
+        // The tree is built once and handed to the shared controller, which runs it from then on.
+        BehaviorTreeController.Tree = rootSelector;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using JsonFx.Json;
+
+/// <summary>
+/// Adds nothing to BaseEventHandler; the callbacks region holds no members.
+/// </summary>
+public class LadyTombreEventHandler : BaseEventHandler
+{
+    #region callbacks
+    #endregion
+}

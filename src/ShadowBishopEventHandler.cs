@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses BaseEventHandler's behaviour unchanged.
+/// </summary>
+public class ShadowBishopEventHandler : BaseEventHandler
+{		
+}
