@@ -1,0 +1,6 @@
+// Stand-in engine (not the real engine): animation states and audio sources (shell, to be filled).
+namespace UnityEngine
+{
+	public sealed class Animation : Behaviour { }
+	public sealed class AudioSource : Behaviour { }
+}
