@@ -2,5 +2,5 @@
 namespace UnityEngine
 {
 	public sealed class Animation : Behaviour { }
-	public sealed class AudioSource : Behaviour { }
+	
 }

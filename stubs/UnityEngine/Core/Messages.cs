@@ -55,6 +55,15 @@ namespace UnityEngine
 			catch (Exception e) { Engine.LogException(e); }
 		}
 
+		// An event on a data asset (a ScriptableObject's OnEnable).
+		internal static void CallAsset(ScriptableObject so, string name)
+		{
+			MethodInfo m = so.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			if (m == null) return;
+			try { m.Invoke(so, null); }
+			catch (Exception e) { Engine.LogException(e); }
+		}
+
 		// A message to every script on an active object; true when one had the method.
 		internal static bool Send(GameObject go, string name, object arg)
 		{
