@@ -1,5 +1,4 @@
 using System;
-using Talvavan.Onslaught.OBB;
 using UnityEngine;
 
 public class ConfirmationGUI : OnslaughtBaseGUI

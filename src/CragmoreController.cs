@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using Talvavan.BehaviorTree;
-using Ciminonv4;
-using Blur;
 
 [RequireComponent(typeof(CragmoreAIController))]
 [RequireComponent(typeof(CharacterController))]

@@ -1,4 +1,3 @@
-using AmazonGames;
 using UnityEngine;
 
 public class GameCircleWhispersync

@@ -816,11 +816,11 @@ public class GamePlaySettings
 				}
 				else if(parts[0] == "TYPE")
 				{
-					// Any TYPE other than exactly "Weapon" or "Armor" becomes Friend, including
+					// Any TYPE other than exactly "Weapon" or "Armor" becomes kInvalid, including
 					// misspellings.
 					unlockItem.mType = parts[1] == "Weapon" ? 
-						UnlockItemInfo.eType.Weapon 
-						: (parts[1] == "Armor" ? UnlockItemInfo.eType.Armor : UnlockItemInfo.eType.Friend);
+						UnlockItemInfo.eType.kWeapon 
+						: (parts[1] == "Armor" ? UnlockItemInfo.eType.kArmor : UnlockItemInfo.eType.kInvalid);
 				}
                 else if(parts[0] == "UNLOCK_ON_BOSS_DEATH")
 				{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// Adds nothing to BaseEventHandler; the callbacks region holds no members.

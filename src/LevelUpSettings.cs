@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 using System;
-using JsonFx.Json;
 
 /// <summary>
 /// Loads per-level thresholds from the "LevelUp" text resource, one value per LEVEL_n line, once

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using JsonFx.Json;
 
 public class onslaughtMain : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Talvavan.BehaviorTree;
-using AIController = AIController<WarlordFroreAIControllerMarkerInterface>;
 
 [RequireComponent (typeof(BossPerceptionController))]
 public class WarlordFroreAIController : BossAIController {

@@ -1,5 +1,3 @@
-using JsonFx;
-using JsonFx.Json;
 using System;
 using System.Timers ;
 using UnityEngine;

@@ -3,14 +3,6 @@ using System.Collections;
 
 
 /// <summary>
-/// Implemented by objects that can be put back to their starting state.
-/// </summary>
-public interface IMustReset
-{
-	void Reset();
-}
-
-/// <summary>
 /// Per-region lighting, fog, skybox and post-effect settings, plus player placement at the last
 /// checkpoint.
 /// </summary>

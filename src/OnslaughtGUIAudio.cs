@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The AudioManager on "GUIAudio" that plays the front end's and the HUD's sounds.
+/// </summary>
+public class OnslaughtGUIAudio : AudioManager
+{
+}
