@@ -72,11 +72,11 @@ public class enemySpawnManager : MonoBehaviour, IMustReset, ICheckPointSupport
     IEnumerator Start()
     {
         // One free and one used list per group, indexed by the int value of
-        // enemyController.EnemyType; every loop below runs to NumGroups.
-        mEnemyFreeLists = new List<enemyController>[(int)enemyController.EnemyType.NumGroups];
-        mEnemyUsedLists = new List<enemyController>[(int)enemyController.EnemyType.NumGroups];
+        // enemyController.EnemyType; every loop below runs to NumEnemyTypes.
+        mEnemyFreeLists = new List<enemyController>[(int)enemyController.EnemyType.NumEnemyTypes];
+        mEnemyUsedLists = new List<enemyController>[(int)enemyController.EnemyType.NumEnemyTypes];
 
-        for (int i = 0; i < (int)enemyController.EnemyType.NumGroups; ++i)
+        for (int i = 0; i < (int)enemyController.EnemyType.NumEnemyTypes; ++i)
         {
             mEnemyFreeLists[i] = new List<enemyController>();
             mEnemyUsedLists[i] = new List<enemyController>();
@@ -110,7 +110,7 @@ public class enemySpawnManager : MonoBehaviour, IMustReset, ICheckPointSupport
     /// </summary>
     public void KillSpawnedEnemies(bool registerAsKill = false)
     {
-        for (int i = 0; i < (int)enemyController.EnemyType.NumGroups; ++i)
+        for (int i = 0; i < (int)enemyController.EnemyType.NumEnemyTypes; ++i)
         {
             int enemiesUsedCount = mEnemyUsedLists[i].Count;
             for (int j = 0; j < enemiesUsedCount; ++j)
@@ -134,7 +134,7 @@ public class enemySpawnManager : MonoBehaviour, IMustReset, ICheckPointSupport
     /// </summary>
     public void ChangeSpawnedEnemiesAI(bool resume)
     {
-        for (int i = 0; i < (int)enemyController.EnemyType.NumGroups; ++i)
+        for (int i = 0; i < (int)enemyController.EnemyType.NumEnemyTypes; ++i)
         {
             int enemiesUsedCount = mEnemyUsedLists[i].Count;
             for (int j = 0; j < enemiesUsedCount; ++j)
@@ -200,7 +200,7 @@ public class enemySpawnManager : MonoBehaviour, IMustReset, ICheckPointSupport
         }
 
         // Get the max. number of enemies for each group type in all spawn areas.
-        int[] nPoolSize = new int[(int)enemyController.EnemyType.NumGroups];
+        int[] nPoolSize = new int[(int)enemyController.EnemyType.NumEnemyTypes];
         // Pool size is the maximum across areas, not the sum, so only one area's largest squad per
         // group can be out at once; e.g. areas asking 3 and 5 weak enemies give a pool of 5.
         for (int i = 0; i < mSpawnAreas.Length; ++i)
@@ -210,13 +210,13 @@ public class enemySpawnManager : MonoBehaviour, IMustReset, ICheckPointSupport
             nPoolSize[(int)enemyController.EnemyType.Weak] = Mathf.Max(spawnPoint.WeakEnemiesInSquadMax, nPoolSize[(int)enemyController.EnemyType.Weak]);
             nPoolSize[(int)enemyController.EnemyType.Strong] = Mathf.Max(spawnPoint.StrongEnemiesInSquadMax, nPoolSize[(int)enemyController.EnemyType.Strong]);
             // The Support pool is sized from CommanderEnemiesInSquadMax.
-            nPoolSize[(int)enemyController.EnemyType.Support] = Mathf.Max(spawnPoint.CommanderEnemiesInSquadMax, nPoolSize[(int)enemyController.EnemyType.Support]);
+            nPoolSize[(int)enemyController.EnemyType.Commander] = Mathf.Max(spawnPoint.CommanderEnemiesInSquadMax, nPoolSize[(int)enemyController.EnemyType.Commander]);
         }
 
         // Create the enemies for each group type.
         chapterBaseLoader loader = chapterScript.gameObject.GetComponent<chapterBaseLoader>();
 
-        for (int i = 0; i < (int)enemyController.EnemyType.NumGroups; ++i)
+        for (int i = 0; i < (int)enemyController.EnemyType.NumEnemyTypes; ++i)
         {
             for (uint j = 0; j < nPoolSize[i]; ++j)
             {
@@ -232,7 +232,7 @@ public class enemySpawnManager : MonoBehaviour, IMustReset, ICheckPointSupport
                 {
                     goEnemy = loader.SpawnEnemy(mStrongEnemyType.ToString().TrimStart('k'), Vector3.zero, false);
                 }
-                if (i == (int)enemyController.EnemyType.Support)
+                if (i == (int)enemyController.EnemyType.Commander)
                 {
                     goEnemy = loader.SpawnEnemy(mSupportEnemyType.ToString().TrimStart('k'), Vector3.zero, false);
                 }
@@ -261,7 +261,7 @@ public class enemySpawnManager : MonoBehaviour, IMustReset, ICheckPointSupport
         }
 
         // Make sure that enemies have their AI switched off.
-        for (int i = 0; i < (int)enemyController.EnemyType.NumGroups; ++i)
+        for (int i = 0; i < (int)enemyController.EnemyType.NumEnemyTypes; ++i)
         {
             for (int j = 0; j < mEnemyFreeLists[i].Count; ++j)
             {
@@ -445,7 +445,7 @@ public class enemySpawnManager : MonoBehaviour, IMustReset, ICheckPointSupport
     {
         int count = 0;
 
-        for (int i = 0; i < (int)enemyController.EnemyType.NumGroups; ++i)
+        for (int i = 0; i < (int)enemyController.EnemyType.NumEnemyTypes; ++i)
         {
             count += mEnemyUsedLists[i].Count + mEnemyFreeLists[i].Count;
         }

@@ -9,14 +9,14 @@ public class enemySpawnPointManager : MonoBehaviour, IMustReset, ICheckPointSupp
     /// <summary>
     /// One queue of points per enemy group, indexed by the int value of the group.
     /// </summary>
-    private Queue<enemySpawnPoint>[] mSpawnPointsPool = new Queue<enemySpawnPoint>[(int)enemyController.EnemyType.NumGroups];
+    private Queue<enemySpawnPoint>[] mSpawnPointsPool = new Queue<enemySpawnPoint>[(int)enemyController.EnemyType.NumEnemyTypes];
 
     void Start()
     {
         enemySpawnPoint[] points = GetComponentsInChildren<enemySpawnPoint>();
         
         // Each point joins only the queue matching its mSpawnType.
-        for(int i = 0; i < (int)enemyController.EnemyType.NumGroups; ++i)
+        for(int i = 0; i < (int)enemyController.EnemyType.NumEnemyTypes; ++i)
         {
             mSpawnPointsPool[i] = new Queue<enemySpawnPoint>();
             // Enable only those points which are matching given spawn point.

@@ -57,13 +57,13 @@ namespace UnityEngine
 		internal override void DestroyNow()
 		{
 			if (mDestroyed) return;
-			if (this is Transform && !mGameObject.mDestroyed) { mGameObject.DestroyNow(); return; }
-			if (mGameObject.activeInHierarchy && !mGameObject.mDestroyed) Engine.DisableComponent(this);
+			if (this is Transform && !mGameObject.mDestroying) { mGameObject.DestroyNow(); return; }
+			if (mGameObject.activeInHierarchy && !mGameObject.mDestroying) Engine.DisableComponent(this);
 			if (mAwake) Messages.Call(this, "OnDestroy");
 			mDestroyed = true;
 			var mb = this as MonoBehaviour;
 			if (mb != null) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
-			if (!mGameObject.mDestroyed) mGameObject.mComponents.Remove(this);
+			if (!mGameObject.mDestroying) mGameObject.mComponents.Remove(this);
 			OnRemoved();
 		}
 		internal virtual void OnRemoved() { }

@@ -12,6 +12,7 @@ namespace UnityEngine
 		[NonSerialized] internal List<Component> mComponents = new List<Component>();
 		[NonSerialized] internal bool mActiveSelf = true;
 		[NonSerialized] internal Transform mTransform;
+		[NonSerialized] internal bool mDestroying;
 		string mTag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
@@ -171,7 +172,8 @@ namespace UnityEngine
 
 		internal override void DestroyNow()
 		{
-			if (mDestroyed) return;
+			if (mDestroyed || mDestroying) return;
+			mDestroying = true;
 			foreach (Transform child in mTransform.Children().ToList()) child.gameObject.DestroyNow();
 			if (activeInHierarchy)
 				foreach (Component c in mComponents.ToList()) Engine.DisableComponent(c);

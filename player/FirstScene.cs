@@ -1,0 +1,65 @@
+// The start's first scene, made in code as the engine would load it from the scene file (shared/front-end.md, part 1).
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class FirstScene
+{
+	// The screens on "GUI", each added disabled: they wake with the scene and open when the game asks.
+	static readonly System.Type[] sScreens =
+	{
+		typeof(OnslaughtMainGUI), typeof(OnslaughtOptionsGUI), typeof(OnslaughtStoryGUI), typeof(OnslaughtCreditsGUI),
+		typeof(ConfirmationGUI), typeof(ConceptArtGUI), typeof(chapterLoadGUI), typeof(ChapterSelectGUI),
+		typeof(onslaughtHelpGUI), typeof(ChapterCompleteGUI), typeof(onslaughtGameOverGUI), typeof(OnslaughtSaveSlotsGUI),
+		typeof(GameCircleAchievementsGUI), typeof(onslaughtPlayerDeadGUI), typeof(onslaughtPlayerRestartGUI),
+	};
+
+	public static GameObject Build()
+	{
+		GameObject root = Engine.CreateInactive("Onslaught");
+		root.AddComponent<onslaughtMain>();
+		root.AddComponent<gameOptions>();
+		root.AddComponent<PopUpManager>().mPopUps = new List<PopUpManager.PopUp>();
+		SplashScreenGUI splash = root.AddComponent<SplashScreenGUI>();
+		splash.mSplashScreenTexture = Resources.Load("SplashScreen", typeof(Texture2D)) as Texture2D;
+		splash.mUnityLogoTexture = Resources.Load("EngineLogo", typeof(Texture2D)) as Texture2D;
+		root.AddComponent<setResolution>();
+
+		GameObject music = Child("Music", root);
+		music.AddComponent<AudioSource>();
+		music.AddComponent<MusicController>();
+
+		GameObject camera = Child("Main Camera", root);
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		GameObject effects = Child("EffectsAudio", camera);
+		effects.AddComponent<AudioSource>();
+		effects.AddComponent<AudioManager>();
+		GameObject guiAudio = Child("GUIAudio", camera);
+		guiAudio.AddComponent<AudioSource>();
+		guiAudio.AddComponent<OnslaughtGUIAudio>();
+		Child("AmbientAudio", camera).AddComponent<AudioSource>();
+
+		GameObject gui = Child("GUI", root);
+		gui.SetActive(false);
+		foreach (System.Type screen in sScreens)
+			((Behaviour)gui.AddComponent(screen)).enabled = false;
+		OnslaughtCreditsGUI credits = gui.GetComponent<OnslaughtCreditsGUI>();
+		credits.m_NameStyle = new GUIStyle();
+		credits.m_TitleStyle = new GUIStyle();
+		credits.m_FooterStyle = new GUIStyle();
+		gui.GetComponent<onslaughtPlayerDeadGUI>().mPlayerDeadScreenTexture = Resources.Load("PlayerDeadScreen", typeof(Texture2D)) as Texture2D;
+		gui.GetComponent<onslaughtPlayerRestartGUI>().mPlayerAliveScreenTexture = Resources.Load("PlayerAliveScreen", typeof(Texture2D)) as Texture2D;
+
+		// The scene is loaded: everything wakes, "Onslaught" first, then its children in order.
+		root.SetActive(true);
+		gui.SetActive(true);
+		return root;
+	}
+
+	static GameObject Child(string name, GameObject parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+}
