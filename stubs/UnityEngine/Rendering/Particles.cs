@@ -1,0 +1,158 @@
+// Stand-in engine (not the real engine): particle systems keep their play state and live particles, advanced once a frame; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	// Particles move in the system's local space along its forward axis and die after their lifetime.
+	public sealed class ParticleSystem : Component
+	{
+		public struct Particle
+		{
+			public Vector3 position;
+			public Vector3 velocity;
+			public float lifetime;
+		}
+		public struct CollisionEvent { }
+
+		// Settings an editor would give the system.
+		public bool loop = true;
+		public bool playOnAwake = true;
+		public bool enableEmission = true;
+		public float emissionRate = 10f;
+		public float duration = 5f;
+		public float startLifetime = 5f;
+		public float startSpeed = 5f;
+		public Color startColor = Color.white;
+
+		List<Particle> mParticles = new List<Particle>();
+		bool mPlaying, mEmitting;
+		float mTime, mEmitDebt;
+		int mLastUpdateFrame = -1, mLastControlFrame = -1;
+
+		public bool isPlaying { get { return mPlaying; } }
+		public bool isStopped { get { return !mPlaying; } }
+		public int particleCount { get { return mParticles.Count; } }
+		public int safeCollisionEventSize { get { return 0; } }
+		public int GetCollisionEvents(GameObject go, CollisionEvent[] collisionEvents) { return 0; }
+
+		IEnumerable<ParticleSystem> Family(bool withChildren)
+		{
+			return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
+		}
+
+		public void Play() { Play(true); }
+		public void Play(bool withChildren)
+		{
+			foreach (ParticleSystem ps in Family(withChildren))
+			{
+				ps.mLastControlFrame = Time.frameCount;
+				if (ps.mPlaying && ps.mEmitting) continue;
+				ps.mPlaying = ps.mEmitting = true;
+				ps.mTime = 0f; ps.mEmitDebt = 0f;
+			}
+		}
+		// Emission ends; particles already out live on (IsAlive) until they die.
+		public void Stop() { Stop(true); }
+		public void Stop(bool withChildren)
+		{
+			foreach (ParticleSystem ps in Family(withChildren))
+			{
+				ps.mLastControlFrame = Time.frameCount;
+				ps.mPlaying = ps.mEmitting = false;
+			}
+		}
+		public void Clear() { Clear(true); }
+		public void Clear(bool withChildren)
+		{
+			foreach (ParticleSystem ps in Family(withChildren)) { ps.mLastControlFrame = Time.frameCount; ps.mParticles.Clear(); }
+		}
+		public bool IsAlive() { return IsAlive(true); }
+		public bool IsAlive(bool withChildren) { return Family(withChildren).Any(ps => ps.mEmitting || ps.mParticles.Count > 0); }
+
+		public void Emit(int count)
+		{
+			for (int i = 0; i < count; i++)
+				mParticles.Add(new Particle { position = Vector3.zero, velocity = Vector3.forward * startSpeed, lifetime = startLifetime });
+		}
+		public int GetParticles(Particle[] particles)
+		{
+			int n = Math.Min(particles.Length, mParticles.Count);
+			mParticles.CopyTo(0, particles, 0, n);
+			return n;
+		}
+
+		internal override void EngineUpdate(float dt)
+		{
+			// Woken or reactivated since the last frame: a play-on-awake system starts, unless a script already told it what to do this frame.
+			bool woke = mLastUpdateFrame < Time.frameCount - 1;
+			mLastUpdateFrame = Time.frameCount;
+			if (woke && playOnAwake && !mEmitting && mLastControlFrame != Time.frameCount) Play(false);
+
+			for (int i = mParticles.Count - 1; i >= 0; i--)
+			{
+				Particle p = mParticles[i];
+				p.lifetime -= dt;
+				p.position += p.velocity * dt;
+				if (p.lifetime <= 0f) mParticles.RemoveAt(i); else mParticles[i] = p;
+			}
+			if (mEmitting)
+			{
+				if (enableEmission)
+				{
+					mEmitDebt += emissionRate * dt;
+					int n = (int)mEmitDebt;
+					mEmitDebt -= n;
+					Emit(n);
+				}
+				mTime += dt;
+				if (mTime >= duration)
+				{
+					if (loop) mTime = duration > 0f ? mTime % duration : 0f;
+					else mEmitting = false;
+				}
+			}
+			if (!mEmitting && mParticles.Count == 0) mPlaying = false;
+		}
+
+		internal override void OnCloned(Func<object, object> remap)
+		{
+			mParticles = new List<Particle>(mParticles);
+			mLastUpdateFrame = mLastControlFrame = -1;
+		}
+	}
+
+	// The older emitter: bursts and a steady flow while emit is on; particles live for their energy in seconds.
+	public class ParticleEmitter : Component
+	{
+		bool mEnabled = true;
+		public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
+		public bool emit = true;
+		public float minEmission = 50f, maxEmission = 50f;
+		public float minEnergy = 3f, maxEnergy = 3f;
+
+		List<float> mEnergies = new List<float>();
+		float mEmitDebt;
+
+		public int particleCount { get { return mEnergies.Count; } }
+		// A burst of the mean of minEmission and maxEmission (runs repeat exactly).
+		public void Emit() { Emit((int)System.Math.Round((minEmission + maxEmission) * 0.5f)); }
+		public void Emit(int count) { for (int i = 0; i < count; i++) mEnergies.Add((minEnergy + maxEnergy) * 0.5f); }
+		public void ClearParticles() { mEnergies.Clear(); mEmitDebt = 0f; }
+
+		internal override void EngineUpdate(float dt)
+		{
+			if (!mEnabled) return;
+			for (int i = mEnergies.Count - 1; i >= 0; i--)
+				if ((mEnergies[i] -= dt) <= 0f) mEnergies.RemoveAt(i);
+			if (!emit) return;
+			mEmitDebt += (minEmission + maxEmission) * 0.5f * dt;
+			int n = (int)mEmitDebt;
+			mEmitDebt -= n;
+			Emit(n);
+		}
+
+		internal override void OnCloned(Func<object, object> remap) { mEnergies = new List<float>(mEnergies); }
+	}
+}
