@@ -29,6 +29,7 @@ namespace UnityEngine
 		}
 		// Uploading to the graphics card: there is none.
 		public void Apply() { }
+		public void Apply(bool updateMipmaps) { }
 	}
 
 	public sealed class RenderTexture : Texture
