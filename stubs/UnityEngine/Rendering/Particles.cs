@@ -27,9 +27,9 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 
 		List<Particle> mParticles = new List<Particle>();
-		bool mPlaying, mEmitting;
+		bool mPlaying, mEmitting, mControlled;
 		float mTime, mEmitDebt;
-		int mLastUpdateFrame = -1, mLastControlFrame = -1;
+		int mLastUpdateFrame = -1;
 
 		public bool isPlaying { get { return mPlaying; } }
 		public bool isStopped { get { return !mPlaying; } }
@@ -47,7 +47,7 @@ namespace UnityEngine
 		{
 			foreach (ParticleSystem ps in Family(withChildren))
 			{
-				ps.mLastControlFrame = Time.frameCount;
+				ps.mControlled = true;
 				if (ps.mPlaying && ps.mEmitting) continue;
 				ps.mPlaying = ps.mEmitting = true;
 				ps.mTime = 0f; ps.mEmitDebt = 0f;
@@ -59,14 +59,14 @@ namespace UnityEngine
 		{
 			foreach (ParticleSystem ps in Family(withChildren))
 			{
-				ps.mLastControlFrame = Time.frameCount;
+				ps.mControlled = true;
 				ps.mPlaying = ps.mEmitting = false;
 			}
 		}
 		public void Clear() { Clear(true); }
 		public void Clear(bool withChildren)
 		{
-			foreach (ParticleSystem ps in Family(withChildren)) { ps.mLastControlFrame = Time.frameCount; ps.mParticles.Clear(); }
+			foreach (ParticleSystem ps in Family(withChildren)) ps.mParticles.Clear();
 		}
 		public bool IsAlive() { return IsAlive(true); }
 		public bool IsAlive(bool withChildren) { return Family(withChildren).Any(ps => ps.mEmitting || ps.mParticles.Count > 0); }
@@ -85,10 +85,11 @@ namespace UnityEngine
 
 		internal override void EngineUpdate(float dt)
 		{
-			// Woken or reactivated since the last frame: a play-on-awake system starts, unless a script already told it what to do this frame.
+			// Woken or reactivated since the last frame: a play-on-awake system starts, unless a script told it what to do meanwhile.
 			bool woke = mLastUpdateFrame < Time.frameCount - 1;
 			mLastUpdateFrame = Time.frameCount;
-			if (woke && playOnAwake && !mEmitting && mLastControlFrame != Time.frameCount) Play(false);
+			if (woke && playOnAwake && !mEmitting && !mControlled) Play(false);
+			mControlled = false;
 
 			for (int i = mParticles.Count - 1; i >= 0; i--)
 			{
@@ -119,7 +120,8 @@ namespace UnityEngine
 		internal override void OnCloned(Func<object, object> remap)
 		{
 			mParticles = new List<Particle>(mParticles);
-			mLastUpdateFrame = mLastControlFrame = -1;
+			mLastUpdateFrame = -1;
+			mControlled = false;
 		}
 	}
 
