@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    // A bit set of layers. Only the built-in layers have names here; others are unnamed.
+    // A bit set of layers. The built-in layers, then from 8 the layers the game names, as its project settings would.
     [Serializable]
     public struct LayerMask
     {
@@ -14,7 +14,9 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) { return mask.mMask; }
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.mMask = intVal; return m; }
 
-        static readonly string[] sNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        static readonly string[] sNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
+            "Player", "Enemy", "Wall", "Floor", "Breakable", "Invisible Wall", "Enemy Wall", "Enemy Breakable",
+            "Hazard", "Attack", "Weapon", "EnemySquad", "Dragon Game", "Snow", "Dirt" };
 
         public static string LayerToName(int layer)
         {
