@@ -9,7 +9,7 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
-		public float distance { get; internal set; }
+		public float distance { get; set; }
 		public Collider collider { get; internal set; }
 	}
 
