@@ -1,0 +1,80 @@
+// Stand-in engine (not the real engine): GUI styles, style states, contents and rect offsets; text is measured with a plain fixed-width font.
+namespace UnityEngine
+{
+	public enum ScaleMode { StretchToFill = 0, ScaleAndCrop = 1, ScaleToFit = 2 }
+	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+
+	public sealed class GUIStyleState
+	{
+		public Texture2D background;
+		public Color textColor = Color.black;
+	}
+
+	public sealed class GUIContent
+	{
+		public string text = "";
+		internal Texture image;
+		public GUIContent(string text) { this.text = text ?? ""; }
+		internal GUIContent(Texture image) { this.image = image; }
+	}
+
+	public sealed class RectOffset
+	{
+		public int left, right, top, bottom;
+		public RectOffset() { }
+		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+		public int horizontal { get { return left + right; } }
+		public int vertical { get { return top + bottom; } }
+		public Rect Add(Rect r) { return new Rect(r.x - left, r.y - top, r.width + horizontal, r.height + vertical); }
+		public Rect Remove(Rect r) { return new Rect(r.x + left, r.y + top, r.width - horizontal, r.height - vertical); }
+	}
+
+	public sealed class GUIStyle
+	{
+		// The font every style and GUIText measures with: each character is half the font size wide, each line one font size high.
+		internal const int DefaultFontSize = 16;
+		static readonly GUIStyle sNone = new GUIStyle();
+
+		public string name = "";
+		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
+		public GUIStyleState onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState(), onFocused = new GUIStyleState();
+		public RectOffset border = new RectOffset(), margin = new RectOffset(), padding = new RectOffset(), overflow = new RectOffset();
+		public int fontSize;
+		public TextAnchor alignment;
+		public bool wordWrap;
+		public float fixedWidth, fixedHeight;
+
+		public static GUIStyle none { get { return sNone; } }
+		public static implicit operator GUIStyle(string styleName) { return GUI.skin.GetStyle(styleName); }
+
+		public Vector2 CalcSize(GUIContent content)
+		{
+			Vector2 size = MeasureText(content.text, fontSize);
+			if (content.image != null) { size.x += content.image.width; size.y = Mathf.Max(size.y, content.image.height); }
+			size.x += padding.horizontal; size.y += padding.vertical;
+			if (fixedWidth > 0f) size.x = fixedWidth;
+			if (fixedHeight > 0f) size.y = fixedHeight;
+			return size;
+		}
+
+		internal static Vector2 MeasureText(string text, int fontSize)
+		{
+			if (string.IsNullOrEmpty(text)) return Vector2.zero;
+			float size = fontSize > 0 ? fontSize : DefaultFontSize;
+			string[] lines = text.Split('\n');
+			int longest = 0;
+			foreach (string l in lines) longest = Mathf.Max(longest, l.Length);
+			return new Vector2(longest * size * 0.5f, lines.Length * size);
+		}
+
+		internal GUIStyleState State(string stateName)
+		{
+			switch (stateName.ToLowerInvariant())
+			{
+				case "normal": return normal; case "hover": return hover; case "active": return active; case "focused": return focused;
+				case "onnormal": return onNormal; case "onhover": return onHover; case "onactive": return onActive; case "onfocused": return onFocused;
+				default: return null;
+			}
+		}
+	}
+}
