@@ -46,7 +46,8 @@ namespace UnityEngine
 		static string sNextName, sFocused = "";
 		static int sFrame = -1, sSliderIndex, sGrabbedSlider = -1, sGrabbedPointer;
 
-		// The controls of the last complete frame, in drawing order (GUITexture/GUIText elements first).
+		// The controls of the last complete frame, in drawing order (GUITexture/GUIText elements first). GUI calls made
+		// outside OnGUI go to the list of the frame being built, which starts when the previous frame ends.
 		public static IList<GUIControl> LastFrameControls { get { return sLast; } }
 
 		public static Color color { get; set; } = Color.white;
@@ -57,7 +58,7 @@ namespace UnityEngine
 			get { return sMatrix; }
 			set
 			{
-				if (IsZero(value.inverse)) { Debug.LogError("Ignoring invalid matrix assinged to GUI.matrix - the matrix needs to be invertible. Did you scale by 0 on Z-axis?"); return; }
+				if (IsZero(value.inverse)) { Debug.LogError("Ignoring invalid matrix assigned to GUI.matrix - the matrix needs to be invertible. Did you scale by 0 on Z-axis?"); return; }
 				sMatrix = value;
 			}
 		}
@@ -72,7 +73,6 @@ namespace UnityEngine
 		{
 			BeginOnGUI();
 			depth = 0;
-			sCurrent = new List<GUIControl>();
 		}
 
 		// The state every OnGUI call starts from: the engine calls this before each script's OnGUI.

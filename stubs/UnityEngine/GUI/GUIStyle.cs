@@ -15,7 +15,6 @@ namespace UnityEngine
 		public string text = "";
 		internal Texture image;
 		public GUIContent(string text) { this.text = text ?? ""; }
-		internal GUIContent(Texture image) { this.image = image; }
 	}
 
 	public sealed class RectOffset
