@@ -26,6 +26,7 @@ namespace UnityEngine
 		public float volume { get; set; }
 		public float pitch { get; set; }
 		public bool loop { get; set; }
+		public bool mute { get; set; }
 		public bool playOnAwake { get; set; }
 		// The position in the clip, in seconds.
 		public float time
