@@ -102,7 +102,7 @@ public class BarrelController : MonoBehaviour, ICheckPointSupport
     {
         // A melee hit deals the full max health and breaks the barrel at once; any other hit costs
         // one stage.
-        if ( (damageDesc.mDamageFlags & (uint)damageParams.eDamageFlags.kMelee) != 0) {
+        if ( (damageDesc.mDamageFlags & (damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagStrongAttack)) != 0) {
             Reducehealth(m_max_health);
         }
         else {

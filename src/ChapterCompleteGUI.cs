@@ -524,7 +524,7 @@ gameOptions          mOptions = null;
 
 	private void GetLevelExpKills()
 	{
-		mbShowMax = GetLevelAndExperienceBar(ref mExpEmptyRect, ref mExpFullRect, mStatEmptyStyle, mStatFullStyle, 243.0f, 467.0f, mCurrChapter, ref mCurrLevel);
+		mbShowMax = GetLevelAndExperienceBar(out mExpEmptyRect, out mExpFullRect, mStatEmptyStyle, mStatFullStyle, 243.0f, 467.0f, mCurrChapter, out mCurrLevel);
 
 		// Get kill count
 		em.ResetChapterKillCount(-1);

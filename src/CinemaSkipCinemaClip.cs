@@ -107,7 +107,7 @@ public class CinemaSkipCinemaClip : CinemaClipBase {
         else if (bButtonDown) {
             // The Select button does not count as a skip when a left mouse press or touch arrived
             // that frame, so a tap on the screen does not skip by accident.
-            bool bMouseDown = Input.GetMouseButtonDown((int)eMouseButton.Left);
+            bool bMouseDown = Input.GetMouseButtonDown(0);
             bool bTouchPressed = Input.touchCount > 0;
 
             if (!bMouseDown && !bTouchPressed) {

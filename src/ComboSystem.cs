@@ -126,11 +126,11 @@ public static class ComboSystem
 			{
 				nextAttack = amiraController.Attacks[requestedAtttack];
 				
-				// An attack still before its kEndDamageInWindow interrupt point lets a valid
+				// An attack still before its kEqual interrupt point lets a valid
 				// opening attack override the combo follow-up.
 				if(attackAction.Interruptable)
 				{
-						if(attackAction.InterruptType < eInterruptType.kEndDamageInWindow)
+						if(attackAction.InterruptType < BaseAction.eInterruptType.kEqual)
 						{
 							requestedAtttack 	= mAttackBranchConnections[(int)(attackParams.mType), (int)(currentAttackBranchType)];
 							if(requestedAtttack != amiraController.AttackIds.kNone)
@@ -151,7 +151,7 @@ public static class ComboSystem
 				// attack.
 				if(attackAction.Interruptable)
 				{
-						if(attackAction.InterruptType < eInterruptType.kEndDamageInWindow)
+						if(attackAction.InterruptType < BaseAction.eInterruptType.kEqual)
 						{
 							requestedAtttack 	= mAttackBranchConnections[(int)(attackParams.mType), (int)(currentAttackBranchType)];
 							if(requestedAtttack != amiraController.AttackIds.kNone)

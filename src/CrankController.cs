@@ -62,7 +62,7 @@ public class CrankController : SimpleStateMachine, ICheckPointSupport
 			// Disable this gameobject to avoid hit detection!
 			gameObject.SetActive(false);
         }
-        else if (State == eState.kDisabled)
+        else if (State == eState.kInactive)
         {
             dragonFly.CancelRequest(dragonBhvr);
 			InteractiveAssets_Reset();

@@ -364,12 +364,12 @@ public class DragonMiniGameGUI : OnslaughtBaseGUI, ICheckPointSupport
 	{
 		if(mDragonStats != null)
 		{
-			mDragonStats.Hide();
+			mDragonStats.Hide(true);
 		}
 		
 		if(mPlayerStats != null)
 		{
-			mPlayerStats.Hide();
+			mPlayerStats.Hide(true);
 		}
 	}
 	
@@ -531,13 +531,13 @@ public class DragonMiniGameGUI : OnslaughtBaseGUI, ICheckPointSupport
 				int LevelMax = levInfo.mLevelMax;
 				
 				// get experience value for next level
-				float value = Onslaught.Instance.GetLevelUpValueForNextLevel(LevelMax);
+				float levelMaxValue = Onslaught.Instance.GetLevelUpValueForNextLevel(LevelMax);
 
 				// get palyer's level
 				int level = p.Level;
 				
 				// check if level max reached || experience currently obtained is more than the needed experience fro nextlevel			
-				if((level == LevelMax) || (stats.Experience >= value))
+				if((level == LevelMax) || (stats.Experience >= levelMaxValue))
 				{
 					//set string of level to add "MAX"
 					mPlayerStats.SetValues(currentHealth,currentExperience,"MAX");

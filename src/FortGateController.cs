@@ -30,7 +30,7 @@ public class FortGateController : MonoBehaviour, ICheckPointSupport
 	/// reports it acquired.
 	/// </summary>
 	public bool isAllowed (GameObject gameObj){
-		if (requiredInventoryItem != InventoryManager.Item.None) {
+		if (requiredInventoryItem != InventoryManager.Item.kNone) {
 			InventoryManager	inventory = gameObj.GetComponent<InventoryManager>();
 			if (inventory != null) {
 				if (!inventory.IsAcquired(requiredInventoryItem, true)){

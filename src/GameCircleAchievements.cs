@@ -45,6 +45,18 @@ public class GameCircleAchievements
 	}
 
 	/// <summary>
+	/// Chapters numbered from one, as HandleAllEnemiesKilledTrigger switches on them.
+	/// </summary>
+	public enum ChapterIndex
+	{
+		kChapter1 = 1,
+		kChapter2,
+		kChapter3,
+		kChapter4,
+		kChapter5
+	}
+
+	/// <summary>
 	/// Indexed by eAchievementID, so entries must stay in the same order as the enum;
 	/// requestAchievementsSucceeded writes cloud progress into mAchievementProgress at the matching
 	/// index.
@@ -321,7 +333,7 @@ public class GameCircleAchievements
 	{
 		if( mAchievementProgress[(int)GameCircleAchievements.eAchievementID.kSpecial] < 100.0f )
 		{
-			if( ( damage.mDamageFlags & (uint)damageParams.eDamageFlags.kDamageFlag_IsSpecial ) != 0 )
+			if( ( damage.mDamageFlags & damageParams.kDamageFlagSpecialAttack ) != 0 )
 			{
 				mSpecialCount++;
 				float progress = ( (float)mSpecialCount / (float)mSpecialTotal ) * 100.0f;

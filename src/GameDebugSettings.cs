@@ -70,9 +70,9 @@ public class GameDebugSettings
 	{
 		if( bInfiniteDamage )
 		{
-			// Adds the flag value with +=, so if the headshot bit is already set the result is not
+			// Adds the flag value with +=, so if the critical bit is already set the result is not
 			// the same as setting it with OR.
-			damage.mDamageFlags += (uint)damageParams.eDamageFlags.kDamageFlag_IsHeadshot;
+			damage.mDamageFlags += damageParams.kDamageFlagCriticalAttack;
 			// Multiplies the damage 1000 times, e.g. 12 becomes 12000.
 			damage.mDamageAmount *= 1000.0f;
 		}

@@ -71,7 +71,7 @@ public class HammerSwitchTrigger : MonoBehaviour, IActivateable, ICheckPointSupp
     {
         // With no required item the switch is always allowed; with one, the entering object must
         // have an InventoryManager that holds the item.
-        if (requiredInventoryItem != InventoryManager.Item.kInvalid)
+        if (requiredInventoryItem != InventoryManager.Item.kNone)
         {
             InventoryManager im = gameObj.GetComponent<InventoryManager>();
             if (im != null)

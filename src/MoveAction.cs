@@ -77,7 +77,7 @@ public class MoveAction : BaseAction
         float speed = 0;
         bool running = false;
         bool windpush = false;
-        if (mCameraScript.CameraType == CameraFollow.eCameraType.kCutscene || mCameraScript.CameraType == CameraFollow.eCameraType.kArena)
+        if (mCameraScript.CameraType == CameraFollow.eCameraType.kArena)
         {
             mController.FaceDirection(mDirection);
             // Speed scales with the remaining offset and is capped at the run speed. For example,

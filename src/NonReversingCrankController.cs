@@ -73,7 +73,7 @@ public class NonReversingCrankController : SimpleStateMachine, ICheckPointSuppor
 			// unused state brings it back.
 			gameObject.SetActive( false );
 		}
-		else if ( State == eState.kDeactive)
+		else if ( State == eState.kInactive)
 		{
 			dragonFly.CancelRequest(dragonBhvr);
 			TurnOffActiveParticleSystems();

@@ -241,12 +241,12 @@ public class OnslaughtBaseGUI : MonoBehaviour
 		else if(button == eButtons.kSelect)
 		{
 			// select
-			return Input.GetKey("Select") || Input.GetKey(KeyCode.A);
+			return Input.GetButton("Select") || Input.GetKey(KeyCode.A);
 		}
 		else if(button == eButtons.kBack)
 		{
 			// back
-			return (Input.GetKey(KeyCode.B) || Input.GetKey("Back") || Input.GetKey(KeyCode.Escape));
+			return (Input.GetKey(KeyCode.B) || Input.GetButton("Back") || Input.GetKey(KeyCode.Escape));
 		}
 		else if(button == eButtons.kRightTrigger)
 		{
@@ -488,5 +488,39 @@ public class OnslaughtBaseGUI : MonoBehaviour
 	{
 		// gamepad not connected
 		GUI.DrawTexture( mGamepadReconnectRect, mGamepadReconnectTexture, ScaleMode.ScaleAndCrop, true );
+	}
+	/// <summary>
+	/// The saved slot's level and experience bar. The empty bar sits at (x, y) at its style's
+	/// background size; the full bar is as wide as the share of the current level's experience band,
+	/// as the HUD shows it. Returns true at the level cap of the chapter (or of the game's settings),
+	/// where the bar is full.
+	/// </summary>
+	protected bool GetLevelAndExperienceBar(out Rect emptyRect, out Rect fullRect, GUIStyle emptyStyle, GUIStyle fullStyle, float x, float y, int chapter, out string level)
+	{
+		float experience = em.PersistentData.mCharacters[em.Options.SaveSlot].mExperience;
+		int currentLevel = 1;
+		while (em.GetLevelUpValueForNextLevel(currentLevel + 1) >= 0 && experience >= em.GetLevelUpValueForNextLevel(currentLevel))
+		{
+			currentLevel++;
+		}
+		float minExperience = currentLevel > 1 ? em.GetLevelUpValueForNextLevel(currentLevel - 1) : 0.0f;
+		float maxExperience = em.GetLevelUpValueForNextLevel(currentLevel);
+		float share = maxExperience > minExperience ? Mathf.Clamp01((experience - minExperience) / (maxExperience - minExperience)) : 1.0f;
+
+		ChapterInfo chapterInfo = em.GameSettings.GetChapterInfo(chapter - 1);
+		LevelMaxInfo levelMaxInfo = em.GameSettings.GetLevelMaxInfo();
+		int levelMax = (chapterInfo != null && chapterInfo.mLevelMax > 0) ? chapterInfo.mLevelMax : (levelMaxInfo != null ? levelMaxInfo.mLevelMax : currentLevel);
+		bool atMax = currentLevel >= levelMax || experience >= em.GetLevelUpValueForNextLevel(levelMax - 1);
+		if (atMax)
+		{
+			share = 1.0f;
+		}
+
+		Texture2D empty = emptyStyle.normal.background;
+		Texture2D full = fullStyle.normal.background;
+		emptyRect = new Rect(x, y, empty.width, empty.height);
+		fullRect = new Rect(x, y, full.width * share, full.height);
+		level = currentLevel.ToString();
+		return atMax;
 	}
 }

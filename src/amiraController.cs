@@ -1009,8 +1009,8 @@ public class amiraController : MonoBehaviour, IAnimationTransformable, IObservab
 
         bool ignoreArmor = false;
 
-        // Hits flagged kIgnoreArmor skip both the reduction and the dodge chance.
-        if ((damageDesc.mDamageFlags & damageParams.DamageFlags.kIgnoreArmor) != 0)
+        // Hits flagged kDamageFlagNotDodgeableAttack skip both the reduction and the dodge chance.
+        if ((damageDesc.mDamageFlags & damageParams.kDamageFlagNotDodgeableAttack) != 0)
         {
             ignoreArmor = true;
         }
@@ -1052,57 +1052,57 @@ public class amiraController : MonoBehaviour, IAnimationTransformable, IObservab
 			if (attackAction.mAttackData.mAttack.Type == eAttackType.kWeakAttack)
 			{
 				damageDesc.mDamageAmount = weakAttackDamage.Amount;
-				damageDesc.mDamageFlags = damageParams.DamageFlags.kWeak;
+				damageDesc.mDamageFlags = damageParams.kDamageFlagNormalAttack;
 			}
 			else if (attackAction.mAttackData.mAttack.Type == eAttackType.kStrongAttack)
 			{
 				damageDesc.mDamageAmount = strongAttackDamage.Amount;
-				damageDesc.mDamageFlags = damageParams.DamageFlags.kStrong;
+				damageDesc.mDamageFlags = damageParams.kDamageFlagStrongAttack;
 			}
 
 			if (attackAction.IsCritical)
 			{
 				// Flags are combined with +, which equals OR only while each flag is added once.
-				damageDesc.mDamageFlags += damageParams.DamageFlags.kCritical;
+				damageDesc.mDamageFlags += damageParams.kDamageFlagCriticalAttack;
 			}
 
 			switch (attackAction.mAttackData.mAttack.SubType)
 			{
 				case eSubAttackType.kGroundAttack:
-					damageDesc.mDamageFlags += damageParams.DamageFlags.kGround;
+					damageDesc.mDamageFlags += damageParams.kDamageFlagGroundAttack;
 					break;
 				case eSubAttackType.kAerialAttack:
-					damageDesc.mDamageFlags += damageParams.DamageFlags.kAerial;
+					damageDesc.mDamageFlags += damageParams.kDamageFlagAerialAttack;
 					break;
 				default:
 					Debug.LogWarning("Attack sub type: " + attackAction.mAttackData.mAttack.SubType + "not supported! Assigning Ground as default");
-					damageDesc.mDamageFlags += damageParams.DamageFlags.kGround;
+					damageDesc.mDamageFlags += damageParams.kDamageFlagGroundAttack;
 					break;
 			}
 
 			switch (attackAction.mAttackData.mAttack.DirectionType)
 			{
 				case eAttackDirectionType.kLeftAttack:
-					damageDesc.mDamageFlags += damageParams.DamageFlags.kLeft;
+					damageDesc.mDamageFlags += damageParams.kDamageFlagLeftAttack;
 					break;
 				case eAttackDirectionType.kRightAttack:
-					damageDesc.mDamageFlags += damageParams.DamageFlags.kRight;
+					damageDesc.mDamageFlags += damageParams.kDamageFlagRightAttack;
 					break;
 				case eAttackDirectionType.kUpAttack:
-					damageDesc.mDamageFlags += damageParams.DamageFlags.kUp;
+					damageDesc.mDamageFlags += damageParams.kDamageFlagUpAttack;
 					break;
 				case eAttackDirectionType.kDownAttack:
-					damageDesc.mDamageFlags += damageParams.DamageFlags.kDown;
+					damageDesc.mDamageFlags += damageParams.kDamageFlagDownAttack;
 					break;
 				case eAttackDirectionType.kFrontAttack:
-					damageDesc.mDamageFlags += damageParams.DamageFlags.kFront;
+					damageDesc.mDamageFlags += damageParams.kDamageFlagFrontAttack;
 					break;
 				case eAttackDirectionType.kBackAttack:
-					damageDesc.mDamageFlags += damageParams.DamageFlags.kBack;
+					damageDesc.mDamageFlags += damageParams.kDamageFlagBackAttack;
 					break;
 				default:
 					Debug.LogWarning("Attack Direction type: " + attackAction.mAttackData.mAttack.DirectionType + " is not supported! Assigning Front as default");
-					damageDesc.mDamageFlags += damageParams.DamageFlags.kFront;
+					damageDesc.mDamageFlags += damageParams.kDamageFlagFrontAttack;
 					break;
 			}
 
@@ -1432,21 +1432,21 @@ public class amiraController : MonoBehaviour, IAnimationTransformable, IObservab
 			AttackAction attackAction = mActionManager.CurrentAction as AttackAction;
 			
 			// Active attack frames give armor against weak hits unless the hit carries
-			// kNoArmorNoStunnable. Evading, below, behaves the same way.
-			if (attackAction.DamageActive && (damageDesc.mDamageFlags & damageParams.DamageFlags.kWeak) != 0 && (damageDesc.mDamageFlags & damageParams.DamageFlags.kNoArmorNoStunnable) == 0)
+			// kDamageFlagNotDodgeableAttack. Evading, below, behaves the same way.
+			if (attackAction.DamageActive && (damageDesc.mDamageFlags & damageParams.kDamageFlagNormalAttack) != 0 && (damageDesc.mDamageFlags & damageParams.kDamageFlagNotDodgeableAttack) == 0)
 			{
 				return;	
 			}
 		}
 		
-		if (ActionManager.CurrentAction is EvadeAction && (damageDesc.mDamageFlags & damageParams.DamageFlags.kWeak) != 0 && (damageDesc.mDamageFlags & damageParams.DamageFlags.kNoArmorNoStunnable) == 0)
+		if (ActionManager.CurrentAction is EvadeAction && (damageDesc.mDamageFlags & damageParams.kDamageFlagNormalAttack) != 0 && (damageDesc.mDamageFlags & damageParams.kDamageFlagNotDodgeableAttack) == 0)
 		{	
 				return;	
 		}
 
 		// Repeated weak hits escalate: weak to medium to knockdown. Freeze goes to knockdown, and
 		// get-up goes to weak. Hits during other stuns are ignored.
-		if ((damageDesc.mDamageFlags & damageParams.DamageFlags.kWeak) != 0)
+		if ((damageDesc.mDamageFlags & damageParams.kDamageFlagNormalAttack) != 0)
 		{
 			if (mActionManager.CurrentAction is StunAction)
 			{
@@ -1478,7 +1478,7 @@ public class amiraController : MonoBehaviour, IAnimationTransformable, IObservab
 				stunAction.mType = StunAction.eStunType.kHitWeak;
 			}
 		}
-		else if ((damageDesc.mDamageFlags & damageParams.DamageFlags.kStrong) != 0)
+		else if ((damageDesc.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
 		{
 			// A strong hit always knocks down unless she is already knocked down.
 			if (mActionManager.CurrentAction is StunAction)
@@ -1501,15 +1501,15 @@ public class amiraController : MonoBehaviour, IAnimationTransformable, IObservab
 		}
 
 		// A freeze flag overrides the stun type chosen above.
-		if ((damageDesc.mDamageFlags & damageParams.DamageFlags.kFreeze) != 0)
+		if ((damageDesc.mDamageFlags & damageParams.kDamageFlagPetriFreezeAttack) != 0)
 		{
             stunAction.mType = StunAction.eStunType.kPetriFreeze;
 		}
-		else if ((damageDesc.mDamageFlags & damageParams.DamageFlags.kElectricityHit) != 0)
+		else if ((damageDesc.mDamageFlags & damageParams.kDamageFlagElectricityAttack) != 0)
 		{
 			mEffectManager.Emit("Shocked", false);
 		}
-		else if ((damageDesc.mDamageFlags & damageParams.DamageFlags.kHitFire) != 0)
+		else if ((damageDesc.mDamageFlags & damageParams.kDamageFlagFireAttack) != 0)
 		{
 			mEffectManager.Emit("Burning", false);
 		}
@@ -1525,8 +1525,8 @@ public class amiraController : MonoBehaviour, IAnimationTransformable, IObservab
 		mActionManager.Execute(stunAction);
 
 		// After a knockdown she gets 2 seconds of invulnerability, unless she is dead or the hit
-		// was flagged kNoArmorNoStunnable.
-		if (stunAction.mType == StunAction.eStunType.kKnockdown && Health > float.Epsilon && (damageDesc.mDamageFlags & damageParams.DamageFlags.kNoArmorNoStunnable) == 0)
+		// was flagged kDamageFlagNotDodgeableAttack.
+		if (stunAction.mType == StunAction.eStunType.kKnockdown && Health > float.Epsilon && (damageDesc.mDamageFlags & damageParams.kDamageFlagNotDodgeableAttack) == 0)
 		{
 			StartCoroutine(InvulnerableOnKnockdown());
 		}

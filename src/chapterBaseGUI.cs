@@ -223,7 +223,7 @@ public class chapterBaseGUI : MonoBehaviour, IMustReset
 		//////////////////////////////////////////////////////////////
 		
 		// Move, Attack, Power Sword, and Special (slot0..4) controls are based on handedness setting
-		if ( Onslaught.Instance.Options.Handedness == Options.eHandedness.Left )
+		if ( Onslaught.Instance.Options.Handedness == gameOptions.eHandedness.kLeft )
 		{
 			centreAlign |= 2;
 			mAttackAlign |= 1;

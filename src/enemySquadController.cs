@@ -651,15 +651,15 @@ public class enemySquadController : MonoBehaviour
     /// <summary>
     /// Indexed by type value, so every type must be below MaxTypes.
     /// </summary>
-    private int[] m_members_counter = new int[(int)(enemyController.EnemyType.MaxTypes)];  // Members by type.
+    private int[] m_members_counter = new int[(int)(enemyController.EnemyType.NumEnemyTypes)];  // Members by type.
     private Queue<SquadMember> mRemovedMemberCollector = null;   // Collects removed elements so they can be recycled.
-    private int[] mMembersRemovedCount = new int[(int)(enemyController.EnemyType.MaxTypes)];  // Removed members by type.
+    private int[] mMembersRemovedCount = new int[(int)(enemyController.EnemyType.NumEnemyTypes)];  // Removed members by type.
 
     public SquadMemberList(Queue<SquadMember> removedObjectsCollector = null)
     {
       mRemovedMemberCollector = removedObjectsCollector;
 
-      for (int i = 0; i < (int)(enemyController.EnemyType.MaxTypes); i++)
+      for (int i = 0; i < (int)(enemyController.EnemyType.NumEnemyTypes); i++)
       {
         m_members_counter[i] = 0;   // Set the count to zero.
         mMembersRemovedCount[i] = 0;
@@ -728,7 +728,7 @@ public class enemySquadController : MonoBehaviour
     {
       // Reset enemy counts.
       // We only want this count to reflect alive squad members.
-      for (int i = 0; i < (int)(enemyController.EnemyType.MaxTypes); i++)
+      for (int i = 0; i < (int)(enemyController.EnemyType.NumEnemyTypes); i++)
       {
         m_members_counter[i] = 0;   // Set the count to zero.
       }

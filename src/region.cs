@@ -263,7 +263,7 @@ public class region : MonoBehaviour, IMustReset
                     // Saves before activating the last checkpoint.
                     Onslaught.Instance.TriggerSave(lCheckPointManager, false);
                 }
-                lCheckPointManager.ActivateToLastActiveCheckPointIndex();
+                lCheckPointManager.ActivateToLastActiveCheckPointIndex(lCheckPointManager.GetLastActiveCheckPointIndex());
 
                 checkPoint lCheckPointController = lCheckPointManager.GetLastActiveCheckPoint();
 

@@ -58,7 +58,7 @@ namespace UnityEngine
 			foreach (Component c in LiveComponents()) if (c.mGameObject.activeInHierarchy) Guard(() => c.EngineUpdate(Time.deltaTime));
 			ForEachBehaviour("LateUpdate");
 			GUI.BeginFrame();
-			ForEachBehaviour("OnGUI");
+			ForEachBehaviour("OnGUI", GUI.BeginOnGUI);
 			GUI.EndFrame();
 			ResumeCoroutines(c => c.mWait is WaitForEndOfFrame);
 			ProcessDestroys();
@@ -80,11 +80,14 @@ namespace UnityEngine
 				}
 		}
 
-		static void ForEachBehaviour(string message)
+		static void ForEachBehaviour(string message, Action before = null)
 		{
 			foreach (MonoBehaviour mb in LiveComponents().OfType<MonoBehaviour>().ToList())
-				if (mb.mStarted && mb.enabled && !mb.mDestroyed && mb.mGameObject.activeInHierarchy)
+				if (mb.mStarted && mb.enabled && !mb.mDestroyed && mb.mGameObject.activeInHierarchy && Messages.Find(mb.GetType(), message) != null)
+				{
+					if (before != null) before();
 					Messages.Call(mb, message);
+				}
 		}
 
 		internal static void Guard(Action action)

@@ -52,6 +52,8 @@ namespace UnityEngine
 		public string text { get; set; } = "";
 		public int fontSize { get; set; }
 		public Vector2 pixelOffset { get; set; }
+		Material mMaterial;
+		public Material material { get { return mMaterial ?? (mMaterial = new Material(Shader.Find("GUI/Text Shader"))); } set { mMaterial = value; } }
 
 		// The text's upper-left corner sits at the viewport position plus pixelOffset.
 		internal override Rect PixelRect()
