@@ -1181,6 +1181,7 @@ public class onslaughtMain : MonoBehaviour
 	
 	public void UnloadPersistentData()
 	{
+		mPersist.UnloadPersistentData();
 	}
 
 	private void LoadCharacterData(int saveslot)
