@@ -25,7 +25,7 @@ public class BrimSoldierAIController : AIController
                         new Parallel("Idle With Conditions", BehaviorTreeController,
                             Parallel.eFailurePolicy.kOneFail, Parallel.eCompletionPolicy.kOneComplete,
                             new Condition("TargetVisibleListener", new TargetVisibleListener(this), BehaviorTreeController, eStatus.kSuccess),
-                            new Sequence("Idle Sequence", BehaviorTreeController, IsParallel: true,
+                            new Sequence("Idle Sequence", BehaviorTreeController, true,
                                  new Condition("Is Target Not Visible", Perception.IsTargetVisible, eStatus.kFailure),
                                  new Selector("Idle or search Selector", BehaviorTreeController,
                                      new BrimSoldierController.BrimSoldierSearchForTargetAction(Controller),
@@ -33,7 +33,7 @@ public class BrimSoldierAIController : AIController
                                  )
                             )
                         ),
-                        new Sequence("AI Pausing", BehaviorTreeController, IsParallel: true,
+                        new Sequence("AI Pausing", BehaviorTreeController, true,
                              new Selector("Idle selector", BehaviorTreeController,
                                  new Condition("Is Waiting", Perception.IsWaiting, eStatus.kSuccess),
                                  new Condition("Is Target Dead", Perception.IsTargetDead, eStatus.kSuccess)
@@ -44,7 +44,7 @@ public class BrimSoldierAIController : AIController
                     new Parallel("Defend Parallel", BehaviorTreeController,
                          Parallel.eFailurePolicy.kOneFail, Parallel.eCompletionPolicy.kOneComplete,
                         new Condition("Safe from target Event", new SafeFromTargetListener(this), BehaviorTreeController, eStatus.kSuccess),
-                        new Sequence("Defend Sequence", BehaviorTreeController, IsParallel: true,
+                        new Sequence("Defend Sequence", BehaviorTreeController, true,
                              new Condition("IsEnemyAttackingMe", Perception.IsTargetWithinAttackDistance, eStatus.kSuccess),
                              new Condition("IsEnemyAttackingMe", Perception.IsTargetAttackingMe, eStatus.kSuccess),
                              new Condition("IsSafeFromEnemy", Perception.IsSafeFromTarget, eStatus.kFailure),
@@ -54,7 +54,7 @@ public class BrimSoldierAIController : AIController
                     new Parallel("Pursue Parallel", BehaviorTreeController,
                        Parallel.eFailurePolicy.kOneFail, Parallel.eCompletionPolicy.kOneComplete,
                         new Condition("Within Engage Distance Event", new TargetWithinEngageDistanceListener(this), BehaviorTreeController, eStatus.kSuccess),
-                        new Sequence("Pursue", BehaviorTreeController,
+                        new Sequence("Pursue", BehaviorTreeController, false,
                             new Condition("Is Within Pursue Distance", Perception.IsTargetWithinPursueDistance, eStatus.kSuccess),
                             new BrimSoldierController.BrimSoldierTurnTowardsTargetAction(Controller),
                             new BrimSoldierController.BrimSoldierApproachTargetAction(Controller)
@@ -63,25 +63,25 @@ public class BrimSoldierAIController : AIController
                     new Parallel("Engage Parallel", BehaviorTreeController,
                        Parallel.eFailurePolicy.kOneFail, Parallel.eCompletionPolicy.kOneComplete,
                         new Selector("Select attack branch", BehaviorTreeController,
-                            new Sequence("Same species attack sequence", BehaviorTreeController,
+                            new Sequence("Same species attack sequence", BehaviorTreeController, false,
                                 new Condition("Same species?", Perception.IsTargetSameSpicies),
                                 new BrimSoldierController.ApproachAndAttackAction(Controller)
                             ),
-                            new Sequence("Normal Engage sequence", BehaviorTreeController,
+                            new Sequence("Normal Engage sequence", BehaviorTreeController, true,
                                 new Selector(" Attack if permision else taunt", BehaviorTreeController,
-                                    new Sequence("Attack if permitted", BehaviorTreeController,
+                                    new Sequence("Attack if permitted", BehaviorTreeController, false,
                                             new Condition("Can we attack?", Perception.HavePermissionFromSquadToAttack),
                                             new Selector("Attack if possible", BehaviorTreeController,
                                                 attackSelector,
                                                 new BrimSoldierController.BrimSoldierGetIntoEngageFormationAction(Controller)
                                             )
                                     ),
-                                    new Sequence("Attack if permitted", BehaviorTreeController,
+                                    new Sequence("Attack if permitted", BehaviorTreeController, false,
                                             new Condition("Target running", Perception.IsTargetRunning),
                                             new Condition("Target running away", Perception.IsTargetFacingMe, eStatus.kFailure),
                                             attackSelector
                                     ),
-                                    new Sequence("Taunt if we are in at a safe distance", BehaviorTreeController,
+                                    new Sequence("Taunt if we are in at a safe distance", BehaviorTreeController, false,
                                             new Condition("Safe from target? ", Perception.IsSafeFromTarget),
                                             new BrimSoldierController.BrimSoldierTurnTowardsTargetAction(Controller),
                                             new ProbabilitySelector("Select wether to taunt or idle or reposition", BehaviorTreeController,
@@ -90,7 +90,7 @@ public class BrimSoldierAIController : AIController
                                                 new ProbabilityBehavior("Reposition", 0.7f, BehaviorTreeController, new BrimSoldierController.BrimSoldierGetIntoEngageFormationAction(Controller))
                                             )
                                     ),
-                                     new Sequence("Get into position as last resort", BehaviorTreeController,
+                                     new Sequence("Get into position as last resort", BehaviorTreeController, false,
                                             new Condition("IsTargetWithinAttackDistance ", Perception.IsTargetWithinAttackDistance),
                                             new BrimSoldierController.BrimSoldierGetIntoEngageFormationAction(Controller)
                                      )
@@ -100,7 +100,7 @@ public class BrimSoldierAIController : AIController
                     )
                 ) // behaviors
             ),
-            new Sequence("Hit Sequence", BehaviorTreeController,
+            new Sequence("Hit Sequence", BehaviorTreeController, false,
                 new Condition("IsHit", Perception.IsHit),
                 new BrimSoldierController.BrimSoldierHitAction(Controller),
                 new Condition("IsDead", Perception.IsDead),

@@ -132,7 +132,7 @@ public class BrimSoldierController : enemyGroundController
 		        tDP.mDamageAmount = AttackDamage;
                 // Melee hits always send strong damage with knockback, aimed along the model's
                 // facing direction.
-                tDP.mDamageFlags = (uint)(damageParams.DamageFlags.STRONG_DAMAGE | damageParams.DamageFlags.KNOCKBACK);
+                tDP.mDamageFlags = (uint)(damageParams.kDamageFlagStrongAttack | damageParams.kDamageFlagGroundAttack);
                 tDP.mDamageDirection = ModelTransform.forward;
                         
 		        // DontRequireReceiver lets the swing pass through objects that have no
@@ -601,31 +601,31 @@ public class BrimSoldierController : enemyGroundController
 		{
 			damageParams tDP = mPerception.Knowledge.DamageParams;
             eq.LastDamage = tDP;
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(tDP.mDamageAmount, tDP.mDamageFlags);
             eq.EffectManager.Emit(EffectIds.Hit, false);
 
             // Critical beats normal beats strong when choosing the hit sound; only one sound plays
             // per hit.
-            if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.CRITICAL_DAMAGE) != 0)
+            if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagCriticalAttack) != 0)
             {
                 eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol( SoundEffectBags.CriticalHit ) ;
             }
-            else if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.NORM_DAMAGE) != 0)
+            else if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0)
             {
                 eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitNorm);
             }
-            else if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.STRONG_DAMAGE) != 0)
+            else if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
             {
                 eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitStrong);
             }
 
-            if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.NORM_DAMAGE) != 0)
+            if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0)
             {
-                if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.KNOCKBACK) != 0 ||
-                    (tDP.mDamageFlags & (uint)damageParams.DamageFlags.KNOCKUP) != 0)
+                if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagGroundAttack) != 0 ||
+                    (tDP.mDamageFlags & (uint)damageParams.kDamageFlagUpAttack) != 0)
                 {
-                    if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.HIGH_BLOW) != 0)
+                    if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagUpAttack) != 0)
                     {
 						// A killing blow always uses the ground knockdown, so the soldier falls
 						// into the death clip in OnAnimationEnd.
@@ -638,7 +638,7 @@ public class BrimSoldierController : enemyGroundController
                         	CrossFadeAnimation(AnimationIds.HitLeft, WrapMode.Once, 1.0f, 0.0f);
 						}
                     }
-                    else if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.MID_BLOW) != 0)
+                    else if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagFrontAttack) != 0)
                     {
 						if(eq.Health <= 0)
 						{
@@ -649,7 +649,7 @@ public class BrimSoldierController : enemyGroundController
                         	CrossFadeAnimation(AnimationIds.HitRight, WrapMode.Once, 1.0f, 0.0f);
 						}
                     }
-                    else if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.LIGHT) != 0)
+                    else if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0)
                     {
 						if(eq.Health <= 0)
 						{
@@ -671,19 +671,19 @@ public class BrimSoldierController : enemyGroundController
                     CrossFadeAnimation(AnimationIds.KnockdownGround, WrapMode.Once, 1.0f, 0.0f);
                 }
             }
-            else if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.STRONG_DAMAGE) != 0)
+            else if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
             {
-                if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.KNOCKBACK) != 0)
+                if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagGroundAttack) != 0)
                 {
                     CrossFadeAnimation(AnimationIds.KnockdownGround, WrapMode.Once, 1.0f, 0.0f);
                 }
-                else if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.KNOCKUP) != 0)
+                else if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagUpAttack) != 0)
                 {
-					if((tDP.mDamageFlags & (uint)damageParams.DamageFlags.HEAVY) != 0)
+					if((tDP.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
 					{
                     	CrossFadeAnimation(AnimationIds.KnockdownGround, WrapMode.Once, 1.0f, 0.0f);
 					}
-					else if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.LIGHT) != 0)
+					else if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0)
 					{
 						if(eq.Health <= 0)
 						{
@@ -694,8 +694,8 @@ public class BrimSoldierController : enemyGroundController
                         	CrossFadeAnimation(AnimationIds.HitLeft, WrapMode.Once, 1.0f, 0.0f);
 						}
 					}
-					else if ((tDP.mDamageFlags & ((uint)damageParams.DamageFlags.HIGH_BLOW | 
-						(uint)damageParams.DamageFlags.MID_BLOW)) != 0)
+					else if ((tDP.mDamageFlags & ((uint)damageParams.kDamageFlagUpAttack | 
+						(uint)damageParams.kDamageFlagFrontAttack)) != 0)
                     {
 						// A high or mid blow that lands during an air flop goes to the air toss,
 						// which keeps the soldier in the air.
@@ -729,12 +729,12 @@ public class BrimSoldierController : enemyGroundController
 				
 			// Burn and electric effects are added on top of any reaction above and do not change
 			// the animation choice.
-			if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.BURN) != 0)
+			if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagFireAttack) != 0)
 			{		
 				eq.EffectManager.Emit(EffectIds.FireHit, false);
 			}
 			
-			if ((tDP.mDamageFlags & (uint)damageParams.DamageFlags.ELECTRIC) != 0)
+			if ((tDP.mDamageFlags & (uint)damageParams.kDamageFlagElectricityAttack) != 0)
 			{	
 				eq.EffectManager.Emit(EffectIds.ElectricityHit, false);
 			}
@@ -744,7 +744,7 @@ public class BrimSoldierController : enemyGroundController
 		{		
 			damageParams tDP = mPerception.Knowledge.DamageParams;
             eq.LastDamage = tDP;
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(tDP.mDamageAmount, tDP.mDamageFlags);
             eq.EffectManager.Emit(EffectIds.Hit, false);
 			
@@ -757,7 +757,7 @@ public class BrimSoldierController : enemyGroundController
 		{
 			damageParams tDP = mPerception.Knowledge.DamageParams;
             eq.LastDamage = tDP;
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(tDP.mDamageAmount, tDP.mDamageFlags);
             eq.EffectManager.Emit(EffectIds.Hit, false);
 			
@@ -773,7 +773,7 @@ public class BrimSoldierController : enemyGroundController
 		{
 			damageParams tDP = mPerception.Knowledge.DamageParams;
             eq.LastDamage = tDP;
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(tDP.mDamageAmount, tDP.mDamageFlags);
             eq.EffectManager.Emit(EffectIds.Hit, false);
 						
@@ -791,7 +791,7 @@ public class BrimSoldierController : enemyGroundController
 		{
 		    damageParams tDP = mPerception.Knowledge.DamageParams;
             eq.LastDamage = tDP;
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(tDP.mDamageAmount, tDP.mDamageFlags);
             eq.EffectManager.Emit(EffectIds.Hit, false);
 			
@@ -804,7 +804,7 @@ public class BrimSoldierController : enemyGroundController
         {
             // Petri freeze does no damage and leaves health unchanged; it only turns the soldier
             // and plays the frozen effect.
-            Controller.TurnTowardsTargetXZ( mPerception.Knowledge.TargetPosition ) ;
+            Controller.TurnTowardsTargetXZ( mPerception.Knowledge.TargetPosition, 0.0f ) ;
 
             Controller.EffectManager.Emit( EffectIds.PetriFreeze, true ) ;
             Controller.AudioManager.PlayRandomSoundEffect( SoundEffectBags.PetriFreeze ) ;

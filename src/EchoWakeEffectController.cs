@@ -145,7 +145,7 @@ public class EchoWakeEffectController : effectInstanceManager
 				Debug.LogError("Charmed: " + c.name);
 				damageParams parms = new damageParams();
 				parms.mDamageAmount = mAttackDamage;
-				parms.mDamageFlags = (uint)(damageParams.eDamageFlags.TakenOver | damageParams.eDamageFlags.Knockback | damageParams.eDamageFlags.IgnoreCriticalHitMultiplier);
+				parms.mDamageFlags = (uint)(damageParams.kDamageFlagEchoWakeAttack | damageParams.kDamageFlagGroundAttack | damageParams.kDamageFlagSpecialAttack);
 				
 				Vector3 vecTo = c.gameObject.transform.position - this.transform.position;
 				// Damage falls off with squared distance: at half radius, 1 - 0.25 = 75% of

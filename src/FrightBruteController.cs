@@ -844,7 +844,7 @@ public class FrightBruteController : enemyGroundController
         {
             damageParams dparams = new damageParams();
             dparams.mDamageAmount = AttackDamage;
-            dparams.mDamageFlags = (((uint)eDamageFlags.kDirectionForwards | (uint)eDamageFlags.kTypeStrong));
+            dparams.mDamageFlags = (((uint)damageParams.kDamageFlagFrontAttack | (uint)damageParams.kDamageFlagStrongAttack));
             // Direction comes from the model's facing, not from the contact point.
             dparams.mDamageDirection = ModelTransform.forward;
             // SendMessageUpwards reaches a DamageMessage handler on the collider's parents.

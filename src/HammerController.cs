@@ -192,7 +192,7 @@ public class HammerController : MonoBehaviour, IActivateable, ICheckPointSupport
         pDamageParams = new damageParams();
 
         pDamageParams.mDamageAmount = health;
-        pDamageParams.mDamageFlags = damageFlags.kDamageKnockbackUp | damageFlags.kDamageNoText;
+        pDamageParams.mDamageFlags = damageParams.kDamageFlagUpAttack | damageParams.kDamageFlagNotDodgeableAttack;
         pDamageParams.mDamageDirection = -go.transform.forward;
         go.SendMessageUpwards("DamageMessage", pDamageParams, SendMessageOptions.DontRequireReceiver);
     }

@@ -153,9 +153,9 @@ public class LightningBallEffectController : effectInstanceManager
             // Apply the necessary damage when reaching the target and play the effect
             damageParams damageParameters = new damageParams();
             damageParameters.mDamageAmount = mAttackDamage;
-            // SKIP_CAPTURE is set so the hit deals damage without capturing the enemy.
-            damageParameters.mDamageFlags = (uint) ObjectData.DamageFlags.ENERGY_PULSE |
-                                            (uint) ObjectData.DamageFlags.SKIP_CAPTURE;            
+            // The special flag makes the enemy take the hit as the electricity special.
+            damageParameters.mDamageFlags = (uint) damageParams.kDamageFlagElectricityAttack |
+                                            (uint) damageParams.kDamageFlagSpecialAttack;            
             damageParameters.mDamageDirection = (mTargetTransform.position - mTransform.position).normalized;
 
             // DontRequireReceiver lets the ball hit objects with no damage handler without error.

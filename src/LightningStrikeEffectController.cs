@@ -88,8 +88,8 @@ public class LightningStrikeEffectController : effectInstanceManager
 
         damageParams damageParameters = new damageParams();
         damageParameters.mDamageAmount = mAttackDamage;
-        damageParameters.mDamageFlags = (uint)ObjectData.DamageFlags.FORCE_CHANGE |
-                                       (uint)ObjectData.DamageFlags.SKIP_CAPTURE; 
+        damageParameters.mDamageFlags = (uint)damageParams.kDamageFlagStrongAttack |
+                                       (uint)damageParams.kDamageFlagElectricityAttack; 
         damageParameters.mDamageDirection = (collider.transform.position - transform.position).normalized;
         
         // RequireReceiver makes Unity report an error if the player hierarchy has no DamageMessage

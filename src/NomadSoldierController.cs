@@ -436,7 +436,7 @@ public class NomadSoldierController : enemyGroundController
             eq.LastDamage = damageParams;
 
             // We're being hit. Make sure we're facing our target.
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             // Health is reduced before any animation choice, because the branches below test
             // Health to pick death poses.
             eq.ReduceHealth(damageParams.mDamageAmount, damageParams.mDamageFlags);
@@ -445,25 +445,25 @@ public class NomadSoldierController : enemyGroundController
             eq.EffectManager.Emit(EffectIds.Hit);
 
             // Play any appropraite sounds
-            if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.CriticalHit) != 0)
+            if ((damageParams.mDamageFlags & damageParams.kDamageFlagCriticalAttack) != 0)
             {
                 eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.CriticalHit);
             }
-            else if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.HitNormal) != 0)
+            else if ((damageParams.mDamageFlags & damageParams.kDamageFlagNormalAttack) != 0)
             {
                 eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitNorm);
             }
-            else if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.HitStrong) != 0)
+            else if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
             {
                 eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitStrong);
             }
 
             // Play any associated animations
-            if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.HitNormal) != 0)
+            if ((damageParams.mDamageFlags & damageParams.kDamageFlagNormalAttack) != 0)
             {
-                if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.KnockbackSlight) != 0)
+                if ((damageParams.mDamageFlags & damageParams.kDamageFlagNormalAttack) != 0)
                 {
-                    if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.DirectionLeft) != 0)
+                    if ((damageParams.mDamageFlags & damageParams.kDamageFlagLeftAttack) != 0)
                     {
                         // A hit while already flopping in the air becomes an air toss instead of a
                         // ground hit.
@@ -480,7 +480,7 @@ public class NomadSoldierController : enemyGroundController
                             CrossFadeAnimation(AnimationIds.HitLeft, WrapMode.ClampForever, 1.0f);
                         }
                     }
-                    else if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.DirectionRight) != 0)
+                    else if ((damageParams.mDamageFlags & damageParams.kDamageFlagRightAttack) != 0)
                     {
                         if (this.CurrentAnimationId() != null && this.CurrentAnimationId() == AnimationIds.KnockdownAirFlop)
                         {
@@ -495,8 +495,8 @@ public class NomadSoldierController : enemyGroundController
                             CrossFadeAnimation(AnimationIds.HitRight, WrapMode.ClampForever, 1.0f);
                         }
                     }
-                    else if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.KnockbackHeavy) != 0 ||
-                             (damageParams.mDamageFlags & DamageMessageSender.DamageFlags.KnockbackMassive) != 0)
+                    else if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0 ||
+                             (damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
                     {
                         CrossFadeAnimation(AnimationIds.KnockdownAirFlop, WrapMode.ClampForever, 1.0f);
                     }
@@ -505,10 +505,10 @@ public class NomadSoldierController : enemyGroundController
                         CrossFadeAnimation(AnimationIds.KnockdownGround, WrapMode.ClampForever, 1.0f);
                     }
                 }
-                else if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.KnockbackLarge) != 0)
+                else if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
                 {
-                    if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.DirectionLeft) != 0 ||
-                        (damageParams.mDamageFlags & DamageMessageSender.DamageFlags.DirectionRight) != 0)
+                    if ((damageParams.mDamageFlags & damageParams.kDamageFlagLeftAttack) != 0 ||
+                        (damageParams.mDamageFlags & damageParams.kDamageFlagRightAttack) != 0)
                     {
                         if (this.CurrentAnimationId() != null && this.CurrentAnimationId() == AnimationIds.KnockdownAirFlop)
                         {
@@ -529,15 +529,15 @@ public class NomadSoldierController : enemyGroundController
                     CrossFadeAnimation(AnimationIds.KnockdownGround, WrapMode.ClampForever, 1.0f);
                 }
             }
-            else if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.HitStrong) != 0)
+            else if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
             {
-                if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.KnockbackSlight) != 0)
+                if ((damageParams.mDamageFlags & damageParams.kDamageFlagNormalAttack) != 0)
                 {
                     CrossFadeAnimation(AnimationIds.KnockdownGround, WrapMode.ClampForever, 1.0f);
                 }
-                else if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.KnockbackLarge) != 0)
+                else if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
                 {
-                    if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.KnockbackHeavy) != 0)
+                    if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
                     {
                         // A heavy knockback carrying no damage keeps the soldier on the ground
                         // instead of launching him.
@@ -550,12 +550,12 @@ public class NomadSoldierController : enemyGroundController
                             CrossFadeAnimation(AnimationIds.KnockdownAirFlop, WrapMode.ClampForever, 1.0f);
                         }
                     }
-                    else if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.KnockbackMassive) != 0)
+                    else if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
                     {
                         CrossFadeAnimation(AnimationIds.KnockdownAirFlop, WrapMode.ClampForever, 1.0f);
                     }
-                    else if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.DirectionLeft) != 0 ||
-                        (damageParams.mDamageFlags & DamageMessageSender.DamageFlags.DirectionRight) != 0)
+                    else if ((damageParams.mDamageFlags & damageParams.kDamageFlagLeftAttack) != 0 ||
+                        (damageParams.mDamageFlags & damageParams.kDamageFlagRightAttack) != 0)
                     {
                         if (this.CurrentAnimationId() != null && this.CurrentAnimationId() == AnimationIds.KnockdownAirFlop)
                         {
@@ -585,12 +585,12 @@ public class NomadSoldierController : enemyGroundController
             // If we are getting effects outside of a damage message (because
             // of a storm, fire, petri, etc) then we play the effects after
             // getting the actual damage message, and we use this to trigger
-            if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.Torched) != 0)
+            if ((damageParams.mDamageFlags & damageParams.kDamageFlagFireAttack) != 0)
             {
                 eq.EffectManager.Emit(EffectIds.FireHit);
             }
 
-            if ((damageParams.mDamageFlags & DamageMessageSender.DamageFlags.Electricity) != 0)
+            if ((damageParams.mDamageFlags & damageParams.kDamageFlagElectricityAttack) != 0)
             {
                 eq.EffectManager.Emit(EffectIds.ElectricityHit);
             }
@@ -604,7 +604,7 @@ public class NomadSoldierController : enemyGroundController
             eq.LastDamage = damageParams;
 
             // We're being hit. Make sure we're facing our target.
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(damageParams.mDamageAmount, damageParams.mDamageFlags);
 
             // Emit any effects we want to take place
@@ -626,7 +626,7 @@ public class NomadSoldierController : enemyGroundController
             eq.LastDamage = damageParams;
 
             // We're being hit. Make sure we're facing our target.
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(damageParams.mDamageAmount, damageParams.mDamageFlags);
 
             // Emit any effects we want to take place
@@ -649,7 +649,7 @@ public class NomadSoldierController : enemyGroundController
             eq.LastDamage = damageParams;
 
             // We're being hit. Make sure we're facing our target.
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(damageParams.mDamageAmount, damageParams.mDamageFlags);
 
             // Emit any effects we want to take place
@@ -676,7 +676,7 @@ public class NomadSoldierController : enemyGroundController
             eq.LastDamage = damageParams;
 
             // We're being hit. Make sure we're facing our target.
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(damageParams.mDamageAmount, damageParams.mDamageFlags);
 
             // Emit any effects we want to take place
@@ -695,7 +695,7 @@ public class NomadSoldierController : enemyGroundController
         /// </summary>
         protected override bool OnPetriFreezeSpecialStart()
         {
-            Controller.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            Controller.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             Controller.EffectManager.Emit(EffectIds.PetriFreeze, true);
             Controller.AudioManager.PlayRandomSoundEffect(SoundEffectBags.PetriFreeze);
 
@@ -829,7 +829,7 @@ public class NomadSoldierController : enemyGroundController
 
         damageParams damageParams = new damageParams();
         damageParams.mDamageAmount = AttackDamage;
-        damageParams.mDamageFlags = DamageMessageSender.DamageFlags.HitNormal | DamageMessageSender.DamageFlags.KnockbackSlight;
+        damageParams.mDamageFlags = damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagNormalAttack;
         damageParams.mDamageDirection = ModelTransform.forward;
         // DontRequireReceiver lets hits on objects without a DamageMessage handler pass silently.
         collider.gameObject.SendMessageUpwards("DamageMessage", 

@@ -75,7 +75,7 @@ public class PetriFreezeChainEffectController : effectInstanceManager
 		
 		mLayerMask = 1 << LayerMask.NameToLayer("Enemy");
 		
-		PersistentData data = Onslaught.Instance.PersistentData;
+		LoadSavePersistentData data = Onslaught.Instance.PersistentData;
 		int slot = Onslaught.Instance.Options.SaveSlot;
 		mSpecialLevel = (float)data.GetChapterCompleteCount(slot, kAvailableChapter);
 		mSpecialLevel = mSpecialLevel < 1.0f ? 1.0f : mSpecialLevel;

@@ -619,7 +619,7 @@ public class StoneSoldierController: enemyGroundController
 		{
 			damageParams p = mPerception.Knowledge.DamageParams;
 
-			bool forceDirectionalHit = (p.mDamageFlags & (uint)Global.kFlagShouldBlockFromShield) != 0;
+			bool forceDirectionalHit = (p.mDamageFlags & (uint)damageParams.kDamageFlagNotDodgeableAttack) != 0;
 
 			// Damage lands only from behind (target direction dot forward at or below -0.3) or
 			// when the flags force it. Frontal blows are taken on the shield and cost no health.
@@ -632,15 +632,15 @@ public class StoneSoldierController: enemyGroundController
 
 				mHitsCount++;
 
-				if((p.mDamageFlags & (uint)Global.kFlagHitCritical) != 0)
+				if((p.mDamageFlags & (uint)damageParams.kDamageFlagCriticalAttack) != 0)
 				{
 					Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.CriticalHit);
 				}
-				else if((p.mDamageFlags & (uint)Global.kFlagHitNormal) != 0)
+				else if((p.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0)
 				{
 					Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitNorm);
 				}
-				else if((p.mDamageFlags & (uint)Global.kFlagHitStrong) != 0)
+				else if((p.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
 				{
 					Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitStrong);
 				}
@@ -674,7 +674,7 @@ public class StoneSoldierController: enemyGroundController
 				Controller.TurnTowardsDirectionXZ(mPerception.Knowledge.TargetDirection, 1.0f);
 
 				// Play sound pitched for the shield clang
-                if ((p.mDamageFlags & ((uint)Global.kFlagHitNormal)) != 0 && (p.mDamageFlags & 16u) != 0)
+                if ((p.mDamageFlags & ((uint)damageParams.kDamageFlagNormalAttack)) != 0 && (p.mDamageFlags & 16u) != 0)
                 {
                     Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitStrong);
 
@@ -692,7 +692,7 @@ public class StoneSoldierController: enemyGroundController
 			}
 
 			// Emitted whether the blow was blocked or not.
-			if((p.mDamageFlags & (uint)Global.kFlagElectrocution) != 0)
+			if((p.mDamageFlags & (uint)damageParams.kDamageFlagElectricityAttack) != 0)
 			{
 				Controller.EffectManager.Emit(EffectIds.ElectricityHit, false);
 			}

@@ -40,11 +40,11 @@ public class SwordPlant_ShockWave : effectInstanceManager
 		damageParams p = new damageParams();
 		// Zero damage: the effect travels in the flags alone.
 		p.mDamageAmount = 0f;
-		p.mDamageFlags = (uint)Global.kFlagHitStrong;
+		p.mDamageFlags = (uint)damageParams.kDamageFlagStrongAttack;
 		// The flags are added, not OR'd. Each added value must be a distinct bit not already set,
 		// or the sum carries into other bits.
 		p.mDamageFlags = p.mDamageFlags + 16u;
-		p.mDamageFlags = p.mDamageFlags + (uint)Global.kFlagPoisonChemical;
+		p.mDamageFlags = p.mDamageFlags + (uint)damageParams.kDamageFlagStormAttack;
 		
 		for(int i = 0; i < cols.Length; i++)
 		{

@@ -199,7 +199,7 @@ public class bladeStormEffectController : effectInstanceManager {
 			// Some params we'll use in the loop below
 			damageParams dp = new damageParams();
 			dp.mDamageAmount = m_attack_damage;
-			dp.mDamageFlags  = (uint)damageParams.Flags.FileEnemyPlainDamage | (uint)damageParams.Flags.FileStatusEffect;
+			dp.mDamageFlags  = (uint)damageParams.kDamageFlagSpecialAttack | (uint)damageParams.kDamageFlagStormAttack;
 
 			// apply damage to hit objects
 			foreach( Collider collider_hit in good_cols ) {

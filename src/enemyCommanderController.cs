@@ -29,7 +29,7 @@ public class enemyCommanderController : enemyGroundController
 				damageParams.mDamageAmount = AttackDamage;
 				// These flags route the victim's hit handling. A weapon yield combined with a
 				// combo leads to a toss or an air flop in CommanderHitAction.
-				damageParams.mDamageFlags = (uint)damageFlags.WeaponYieldIndicator | (uint)damageFlags.ComboIndicator;
+				damageParams.mDamageFlags = (uint)damageParams.kDamageFlagStrongAttack | (uint)damageParams.kDamageFlagGroundAttack;
 				// The knockback direction is the model's facing, not the direction from attacker
 				// to victim.
 				damageParams.mDamageDirection = ModelTransform.forward;
@@ -431,26 +431,26 @@ public class enemyCommanderController : enemyGroundController
 			Controller.EffectManager.Emit(EffectIds.Hit, false);
 			// Only one hit sound plays. A killing blow wins over the meh and yield indicators when
 			// several flags are set.
-			if ((damageParams.mDamageFlags & (uint)damageFlags.WeaponKillingBlow) != 0)
+			if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagCriticalAttack) != 0)
 			{
 				Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.CriticalHit);
 			}
-			else if ((damageParams.mDamageFlags & (uint)damageFlags.WeaponMehIndicator) != 0)
+			else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0)
 			{
 				Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitNorm);
 			}
-			else if ((damageParams.mDamageFlags & (uint)damageFlags.WeaponYieldIndicator) != 0)
+			else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
 			{
 				Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitStrong);
 			}
 
 			// Basic Weapon Hits
-			if ((damageParams.mDamageFlags & (uint)damageFlags.WeaponMehIndicator) != 0)
+			if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0)
 			{
 				// Is this a combo that yields a stronger hit reaction?
-				if ((damageParams.mDamageFlags & (uint)damageFlags.ComboIndicator) != 0)
+				if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagGroundAttack) != 0)
 				{
-					if ((damageParams.mDamageFlags & (uint)damageFlags.DirectionalLeft) != 0)
+					if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagLeftAttack) != 0)
 					{
 						// A combo hit during an air flop turns it into an air toss, even when the
 						// commander is already dead, so it keeps juggling.
@@ -467,7 +467,7 @@ public class enemyCommanderController : enemyGroundController
 							CrossFadeAnimation(AnimationIds.HitLeft, WrapMode.Once, 1, 0);
 						}
 					}
-					else if ((damageParams.mDamageFlags & (uint)damageFlags.DirectionalRight) != 0)
+					else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagRightAttack) != 0)
 					{
 						// If you are "falling", this combo gives you a "toss" whether you are dead or not.
 						if (CurrentAnimationId() != null && CurrentAnimationId() == AnimationIds.KnockdownAirFlop)
@@ -502,10 +502,10 @@ public class enemyCommanderController : enemyGroundController
 					}
 				}
 				// A "normal hit", there are many combos that bring us here too so we need to check further here.
-				else if ((damageParams.mDamageFlags & (uint)damageFlags.MehHitIndicator) != 0)
+				else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0)
 				{
 					// Handle left/right hits that still do normal damage.
-					if ((damageParams.mDamageFlags & ((uint)damageFlags.DirectionalLeft | (uint)damageFlags.DirectionalRight)) != 0)
+					if ((damageParams.mDamageFlags & ((uint)damageParams.kDamageFlagLeftAttack | (uint)damageParams.kDamageFlagRightAttack)) != 0)
 					{
 						// Flop around crazy!
 						if (CurrentAnimationId() != null && CurrentAnimationId() == AnimationIds.KnockdownAirFlop)
@@ -527,13 +527,13 @@ public class enemyCommanderController : enemyGroundController
 				}
 			}
 			// Basic Weapon Yield Hits
-			else if ((damageParams.mDamageFlags & (uint)damageFlags.WeaponYieldIndicator) != 0)
+			else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
 			{
 				// Combo gives you a fast base weapon attack, and fast recovery.
-				if ((damageParams.mDamageFlags & (uint)damageFlags.ComboIndicator) != 0)
+				if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagGroundAttack) != 0)
 				{
 					// We hit you hard just move on the next target. Dismissive.
-					if ((damageParams.mDamageFlags & ((uint)damageFlags.HitUpwards | (uint)damageFlags.HitDownwards)) != 0)
+					if ((damageParams.mDamageFlags & ((uint)damageParams.kDamageFlagUpAttack | (uint)damageParams.kDamageFlagDownAttack)) != 0)
 					{
 						// If you were "tossed" you get a flop around, and then come back up.
 						CrossFadeAnimation(AnimationIds.KnockdownAirFlop, WrapMode.Once, 1, 0);
@@ -545,16 +545,16 @@ public class enemyCommanderController : enemyGroundController
 					}
 				}
 				// A "normal hit", there are many combos that bring us here too so we need to check further here.
-				else if ((damageParams.mDamageFlags & (uint)damageFlags.YieldHitIndicator) != 0)
+				else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
 				{
 					// We got hit in the air.
-					if ((damageParams.mDamageFlags & (uint)damageFlags.HitUpwards) != 0)
+					if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagUpAttack) != 0)
 					{
 						// We got hit while already "up", and you flop around and return to attention
 						CrossFadeAnimation(AnimationIds.KnockdownAirFlop, WrapMode.Once, 1, 0);
 					}
 					// We got hit from the ground.
-					else if ((damageParams.mDamageFlags & (uint)damageFlags.HitDownwards) != 0)
+					else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagDownAttack) != 0)
 					{
 						// We got hit while already in the air
 						if (damageParams.mDamageAmount < Mathf.Epsilon)	// This is a check for Reflect to work correctly
@@ -585,12 +585,12 @@ public class enemyCommanderController : enemyGroundController
 			}
 
 			// chubby you a badge for being on fires.
-			if ((damageParams.mDamageFlags & (uint)damageFlags.FireElement) != 0)
+			if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagFireAttack) != 0)
 			{
 				Controller.EffectManager.Emit(EffectIds.FireHit, false);
 			}
 			// chubby you a badge for being shockery
-			if ((damageParams.mDamageFlags & (uint)damageFlags.ElectricityElement) != 0)
+			if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagElectricityAttack) != 0)
 			{
 				Controller.EffectManager.Emit(EffectIds.ElectricityHit, false);
 			}

@@ -36,7 +36,7 @@ public class enemyWeakAController : enemyGroundController
                 damageParams.mDamageAmount = AttackDamage;
                 // Every swing is regular melee with the throw flag, so a weak soldier hit by
                 // another one takes the thrown branch of its own hit reaction.
-                damageParams.mDamageFlags = (uint) (damageProperties.kRegularMelee | damageProperties.kDamageThrow);
+                damageParams.mDamageFlags = (uint) (damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagGroundAttack);
                 damageParams.mDamageDirection = ModelTransform.forward;           
                 // DontRequireReceiver lets the swing touch scenery with no damage handler without
                 // raising an error.
@@ -337,33 +337,33 @@ public class enemyWeakAController : enemyGroundController
             // keep last hit around for death processing
             eq.LastDamage = damageParams;        
             // turn towards the attacker
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(damageParams.mDamageAmount, damageParams.mDamageFlags);
 
             eq.EffectManager.Emit(enemyWeakAController.EffectIds.Hit);
             
             // Sound priority is critical, then regular, then strong; a hit with both melee flags
             // plays the regular sound.
-            if ((damageParams.mDamageFlags & (uint)damageProperties.kCriticalHit) != 0)
+            if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagCriticalAttack) != 0)
             {
                 eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.CriticalHit);
             }
-            else if ((damageParams.mDamageFlags & (uint)damageProperties.kRegularMelee) != 0)
+            else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0)
             {
                 eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitNorm);                    
             }
-            else if ((damageParams.mDamageFlags & (uint)damageProperties.kStrongMelee) != 0)
+            else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
             {
                 eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitStrong);
             }    
 
             // Regular melee is checked before strong melee, so a hit carrying both takes only the
             // regular branch.
-            if ((damageParams.mDamageFlags & (uint)damageProperties.kRegularMelee) != 0)
+            if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0)
             {
-                if ((damageParams.mDamageFlags & (uint) damageProperties.kDamageThrow) != 0)
+                if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagGroundAttack) != 0)
                 {
-                    if ((damageParams.mDamageFlags & (uint) damageProperties.kLeftThrow) != 0)
+                    if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagLeftAttack) != 0)
                     {
                         // A sideways throw while already in the air toss turns into the air toss
                         // throw instead of a flinch.
@@ -380,7 +380,7 @@ public class enemyWeakAController : enemyGroundController
                             CrossFadeAnimation(AnimationIds.HitLeft, WrapMode.ClampForever, 1.0f);
                         }
                     }
-                    else if ((damageParams.mDamageFlags & (uint) damageProperties.kRightThrow) != 0)
+                    else if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagRightAttack) != 0)
                     {
                         if (CurrentAnimationId() != null && CurrentAnimationId() == AnimationIds.AirToss)
                         {
@@ -395,7 +395,7 @@ public class enemyWeakAController : enemyGroundController
                             CrossFadeAnimation(AnimationIds.HitRight, WrapMode.ClampForever, 1.0f);                            
                         }
                     }
-                    else if ((damageParams.mDamageFlags & (uint) damageProperties.kUpwardAttack) != 0 || (damageParams.mDamageFlags & (uint) damageProperties.kUpwardSlam) != 0)
+                    else if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagUpAttack) != 0 || (damageParams.mDamageFlags & (uint) damageParams.kDamageFlagUpAttack) != 0)
                     {
                         CrossFadeAnimation(AnimationIds.AirToss, WrapMode.ClampForever, 1.0f);
                     }
@@ -404,10 +404,10 @@ public class enemyWeakAController : enemyGroundController
                         CrossFadeAnimation(AnimationIds.KnockdownTossed, WrapMode.ClampForever, 1.0f);
                     }
                 }
-                else if ((damageParams.mDamageFlags & (uint) damageProperties.kUpwardDirection) != 0)
+                else if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagUpAttack) != 0)
                 {
-                    if ((damageParams.mDamageFlags & (uint) damageProperties.kLeftThrow) != 0 ||
-                            (damageParams.mDamageFlags & (uint) damageProperties.kRightThrow) != 0)
+                    if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagLeftAttack) != 0 ||
+                            (damageParams.mDamageFlags & (uint) damageParams.kDamageFlagRightAttack) != 0)
                     {
                         if (CurrentAnimationId() != null && CurrentAnimationId() == AnimationIds.AirToss)
                         {
@@ -428,15 +428,15 @@ public class enemyWeakAController : enemyGroundController
                     CrossFadeAnimation(AnimationIds.KnockdownTossed, WrapMode.ClampForever, 1.0f);
                 }                
             }
-            else if ((damageParams.mDamageFlags & (uint)damageProperties.kStrongMelee) != 0)
+            else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
             {
-                if ((damageParams.mDamageFlags & (uint) damageProperties.kDamageThrow) != 0)
+                if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagGroundAttack) != 0)
                 {
                     CrossFadeAnimation(AnimationIds.KnockdownTossed, WrapMode.ClampForever, 1.0f);
                 }
-                else if ((damageParams.mDamageFlags & (uint) damageProperties.kUpwardDirection) != 0)
+                else if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagUpAttack) != 0)
                 {
-                    if ((damageParams.mDamageFlags & (uint) damageProperties.kUpwardSlam) != 0)
+                    if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagUpAttack) != 0)
                     {
                         // An upward slam that deals no damage knocks the soldier down rather than
                         // launching it.
@@ -449,12 +449,12 @@ public class enemyWeakAController : enemyGroundController
                             CrossFadeAnimation(AnimationIds.AirToss, WrapMode.ClampForever, 1.0f);
                         }
                     }
-                    else if ((damageParams.mDamageFlags & (uint) damageProperties.kUpwardAttack) != 0)
+                    else if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagUpAttack) != 0)
                     {
                         CrossFadeAnimation(AnimationIds.AirToss, WrapMode.ClampForever, 1.0f);
                     }
-                    else if ((damageParams.mDamageFlags & (uint) damageProperties.kLeftThrow) != 0 ||
-                                (damageParams.mDamageFlags & (uint) damageProperties.kRightThrow) != 0)
+                    else if ((damageParams.mDamageFlags & (uint) damageParams.kDamageFlagLeftAttack) != 0 ||
+                                (damageParams.mDamageFlags & (uint) damageParams.kDamageFlagRightAttack) != 0)
                     {
                         if (CurrentAnimationId() != null && CurrentAnimationId() == AnimationIds.AirToss)
                         {
@@ -487,12 +487,12 @@ public class enemyWeakAController : enemyGroundController
 
 
             // The element effects are added on top of whichever reaction was chosen above.
-            if ((damageParams.mDamageFlags & (uint)damageProperties.kElementalFire) != 0)
+            if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagFireAttack) != 0)
             {
                 eq.EffectManager.Emit(enemyWeakAController.EffectIds.FireHit);
             }
 
-            if ((damageParams.mDamageFlags & (uint)damageProperties.kElementalPowerBolt) != 0)
+            if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagElectricityAttack) != 0)
             {
                 eq.EffectManager.Emit(enemyWeakAController.EffectIds.ElectricityHit);
             }
@@ -504,7 +504,7 @@ public class enemyWeakAController : enemyGroundController
             // keep last hit around for death processing
             eq.LastDamage = damageParams;
             // turn towards the attacker
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(damageParams.mDamageAmount, damageParams.mDamageFlags);
             eq.EffectManager.Emit(enemyWeakAController.EffectIds.Hit);
             eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.CriticalHit);
@@ -518,7 +518,7 @@ public class enemyWeakAController : enemyGroundController
             // keep last hit around for death processing
             eq.LastDamage = damageParams;
             // turn towards the attacker
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(damageParams.mDamageAmount, damageParams.mDamageFlags);
             eq.EffectManager.Emit(enemyWeakAController.EffectIds.Hit);
             eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.CriticalHit);
@@ -535,7 +535,7 @@ public class enemyWeakAController : enemyGroundController
             // keep last hit around for death processing
             eq.LastDamage = damageParams;
             // turn towards the attacker
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(damageParams.mDamageAmount, damageParams.mDamageFlags);
             eq.EffectManager.Emit(enemyWeakAController.EffectIds.Hit);
             eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.CriticalHit);
@@ -553,7 +553,7 @@ public class enemyWeakAController : enemyGroundController
             // keep last hit around for death processing
             eq.LastDamage = damageParams;
             // turn towards the attacker
-            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            eq.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             eq.ReduceHealth(damageParams.mDamageAmount, damageParams.mDamageFlags);
             eq.EffectManager.Emit(enemyWeakAController.EffectIds.Hit);
             eq.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.CriticalHit);
@@ -563,7 +563,7 @@ public class enemyWeakAController : enemyGroundController
         protected override bool OnPetriFreezeSpecialStart()
         {
             // Freezing deals no damage; health is left unchanged.
-            Controller.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition);
+            Controller.TurnTowardsTargetXZ(mPerception.Knowledge.TargetPosition, 0.0f);
             Controller.EffectManager.Emit(enemyWeakAController.EffectIds.PetriFreeze, true);
             Controller.AudioManager.PlayRandomSoundEffect(SoundEffectBags.PetriFreeze);
             // Frozen for max time duration

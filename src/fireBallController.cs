@@ -64,7 +64,7 @@ public class fireBallController : MonoBehaviour
         damageParams.mDamageAmount = mDamageAmount;
         // Flagged as fire strong melee, so a weak soldier takes the strong reaction and the fire
         // effect.
-        damageParams.mDamageFlags = (uint) (damageProperties.kElementalFire | damageProperties.kStrongMelee);
+        damageParams.mDamageFlags = (uint) (damageParams.kDamageFlagFireAttack | damageParams.kDamageFlagStrongAttack);
         damageParams.mDamageDirection = mDirection;    
         collider.gameObject.SendMessageUpwards("DamageMessage", damageParams, SendMessageOptions.DontRequireReceiver);        
     }

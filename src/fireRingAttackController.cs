@@ -61,7 +61,7 @@ public class fireRingAttackController : MonoBehaviour, IMustReset
             burn.mDamageAmount = mDamage;
             // Fire only, with no melee flag, so a weak soldier takes the hurt sound and tossed
             // knockdown.
-            burn.mDamageFlags = (uint)damageProperties.kElementalFire;
+            burn.mDamageFlags = (uint)damageParams.kDamageFlagFireAttack;
 
             // Any objects in the radius with colliders damage them
             foreach (Collider collider in testColliders)
