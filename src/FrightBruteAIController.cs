@@ -100,7 +100,7 @@ public class FrightBruteAIController : AIController
                                                   new ProbabilitySelector("Taunt or retreat away selector",
                                                                           BehaviorTreeController,
                                                                           new ProbabilityBehavior("Get Into Position", 0.5f, BehaviorTreeController, new FrightBruteController.BruteGetIntoEngageFormationAction(Controller)),
-                                                                          new ProbabilityBehavior("Taunt", 0.5f, BehaviorTreeController, new FrightBruteController.BruteTauntAction(Controller))))),
+                                                                          new ProbabilityBehavior("Taunt", 0.5f, BehaviorTreeController, new FrightBruteController.BruteTauntAction(Controller))))))),
                         // I am in a different branch after hit and dead
                         new Sequence("Hit Sequence",
                                      BehaviorTreeController,
@@ -108,7 +108,7 @@ public class FrightBruteAIController : AIController
                                      new Condition("IsHit", Perception.IsHit, eStatus.kSuccess),
                                      new FrightBruteController.BruteHitAction(Controller),
                                      new Condition("IsDead", Perception.IsDead, eStatus.kSuccess),
-                                     new FrightBruteController.BruteDeathAction(Controller)))));
+                                     new FrightBruteController.BruteDeathAction(Controller)));
 
         // The tree is built once and handed to the shared controller, which runs it from then on.
         BehaviorTreeController.Tree = rootSelector;
