@@ -93,7 +93,7 @@ public class CragmoreController : enemyAirController
 		{
 			damageParams damage = new damageParams();
 			damage.mDamageAmount = AttackDamage;
-			damage.mDamageFlags = (uint)DamageFlags.kDamageTypeSlash;
+			damage.mDamageFlags = (uint)damageParams.kDamageFlagNormalAttack;
 			damage.mDamageDirection = ModelTransform.forward;
 			collider.gameObject.SendMessageUpwards("DamageMessage", damage, SendMessageOptions.DontRequireReceiver);
 		}
@@ -377,10 +377,10 @@ public class CragmoreController : enemyAirController
 			Vector3 candidatePosition = mPerception.Knowledge.TargetPosition + (Vector3.up * height) + (direction * distance);
 			
 			RaycastHit hit;
-			// If the path to the point hits navmesh or an "Enemy Wall", the point is pulled back
+			// If the path to the point hits a wall, breakable, enemy or "Enemy Wall", the point is pulled back
 			// to the hit and pushed out along the surface normal by two capsule radii. For
 			// example, with radius 1 it ends 2 units off the wall.
-			if (Physics.Linecast(Controller.GetPosition(), candidatePosition, out hit, mNavMeshMask + mEnemyWallLayerMask))
+			if (Physics.Linecast(Controller.GetPosition(), candidatePosition, out hit, ep + mEnemyWallLayerMask))
 			{
 				candidatePosition = hit.point + (hit.normal * Controller.CharacterController.radius * 2.0f);
 				// The height is then clamped so the point is never below the requested height.
@@ -451,11 +451,11 @@ public class CragmoreController : enemyAirController
 
 				Vector3 targetRelativePosition = (attackPosition - Controller.GetPosition()).normalized;
 				float targetDistance = (attackPosition - Controller.GetPosition()).magnitude;
-				// The action fails if navmesh blocks the straight path, or if the boss is already
+				// The action fails if a wall, breakable or enemy blocks the straight path, or if the boss is already
 				// within one capsule radius of the target horizontally, where it could not back
 				// off to the goal.
 				if (Physics.Raycast (Controller.GetPosition(), targetRelativePosition, targetDistance
-				                    , mNavMeshMask) || (Controller.GetPositionXZ() - mPerception.Knowledge.TargetPosition).sqrMagnitude < Controller.CharacterController.radius * Controller.CharacterController.radius)
+				                    , ep) || (Controller.GetPositionXZ() - mPerception.Knowledge.TargetPosition).sqrMagnitude < Controller.CharacterController.radius * Controller.CharacterController.radius)
 				{
 					Status = eStatus.kFailure;
 				}
@@ -499,7 +499,7 @@ public class CragmoreController : enemyAirController
 			BossPerceptionController perception = mPerception as BossPerceptionController;
 			mAttackPosition = GetRandomAttackPosition(-90.0f, 90.0f, mAttackHeight, mAttackHeight, perception.mMidAttackDistance * .75f, perception.mMidAttackDistance);
 
-			if (Physics.Linecast (Controller.GetPosition(), mAttackPosition, mNavMeshMask))
+			if (Physics.Linecast (Controller.GetPosition(), mAttackPosition, ep))
 			{
 				Status = eStatus.kFailure;
 			}
@@ -539,7 +539,7 @@ public class CragmoreController : enemyAirController
 				}
 				// This check runs after arrival is tested, so the action can be marked ready and
 				// failed in the same frame.
-				if (Physics.Linecast (Controller.GetPosition(), mAttackPosition, mNavMeshMask))
+				if (Physics.Linecast (Controller.GetPosition(), mAttackPosition, ep))
 				{
 					Status = eStatus.kFailure;
 				}
@@ -573,7 +573,7 @@ public class CragmoreController : enemyAirController
 			BossPerceptionController perception = mPerception as BossPerceptionController;
 			mAttackPosition = GetRandomAttackPosition(-90.0f, 90.0f, mAttackHeight, mAttackHeight, perception.mAttackDistance * .75f, perception.mAttackDistance);
 
-			if (Physics.Linecast (Controller.GetPosition(), mAttackPosition, mNavMeshMask))
+			if (Physics.Linecast (Controller.GetPosition(), mAttackPosition, ep))
 			{
 				Status = eStatus.kFailure;
 			}
@@ -607,7 +607,7 @@ public class CragmoreController : enemyAirController
 					ReadyToAttack = true;
 				}
 
-				if (Physics.Linecast (Controller.GetPosition(), mAttackPosition, mNavMeshMask))
+				if (Physics.Linecast (Controller.GetPosition(), mAttackPosition, ep))
 				{
 					Status = eStatus.kFailure;
 				}
@@ -1053,7 +1053,7 @@ public class CragmoreController : enemyAirController
 		}
 		
 		private int mCurrentHitCount = 0;
-		private damageParams mPrevParams = null;
+		private damageParams mPrevParams;
 	}
 
 	// Stunned action
@@ -1117,7 +1117,7 @@ public class CragmoreController : enemyAirController
 			// Electric damage knocks the boss back down with gravity. Any other hit plays the hit
 			// reaction, but not while the boss is taking off with FlyBackBig, so a hit cannot
 			// cancel the recovery.
-			if ((dmg.mDamageFlags & (uint)DamageFlags.kDamageTypeElectricity) != 0)
+			if ((dmg.mDamageFlags & (uint)damageParams.kDamageFlagElectricityAttack) != 0)
 			{
 				CrossFadeAnimation(AnimationIds.Stunned, WrapMode.ClampForever, 1.0f, 0.0f);
 				Controller.EnableGravity = true;

@@ -638,7 +638,7 @@ public class FlameHarpyController : enemyGroundController
 			
 			// Raised here rather than in the hit action, because the explosion kills the harpy
 			// without any damage message.
-			if (mPerception.Knowledge.Dead) mPerception.TriggerEvent(EventId.DeadEvent, true);
+			if (mPerception.Knowledge.Dead) mPerception.TriggerEvent(PerceptionController.EventIds.DeadEvent, true);
 			
 			base.Exit ();
 		}
@@ -690,26 +690,26 @@ public class FlameHarpyController : enemyGroundController
 			Controller.EffectManager.Emit(EffectIds.Blood);
 			
 			// Only one hit sound plays: critical wins over the melee type.
-			if ((damageParams.mDamageFlags & DamageFlags.CRITICAL) != 0)
+			if ((damageParams.mDamageFlags & damageParams.kDamageFlagCriticalAttack) != 0)
 			{
 				Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.CriticalHit);
 			}
-			else if ((damageParams.mDamageFlags & DamageFlags.MELEE_NORM) != 0)
+			else if ((damageParams.mDamageFlags & damageParams.kDamageFlagNormalAttack) != 0)
 			{
 				Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitNorm);
 			}
-			else if ((damageParams.mDamageFlags & DamageFlags.MELEE_STRONG) != 0)
+			else if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
 			{
 				Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitStrong);
 			}
 			
-			// Flag order matters: MELEE_NORM is tested before MELEE_STRONG, and GROUND_BASED
-			// before TOSSED, so a mix of flags takes the first branch that matches.
-			if ((damageParams.mDamageFlags & DamageFlags.MELEE_NORM) != 0)
+			// Flag order matters: normal is tested before strong, and ground
+			// before aerial, so a mix of flags takes the first branch that matches.
+			if ((damageParams.mDamageFlags & damageParams.kDamageFlagNormalAttack) != 0)
 			{
-				if ((damageParams.mDamageFlags & DamageFlags.GROUND_BASED) != 0)
+				if ((damageParams.mDamageFlags & damageParams.kDamageFlagGroundAttack) != 0)
 				{
-					if ((damageParams.mDamageFlags & DamageFlags.LEFT_ORIENTED) != 0)
+					if ((damageParams.mDamageFlags & damageParams.kDamageFlagLeftAttack) != 0)
 					{
 						if (Controller.Health <= 0)
 						{
@@ -720,7 +720,7 @@ public class FlameHarpyController : enemyGroundController
 							CrossFadeAnimation(AnimationIds.HitLeft, WrapMode.ClampForever);
 						}
 					}
-					else if ((damageParams.mDamageFlags & DamageFlags.RIGHT_ORIENTED) != 0)
+					else if ((damageParams.mDamageFlags & damageParams.kDamageFlagRightAttack) != 0)
 					{
 						if (Controller.Health <= 0)
 						{
@@ -736,9 +736,9 @@ public class FlameHarpyController : enemyGroundController
 						CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever);
 					}
 				}
-				else if ((damageParams.mDamageFlags & DamageFlags.TOSSED) != 0)
+				else if ((damageParams.mDamageFlags & damageParams.kDamageFlagAerialAttack) != 0)
 				{
-					if ((damageParams.mDamageFlags & DamageFlags.ATTACHED ) != 0)
+					if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
 					{
 						// A zero-damage tossed hit on an attached harpy plays the tossed-attached
 						// knockdown; any real damage gives the airflop.
@@ -751,12 +751,12 @@ public class FlameHarpyController : enemyGroundController
 							CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever);
 						}
 					}
-					else if ((damageParams.mDamageFlags & DamageFlags.AIRFLOP) != 0)
+					else if ((damageParams.mDamageFlags & damageParams.kDamageFlagSpecialAttack) != 0)
 					{
 						CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever);
 					}
-					else if (((damageParams.mDamageFlags & DamageFlags.LEFT_ORIENTED) != 0) ||
-							 ((damageParams.mDamageFlags & DamageFlags.RIGHT_ORIENTED) != 0))
+					else if (((damageParams.mDamageFlags & damageParams.kDamageFlagLeftAttack) != 0) ||
+							 ((damageParams.mDamageFlags & damageParams.kDamageFlagRightAttack) != 0))
 					{
 						// An orientation during an airflop continues into a tossed knockdown; from
 						// any other clip it plays the ground-attached one.
@@ -786,15 +786,15 @@ public class FlameHarpyController : enemyGroundController
 					CrossFadeAnimation(AnimationIds.KnockdownGroundAttached, WrapMode.ClampForever);
 				}
 			}
-			else if ((damageParams.mDamageFlags & DamageFlags.MELEE_STRONG) != 0)
+			else if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
 			{
-				if ((damageParams.mDamageFlags & DamageFlags.GROUND_BASED) != 0)
+				if ((damageParams.mDamageFlags & damageParams.kDamageFlagGroundAttack) != 0)
 				{
 					CrossFadeAnimation(AnimationIds.KnockdownTossedAttached, WrapMode.ClampForever);
 				}
-				else if ((damageParams.mDamageFlags & DamageFlags.TOSSED) != 0)
+				else if ((damageParams.mDamageFlags & damageParams.kDamageFlagAerialAttack) != 0)
 				{
-					if ((damageParams.mDamageFlags & DamageFlags.ATTACHED) != 0)
+					if ((damageParams.mDamageFlags & damageParams.kDamageFlagStrongAttack) != 0)
 					{
 						if (damageParams.mDamageAmount < float.Epsilon)
 						{
@@ -805,7 +805,7 @@ public class FlameHarpyController : enemyGroundController
 							CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever);
 						}
 					}
-					else if ((damageParams.mDamageFlags & DamageFlags.AIRFLOP) != 0)
+					else if ((damageParams.mDamageFlags & damageParams.kDamageFlagSpecialAttack) != 0)
 					{
 						CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever);
 					}
@@ -840,12 +840,12 @@ public class FlameHarpyController : enemyGroundController
 				Debug.LogError("Damage params not supported!");
 			}
 			
-			if ((damageParams.mDamageFlags & DamageFlags.FIRE_IMMOLATION) != 0)
+			if ((damageParams.mDamageFlags & damageParams.kDamageFlagFireAttack) != 0)
 			{
 				Controller.EffectManager.Emit(EffectIds.FireHit);
 			}
 			
-			if ((damageParams.mDamageFlags & DamageFlags.LEFT_RIGHT_TOSSED_ELECTRICITY) != 0)
+			if ((damageParams.mDamageFlags & damageParams.kDamageFlagElectricityAttack) != 0)
 			{
 				Controller.EffectManager.Emit(EffectIds.ElectricityHit);
 			}
@@ -1063,7 +1063,7 @@ public class FlameHarpyController : enemyGroundController
 		{
 			damageParams	damageParams		= new damageParams();
 			damageParams.mDamageAmount			= AttackDamage;
-			damageParams.mDamageFlags			= DamageFlags.MELEE_NORM | DamageFlags.GROUND_BASED;
+			damageParams.mDamageFlags			= damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagGroundAttack;
 			damageParams.mDamageDirection		= ModelTransform.transform.forward;
 			
 			// Sent upwards so a DamageMessage handler on a parent object receives it; no receiver

@@ -137,7 +137,7 @@ public class HarpyController : enemyAirController
                 damageParams.mDamageAmount = AttackDamage;
                 // Harpy attacks always carry the weak and ground flags, so any receiver uses its
                 // weak ground reaction.
-                damageParams.mDamageFlags = (uint)(DamageTypes.kWeak | DamageTypes.kGround);
+                damageParams.mDamageFlags = (uint)(damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagGroundAttack);
                 damageParams.mDamageDirection = ModelTransform.forward;
 				collider.gameObject.SendMessageUpwards("DamageMessage", damageParams, SendMessageOptions.DontRequireReceiver);
 			}
@@ -1022,15 +1022,15 @@ public class HarpyController : enemyAirController
 
 			// Only one hit sound plays. Critical wins over weak, and weak wins over strong when
 			// several flags are set.
-			if ( (damageParams.mDamageFlags & (uint)DamageTypes.kCriticalHit) != 0 )
+			if ( (damageParams.mDamageFlags & (uint)damageParams.kDamageFlagCriticalAttack) != 0 )
 			{
 				Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(HarpyController.SoundEffectBags.CriticalHit);
 			}
-			else if ( (damageParams.mDamageFlags & (uint)DamageTypes.kWeak) != 0 )
+			else if ( (damageParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0 )
 			{
 				Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(HarpyController.SoundEffectBags.HitNorm);
 			}
-			else if ( (damageParams.mDamageFlags & (uint)DamageTypes.kStrong) != 0 )
+			else if ( (damageParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0 )
 			{
 				Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(HarpyController.SoundEffectBags.HitStrong);
 			}
@@ -1055,11 +1055,11 @@ public class HarpyController : enemyAirController
                 // Animation choice goes by strength (weak or strong), then by where the hit lands
                 // (ground, air or neither), then by swing or blade flags. A hit with neither weak
                 // nor strong set only logs an error, and no knockdown animation starts.
-                if ( (damageParams.mDamageFlags & (uint)DamageTypes.kWeak) != 0 )
+                if ( (damageParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) != 0 )
                 {
-                    if ((damageParams.mDamageFlags & (uint)DamageTypes.kGround) != 0)
+                    if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagGroundAttack) != 0)
                     {
-                        if ((damageParams.mDamageFlags & (uint)DamageTypes.kSwingLeft) != 0)
+                        if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagLeftAttack) != 0)
                         {
                             if (Controller.Health <= 0)
                             {
@@ -1070,7 +1070,7 @@ public class HarpyController : enemyAirController
                                 CrossFadeAnimation(AnimationIds.HitLeft, WrapMode.ClampForever);
                             }
                         }
-                        else if ((damageParams.mDamageFlags & (uint)DamageTypes.kSwingRight) != 0)
+                        else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagRightAttack) != 0)
                         {
                             if (Controller.Health <= 0)
                             {
@@ -1088,9 +1088,9 @@ public class HarpyController : enemyAirController
                             CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever);
                         }
                     }
-                    else if ((damageParams.mDamageFlags & (uint)DamageTypes.kAir) != 0)
+                    else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagAerialAttack) != 0)
                     {
-                        if ((damageParams.mDamageFlags & (uint)DamageTypes.kHeavyBlade) != 0)
+                        if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
                         {
                             // A heavy blade air hit with zero damage plays the tossed attached
                             // knockdown, and any damage at all plays the air flop. A zero damage
@@ -1104,11 +1104,11 @@ public class HarpyController : enemyAirController
                                 CrossFadeAnimation( AnimationIds.KnockdownAirflop, WrapMode.ClampForever);
                             }
                         }
-                        else if ((damageParams.mDamageFlags & (uint)DamageTypes.kSpecial) != 0)
+                        else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagSpecialAttack) != 0)
                         {
                             CrossFadeAnimation( AnimationIds.KnockdownAirflop, WrapMode.ClampForever);
                         }
-                        else if ((damageParams.mDamageFlags & (uint)DamageTypes.kSwingLeft) != 0 || (damageParams.mDamageFlags & (uint)DamageTypes.kSwingRight) != 0)
+                        else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagLeftAttack) != 0 || (damageParams.mDamageFlags & (uint)damageParams.kDamageFlagRightAttack) != 0)
                         {
                             // When a swing lands while the harpy is already air flopping, it is
                             // tossed. Otherwise it is knocked to the ground.
@@ -1159,9 +1159,9 @@ public class HarpyController : enemyAirController
                         }
                     }
                 }
-                else if ( (damageParams.mDamageFlags & (uint)DamageTypes.kStrong) != 0 )
+                else if ( (damageParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0 )
                 {
-                    if ((damageParams.mDamageFlags & (uint)DamageTypes.kGround) != 0)
+                    if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagGroundAttack) != 0)
                     {
                         if (Controller.Health <= 0)
                         {
@@ -1172,9 +1172,9 @@ public class HarpyController : enemyAirController
                             CrossFadeAnimation( AnimationIds.KnockdownTossedAttached, WrapMode.ClampForever);
                         }
                     }
-                    else if ((damageParams.mDamageFlags & (uint)DamageTypes.kAir) != 0)
+                    else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagAerialAttack) != 0)
                     {
-                        if ((damageParams.mDamageFlags & (uint)DamageTypes.kHeavyBlade) != 0)
+                        if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
                         {
                             if (damageParams.mDamageAmount < Mathf.Epsilon)
                             {
@@ -1185,7 +1185,7 @@ public class HarpyController : enemyAirController
                                 CrossFadeAnimation( AnimationIds.KnockdownAirflop, WrapMode.ClampForever);
                             }
                         }
-                        else if ((damageParams.mDamageFlags & (uint)DamageTypes.kSpecial) != 0)
+                        else if ((damageParams.mDamageFlags & (uint)damageParams.kDamageFlagSpecialAttack) != 0)
                         {
                             CrossFadeAnimation( AnimationIds.KnockdownAirflop, WrapMode.ClampForever);
                         }
@@ -1222,12 +1222,12 @@ public class HarpyController : enemyAirController
             
             // Fire and electricity effects are added on top of whatever knockdown was chosen,
             // including cliff tosses, and both can play for one hit.
-            if ( (damageParams.mDamageFlags & (uint)DamageTypes.kFire) != 0 )
+            if ( (damageParams.mDamageFlags & (uint)damageParams.kDamageFlagFireAttack) != 0 )
             {
                 Controller.EffectManager.Emit( HarpyController.EffectIds.FireHit );
             }
             
-            if ( (damageParams.mDamageFlags & (uint)DamageTypes.kElectricity) != 0 )
+            if ( (damageParams.mDamageFlags & (uint)damageParams.kDamageFlagElectricityAttack) != 0 )
             {
                 Controller.EffectManager.Emit( HarpyController.EffectIds.ElectricityHit );
             }

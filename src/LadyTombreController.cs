@@ -13,6 +13,10 @@ public class LadyTombreController : enemyGroundController
 		public static string[] AttackHeadStab = { "ATTACK_HEAD_STAB", "ATTACK_FORWARD_HEAD_STAB" };
 	}
 
+	// Bounds of the move force, as the bishop's 1..3.
+	private const float MIN_GROUND_SPEED = 1.0f;
+	private const float MAX_GROUND_SPEED = 3.0f;
+
 	public class LadyTombreIdleAction : enemyController.IdleAction
 	{
 		public const string mId = "LadyTombreIdleAction";
@@ -240,8 +244,8 @@ public class LadyTombreController : enemyGroundController
 		private bool mReadyToAttack = false;
 
 		/// <summary>
-		/// Added to mLayerMask in GetRandomAttackPosition; this equals a bitwise OR only while
-		/// mLayerMask does not already hold the Enemy Wall bit.
+		/// ORed with mClearViewLayerMask in GetRandomAttackPosition, which already holds the
+		/// Enemy Wall bit.
 		/// </summary>
 		private int mEnemyWallLayerMask = (1 << LayerMask.NameToLayer("Enemy Wall"));
 
@@ -288,7 +292,7 @@ public class LadyTombreController : enemyGroundController
 
 			Vector3 position = mPerception.Knowledge.TargetPosition + (dirTrgFromGoal * dirDistance);
 			RaycastHit hit;
-			if (Physics.Linecast(Controller.PelvisTransform.position, position, out hit, mLayerMask+mEnemyWallLayerMask))
+			if (Physics.Linecast(Controller.PelvisTransform.position, position, out hit, mClearViewLayerMask|mEnemyWallLayerMask))
 			{
 				position = hit.point + (hit.normal * Controller.CharacterController.radius);
 			}
@@ -1038,7 +1042,7 @@ public class LadyTombreController : enemyGroundController
 			Controller.EffectManager.Emit("BloodSplatter");
 
 			//NOTE: Larger hits stun for awhile
-			if ((damage.mDamageFlags & (uint)eDamageFlags.kStaggerDamage) != 0)
+			if ((damage.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) != 0)
 			{
 				CrossFadeAnimation("DAZED", WrapMode.Loop, 1.0f, 0.0f);
 			}
@@ -1215,7 +1219,7 @@ public class LadyTombreController : enemyGroundController
 			param.mDamageAmount = AttackDamage;
 			// Flagged unavoidable and sent upward with DontRequireReceiver, so any collider in
 			// reach takes the hit if something above it handles DamageMessage.
-			param.mDamageFlags = (uint)eDamageFlags.kUnavoidableDamage;
+			param.mDamageFlags = (uint)damageParams.kDamageFlagNotDodgeableAttack;
 			param.mDamageDirection = ModelTransform.forward;
 			collider.gameObject.SendMessageUpwards("DamageMessage", param, SendMessageOptions.DontRequireReceiver);
 		}

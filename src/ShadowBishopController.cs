@@ -284,7 +284,7 @@ public class ShadowBishopController : enemyGroundController
 		}
 
 		/// <summary>
-		/// Layer bit used together with kPathAvoidLayer, so attack positions are never placed
+		/// Layer bit used together with mClearViewLayerMask, so attack positions are never placed
 		/// behind enemy walls.
 		/// </summary>
 		private int mEnemyWallLayerMask = (1 << LayerMask.NameToLayer("Enemy Wall"));
@@ -301,9 +301,7 @@ public class ShadowBishopController : enemyGroundController
 			Vector3 position = mPerception.Knowledge.TargetPosition + (direction*distance);
 			
 			RaycastHit hitInfo;
-			// The two masks are single bits, so + works like | only as long as they do not
-			// overlap.
-			if (Physics.Linecast(Controller.PelvisTransform.position, position, out hitInfo, kPathAvoidLayer + mEnemyWallLayerMask))
+			if (Physics.Linecast(Controller.PelvisTransform.position, position, out hitInfo, mClearViewLayerMask | mEnemyWallLayerMask))
 			{
 				position = (hitInfo.point + hitInfo.normal * Controller.CharacterController.radius);
 			}

@@ -541,23 +541,23 @@ public class ShadowMonkController : enemyGroundController {
             {
                 // Sound precedence is critical first, then blade, then strong blade. A hit
                 // carrying several flags plays only one sound.
-                if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kCritical) > 0) {
+                if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagCriticalAttack) > 0) {
                     Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.CriticalHit);
                 }
-                else if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kBlade) > 0) {
+                else if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) > 0) {
                     Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitNorm);
                 }
-                else if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kBladeStrong) > 0) {
+                else if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) > 0) {
                     Controller.AudioManager.PlayRandomSoundEffectWithRandomPitchAndVol(SoundEffectBags.HitStrong);
                 }
             }
 
             // knock-back only presently supported for sword hits
-            if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kBlade) > 0) {
-                if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kSwordSwing) > 0) {
+            if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) > 0) {
+                if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) > 0) {
                     // Sword Swing (side attack)
 
-                    if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kDirRight) > 0) {
+                    if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagRightAttack) > 0) {
                         // A monk already launched by an airflop gets tossed further instead of
                         // playing a ground reaction.
                         if(Controller.AnimationController.PlayingAnimationId != null
@@ -577,7 +577,7 @@ public class ShadowMonkController : enemyGroundController {
                             CrossFadeAnimation(AnimationIds.HitLeft, WrapMode.ClampForever, 1.0f, 0.0f);
                         }
                     }
-                    else if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kDirLeft) > 0) {
+                    else if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagLeftAttack) > 0) {
                         if(CurrentAnimationId() != null && CurrentAnimationId() == AnimationIds.KnockdownAirflop) {
                             // already in the air
                             
@@ -600,10 +600,10 @@ public class ShadowMonkController : enemyGroundController {
                         CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever, 1.0f, 0.0f);
                     }
 
-                } else if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kSwordThrust) > 0) {
+                } else if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) > 0) {
                     // Sword Thrust (up attack)
 
-                    if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kKBlast) > 0) {
+                    if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagAerialAttack) > 0) {
                         // A blast carrying no damage tosses the monk. A blast with damage launches
                         // it into an airflop instead.
                         if(attackParams.mDamageAmount < float.Epsilon) {
@@ -614,13 +614,13 @@ public class ShadowMonkController : enemyGroundController {
                             CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever, 1.0f, 0.0f);
                         }
                     }
-                    else if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kLaunch) > 0) {
+                    else if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagUpAttack) > 0) {
                         // Hit with laucher
 
                         CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever, 1.0f, 0.0f);
                     }
-                    else if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kDirRight) > 0
-                            || (attackParams.mDamageFlags & (uint)damageParams.damageFlags.kDirLeft) > 0) {
+                    else if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagRightAttack) > 0
+                            || (attackParams.mDamageFlags & (uint)damageParams.kDamageFlagLeftAttack) > 0) {
                         // Wrap up in air
 
                         if((CurrentAnimationId() != null && CurrentAnimationId() == AnimationIds.KnockdownAirflop)) {
@@ -640,16 +640,16 @@ public class ShadowMonkController : enemyGroundController {
                 } else {
                     CrossFadeAnimation(Controller.SelectRandomFromBag(AnimationBags.KnockdownGround), WrapMode.ClampForever, 1.0f, 0.0f);
                 }
-            } else if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kBladeStrong) > 0) {
+            } else if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) > 0) {
                 // A heavy swing always tosses, whatever the monk's health or current animation.
-                if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kSwordSwing) > 0) {
+                if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagNormalAttack) > 0) {
                     // Sword Swing (heavy side attack)
 
                     CrossFadeAnimation(Controller.SelectRandomFromBag(AnimationBags.KnockdownTossed), WrapMode.ClampForever, 1.0f, 0.0f);
-                } else if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kSwordThrust) > 0) {
+                } else if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagStrongAttack) > 0) {
                     // Sword Thrust (heavy up attack)
 
-                    if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kKBlast) > 0) {
+                    if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagAerialAttack) > 0) {
                         if(attackParams.mDamageAmount < float.Epsilon) {
                             // still has health (don't die)
                             CrossFadeAnimation(Controller.SelectRandomFromBag(AnimationBags.KnockdownTossed), WrapMode.ClampForever, 1.0f, 0.0f);
@@ -658,7 +658,7 @@ public class ShadowMonkController : enemyGroundController {
                             CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever, 1.0f, 0.0f);
                         }
                     }
-                    else if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kLaunch) > 0) {
+                    else if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagUpAttack) > 0) {
                         // Hit with laucher
                         
                         CrossFadeAnimation(AnimationIds.KnockdownAirflop, WrapMode.ClampForever, 1.0f, 0.0f);
@@ -675,12 +675,12 @@ public class ShadowMonkController : enemyGroundController {
             }
 
             // Fire code overrides
-            if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kFire) > 0) {
+            if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagFireAttack) > 0) {
                 Controller.EffectManager.Emit(EffectIds.FireHit, false);
             }
 
             // Electricity code overrides
-            if((attackParams.mDamageFlags & (uint)damageParams.damageFlags.kElectricity) > 0) {
+            if((attackParams.mDamageFlags & (uint)damageParams.kDamageFlagElectricityAttack) > 0) {
                 Controller.EffectManager.Emit(EffectIds.ElectricityHit, false);
             }
         }
@@ -851,7 +851,7 @@ public class ShadowMonkController : enemyGroundController {
             damageParams.mDamageAmount = AttackDamage;
             // Outgoing hits are always a blade swing, so the receiver's blade and swing reaction
             // paths apply.
-            damageParams.mDamageFlags = (uint)damageParams.damageFlags.kBlade | (uint)damageParams.damageFlags.kSwordSwing;
+            damageParams.mDamageFlags = (uint)damageParams.kDamageFlagNormalAttack | (uint)damageParams.kDamageFlagNormalAttack;
             damageParams.mDamageDirection = ModelTransform.forward;
             // Damage is delivered by message up the receiver's hierarchy. A receiver without a
             // handler raises no error.

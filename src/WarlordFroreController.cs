@@ -80,7 +80,7 @@ public class WarlordFroreController : enemyGroundController
         {
             damageParams inParams = new damageParams();
             inParams.mDamageAmount = this.AttackDamage;
-            inParams.mDamageFlags = damageParams.DamageFlags.TYPE_MELEE;
+            inParams.mDamageFlags = damageParams.kDamageFlagNormalAttack;
             inParams.mDamageDirection = this.ModelTransform.forward;
 
             // The message goes up the hit object's parents, and a receiver is not required, so
@@ -422,7 +422,7 @@ public class WarlordFroreController : enemyGroundController
             RaycastHit hit;
             // The linecast starts at the pelvis, not the feet, so low obstacles below pelvis
             // height do not shorten the attack position.
-            if (Physics.Linecast(this.Controller.PelvisTransform.position, randomAttackPosition, out hit, this.er + this.mEnemyWallLayerMask))
+            if (Physics.Linecast(this.Controller.PelvisTransform.position, randomAttackPosition, out hit, this.mClearViewLayerMask | this.mEnemyWallLayerMask))
             {
                 // The point is pushed back along the wall normal by the CharacterController radius
                 // so the goal does not sit inside the wall. For example, with a radius of 0.5 and
@@ -1253,7 +1253,7 @@ public class WarlordFroreController : enemyGroundController
 
             // Electric damage keeps the stunned idle looping instead of playing the damage
             // reaction.
-            if ((dmgParams.mDamageFlags & damageParams.DamageFlags.TYPE_KILL_BY_ELECTRICITY) != 0)
+            if ((dmgParams.mDamageFlags & damageParams.kDamageFlagElectricityAttack) != 0)
             {
                 this.CrossFadeAnimation("TIRED_IDLE", WrapMode.Loop, 1f);
             }

@@ -314,7 +314,7 @@ public class enemyBaronController : enemyGroundController
 			Vector3 goalPos = mPerception.Knowledge.TargetPosition + randomDirection * randomDistance;
 
 			RaycastHit hit;
-			if ( Physics.Linecast( Controller.PelvisTransform.position, goalPos, out hit, enemyController.occlusionCheckLayerMask ) )
+			if ( Physics.Linecast( Controller.PelvisTransform.position, goalPos, out hit, mClearViewLayerMask ) )
 			{
 				goalPos = hit.point + hit.normal * Controller.CharacterController.radius;
 			}
@@ -1165,7 +1165,7 @@ public class enemyBaronController : enemyGroundController
 
 			damageParams damageParams = new damageParams();
 			damageParams.mDamageAmount = AttackDamage;
-			damageParams.mDamageFlags = (uint)damageMessageTypes.kStandardAttack;
+			damageParams.mDamageFlags = (uint)damageParams.kDamageFlagNormalAttack;
 			damageParams.mDamageDirection = ModelTransform.forward;
 
 			collider.gameObject.SendMessageUpwards( "DamageMessage", damageParams, SendMessageOptions.DontRequireReceiver );
