@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class AirEnemyAndBossTests
+{
+	// The player as the enemies observe it: standing idle.
+	class StandingPlayer : MonoBehaviour, IObservableTarget
+	{
+		public bool IsMoving { get { return false; } }
+		public bool IsRunning { get { return false; } }
+		public bool IsAttacking { get { return false; } }
+		public bool IsHit { get { return false; } }
+		public bool IsKnockdowned { get { return false; } }
+		public bool IsIdle { get { return true; } }
+		public bool IsDead { get { return false; } }
+		public Vector3 FacingDirection { get { return transform.forward; } }
+	}
+
+	// The clip names a controller plays: its name constants and the strings its methods load (ldstr).
+	static IEnumerable<string> ClipNames(Type type)
+	{
+		const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+		var names = new List<string>();
+		foreach (Type t in new[] { type }.Concat(type.GetNestedTypes(all)))
+		{
+			foreach (FieldInfo f in t.GetFields(all).Where(f => f.IsStatic))
+			{
+				if (f.FieldType == typeof(string)) names.Add((string)f.GetValue(null));
+				else if (f.FieldType == typeof(string[])) names.AddRange((string[])f.GetValue(null));
+			}
+			foreach (MethodBase m in t.GetMethods(all).Cast<MethodBase>().Concat(t.GetConstructors(all)))
+			{
+				MethodBody body = m.GetMethodBody();
+				byte[] il = body == null ? new byte[0] : body.GetILAsByteArray();
+				for (int i = 0; i + 4 < il.Length; i++)
+					if (il[i] == 0x72 && il[i + 4] == 0x70)
+						try { names.Add(t.Module.ResolveString(BitConverter.ToInt32(il, i + 1))); } catch (ArgumentException) { }
+			}
+		}
+		return names.Where(n => !string.IsNullOrEmpty(n)).Distinct();
+	}
+
+	// An enemy as its prefab holds it: a root "<name>(Clone)" with the controller, its AI and perception,
+	// and a model child "<name>" with the animation, a head and a pelvis.
+	static GameObject Enemy(string name, Vector3 at, EffectRecord[] effects, params Type[] components)
+	{
+		GameObject root = Engine.CreateInactive(name + "(Clone)");
+		root.transform.position = at;
+		GameObject model = new GameObject(name);
+		model.transform.parent = root.transform;
+		Animation animation = model.AddComponent<Animation>();
+		foreach (Type type in components.Concat(new[] { typeof(enemyController), typeof(enemyGroundController), typeof(enemyAirController) }))
+			foreach (string clip in ClipNames(type)) animation.AddClip(new AnimationClip(clip, 1.0f), clip);
+		model.AddComponent<AnimationController>();
+		new GameObject("Head").transform.parent = model.transform;
+		new GameObject("Pelvis").transform.parent = model.transform;
+		root.AddComponent<CharacterController>();
+		root.AddComponent<Seeker>();
+		root.AddComponent<AudioManager>();
+		root.AddComponent<EffectManager>().Effects = effects;
+		root.AddComponent<EnemyBuffEffectController>();
+		root.AddComponent<characterStats>();
+		root.AddComponent<BehaviorTreeController>();
+		foreach (Type type in components) root.AddComponent(type);
+		enemyController controller = root.GetComponent<enemyController>();
+		controller.mHeadLocation = "Head";
+		controller.mPelvisAttachPointName = "Pelvis";
+		// Health, attack damage and no armor, as the prefab's serialized values.
+		controller.mMaxHealth = 100;
+		controller.mAttackDamage = new DamageAmount { mBaseValue = 5 };
+		controller.mAttackDamage.Add("", 1, 1, 1);
+		controller.mArmor = new DamageAmount();
+		controller.mArmor.Add("", 1, 1, 1);
+		root.SetActive(true);
+		return root;
+	}
+
+	[Fact]
+	public void EachAirEnemyAndBossWakesRunsAndTakesABlastBesideThePlayer()
+	{
+		Engine.Reset();
+		Application.SetDataFolder(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "onslaught-test-" + Guid.NewGuid().ToString("N")));
+		FirstScene.Build();
+		Engine.Run(2);
+		new GameObject("A*").AddComponent<AstarPath>();
+		// The level the bosses stand in, with its lightning; the tombre's spear effect.
+		GameObject region = new GameObject("Region");
+		region.tag = "Region";
+		region.AddComponent<LightningController>();
+		GameObject spear = Engine.CreateInactive("Spear");
+		spear.AddComponent<effectInstanceManager>();
+		GameObject player = new GameObject("Player");
+		player.tag = "Player";
+		player.AddComponent<CharacterController>();
+		player.AddComponent<StandingPlayer>();
+
+		Enemy("Harpy", new Vector3(4, 2, 0), null, typeof(PerceptionController), typeof(HarpyAIController), typeof(HarpyController));
+		Enemy("FlameHarpy", new Vector3(-4, 0, 0), null, typeof(PerceptionController), typeof(FlameHarpyAIController), typeof(FlameHarpyController));
+		Enemy("ShadowMonk", new Vector3(0, 0, 4), null, typeof(PerceptionController), typeof(ShadowMonkAIController), typeof(ShadowMonkController));
+		Enemy("Cragmore", new Vector3(0, 3, -6), null, typeof(CragmoreController));
+		Enemy("LadyTombre", new Vector3(6, 0, 6), new[] { new EffectRecord { Name = "Spear", EffectGoPrefab = spear, AttachPointName = "" } }, typeof(LadyTombreController));
+		Enemy("ShadowBishop", new Vector3(-6, 0, 6), null, typeof(ShadowBishopController));
+		Enemy("WarlordFrore", new Vector3(6, 0, -6), null, typeof(WarlordFrorePerceptionController), typeof(WarlordFroreController));
+		Engine.Run(120);
+
+		// A zero-damage strong aerial blast, as the sword plant's shock wave sends, goes through each
+		// one's hit reaction (with damage, the hit text needs a chapter's pools).
+		damageParams blast = new damageParams();
+		blast.mDamageFlags = damageParams.kDamageFlagStrongAttack | damageParams.kDamageFlagAerialAttack;
+		enemyController[] enemies = UnityEngine.Object.FindObjectsOfType(typeof(enemyController)).Cast<enemyController>().ToArray();
+		foreach (enemyController e in enemies) e.SendMessage("DamageMessage", blast);
+		Engine.Run(120);
+
+		Assert.Empty(Engine.Exceptions);
+		Assert.Equal(7, enemies.Length);
+		Assert.All(enemies, e => Assert.False(string.IsNullOrEmpty(e.AnimationController.PlayingAnimationId)));
+	}
+}
