@@ -34,5 +34,6 @@ public class AchievementCheckTrigger : MonoBehaviour {
 			Debug.LogError("Invalid name in AchievementCheckTrigger! A valid achievement must be enetered");
 			return;
 		}
+		Onslaught.Instance.CheckAchievementComplete(name);
 	}
 }

@@ -45,7 +45,7 @@ public class GameCircleAchievements
 	}
 
 	/// <summary>
-	/// Chapters numbered from one, as HandleAllEnemiesKilledTrigger switches on them.
+	/// Chapters numbered from one, as HandleAllEnemiesKilledTrigger and ChapterComplete switch on them.
 	/// </summary>
 	public enum ChapterIndex
 	{
@@ -194,6 +194,8 @@ public class GameCircleAchievements
 	
 	public void SetAchievementProgress( eAchievementID id, float progress )
 	{
+		mAchievementProgress[(int)id] = progress;
+		AGSAchievementsClient.UpdateAchievementProgress( mAchievementIDs[(int)id], progress );
 	}
 
 	public void Update()
@@ -202,6 +204,8 @@ public class GameCircleAchievements
 	
 	public void ShowAchievements()
 	{
+		mbShowAchievements = true;
+		Onslaught.Instance.ActivateGameCircleMenu();
 	}
 	
 	public void StopShowAchievements()
@@ -239,6 +243,20 @@ public class GameCircleAchievements
 	
 	public void ChapterComplete( int chapterIndex, bool entire_chapter = false )
 	{
+		eAchievementID id = eAchievementID.kEnd;
+		switch( (ChapterIndex)chapterIndex )
+		{
+		case ChapterIndex.kChapter1: id = eAchievementID.kChapter1; break;
+		case ChapterIndex.kChapter2: id = eAchievementID.kChapter2; break;
+		case ChapterIndex.kChapter3: id = eAchievementID.kChapter3; break;
+		case ChapterIndex.kChapter4: id = eAchievementID.kChapter4; break;
+		case ChapterIndex.kChapter5: id = eAchievementID.kChapter5; break;
+		}
+
+		if( id != eAchievementID.kEnd && mAchievementProgress[(int)id] < 100.0f )
+		{
+			SetAchievementProgress( id, 100.0f );
+		}
 	}
 
 	public void ResetSpecialCount()

@@ -23,7 +23,7 @@ public class onslaughtMain : MonoBehaviour
 
 	LevelUpSettings		mLevelUpSettings			= new LevelUpSettings();
 	LoadSavePersistentData mPersist					= new LoadSavePersistentData();
-
+	GameCircleAchievements mAchievements				= new GameCircleAchievements();
 
 
 	GamePlaySettings	mGameSettings				= new GamePlaySettings();
@@ -409,6 +409,7 @@ public class onslaughtMain : MonoBehaviour
 	void  Init ()
 	{
 		mLocalization.Initialize();
+		mAchievements.Initialize();
 		ScanAvailableChapters();
 		SetAudioListenerOn(null);
 
@@ -1903,51 +1904,70 @@ public class onslaughtMain : MonoBehaviour
 
 	public void ChapterComplete(int chapterIndex)
 	{
+		mAchievements.ChapterComplete(chapterIndex);
+	}
+	public void CheckAchievementComplete(string name)
+	{
+		mAchievements.CheckAchievementComplete(name);
 	}
 	public void CheckBullInChinaAchieved()
 	{
+		mAchievements.CheckBullInChinaAchieved();
 	}
 	public void CheckDecapitatorAchieved()
 	{
+		mAchievements.CheckDecapitatorAchieved();
 	}
 	public void CheckOnslaughtAchieved(damageParams damage)
 	{
+		mAchievements.CheckOnslaughtAchieved(damage);
 	}
 	public void CheckRockCrusherAchieved()
 	{
+		mAchievements.CheckRockCrusherAchieved();
 	}
 	public void CheckSpecialAchieved(damageParams damage)
 	{
+		mAchievements.CheckSpecialAchieved(damage);
 	}
 	public void HandleAllEnemiesKilledTrigger()
 	{
+		mAchievements.HandleAllEnemiesKilledTrigger();
 	}
 	public void IncrementBeastCount()
 	{
+		mAchievements.IncrementBeastCount();
 	}
 	public void IncrementHazardCount()
 	{
+		mAchievements.IncrementHazardCount();
 	}
 	public void IncrementHiveLampCount()
 	{
+		mAchievements.IncrementHiveLampCount();
 	}
 	public void LevelUpAchievements(int currLevel)
 	{
+		mAchievements.LevelUpAchievements(currLevel);
 	}
 	public void ResetBeastCount()
 	{
+		mAchievements.ResetBeastCount();
 	}
 	public void ResetRunnerTimerOnHit()
 	{
+		mAchievements.ResetRunnerTimerOnHit();
 	}
 	public void SetAchievementProgress(GameCircleAchievements.eAchievementID achievementID, float progress)
 	{
+		mAchievements.SetAchievementProgress(achievementID, progress);
 	}
 	public void SetPlayingTime()
 	{
 	}
 	public void StartTimers()
 	{
+		mAchievements.StartTimers();
 	}
 	public void SetupGamepad()
 	{

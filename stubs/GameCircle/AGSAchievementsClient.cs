@@ -1,5 +1,7 @@
 // Stand-in (not the real plug-in): the store's GameCircle achievements client. No service is reached: the client keeps the
-// achievements a host seeds (SetAchievements) in memory and answers requests and progress updates from them at once.
+// achievements in memory, those a host seeds (SetAchievements) and those the game reports, and answers requests and progress
+// updates from them at once. Like the real service, which knows the game's ids from its developer console, it takes any id:
+// one it hasn't seen starts at 0 progress.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,9 +40,9 @@ public static class AGSAchievementsClient
 	// Progress is a percentage, kept at its highest value: a lower report leaves it as it is.
 	public static void UpdateAchievementProgress(string achievementId, float progress)
 	{
+		if (!SignedIn) { if (UpdateAchievementFailedEvent != null) UpdateAchievementFailedEvent(achievementId, "Not signed in"); return; }
 		AGSAchievement a = sAchievements.Find(x => x.id == achievementId);
-		string error = !SignedIn ? "Not signed in" : a == null ? "Unknown achievement" : null;
-		if (error != null) { if (UpdateAchievementFailedEvent != null) UpdateAchievementFailedEvent(achievementId, error); return; }
+		if (a == null) sAchievements.Add(a = new AGSAchievement { id = achievementId, title = achievementId });
 		a.progress = Math.Max(a.progress, Math.Min(Math.Max(progress, 0f), 100f));
 		if (UpdateAchievementSucceededEvent != null) UpdateAchievementSucceededEvent(achievementId);
 	}
