@@ -9,12 +9,9 @@ public class AchievementTests
 	// Starts the game to its main menu with the service holding the given progress; returns the ids it reports as updated.
 	static List<string> Start(params AGSAchievement[] held)
 	{
-		Engine.Reset();
 		AGSAchievementsClient.SignedIn = true;
 		AGSAchievementsClient.SetAchievements(held);
-		Application.SetDataFolder(Path.Combine(Path.GetTempPath(), "onslaught-test-" + System.Guid.NewGuid().ToString("N")));
-		FirstScene.Build();
-		Engine.Run(100);
+		TestGame.Start();
 		List<string> reported = new List<string>();
 		AGSAchievementsClient.UpdateAchievementSucceededEvent += reported.Add;
 		return reported;

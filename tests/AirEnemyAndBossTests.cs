@@ -8,18 +8,6 @@ using Xunit;
 public class AirEnemyAndBossTests
 {
 	// The player as the enemies observe it: standing idle.
-	class StandingPlayer : MonoBehaviour, IObservableTarget
-	{
-		public bool IsMoving { get { return false; } }
-		public bool IsRunning { get { return false; } }
-		public bool IsAttacking { get { return false; } }
-		public bool IsHit { get { return false; } }
-		public bool IsKnockdowned { get { return false; } }
-		public bool IsIdle { get { return true; } }
-		public bool IsDead { get { return false; } }
-		public Vector3 FacingDirection { get { return transform.forward; } }
-	}
-
 	// The clip names a controller plays: its name constants and the strings its methods load (ldstr).
 	static IEnumerable<string> ClipNames(Type type)
 	{
@@ -82,10 +70,7 @@ public class AirEnemyAndBossTests
 	[Fact]
 	public void EachAirEnemyAndBossWakesRunsAndTakesABlastBesideThePlayer()
 	{
-		Engine.Reset();
-		Application.SetDataFolder(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "onslaught-test-" + Guid.NewGuid().ToString("N")));
-		FirstScene.Build();
-		Engine.Run(2);
+		TestGame.Start();
 		new GameObject("A*").AddComponent<AstarPath>();
 		// The level the bosses stand in, with its lightning; the tombre's spear effect.
 		GameObject region = new GameObject("Region");

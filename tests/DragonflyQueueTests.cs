@@ -7,10 +7,7 @@ public class DragonflyQueueTests
 	[Fact]
 	public void DragonflyServesItsHighestPriorityRequestFirst()
 	{
-		Engine.Reset();
-		Application.SetDataFolder(Path.Combine(Path.GetTempPath(), "onslaught-test-" + System.Guid.NewGuid().ToString("N")));
-		FirstScene.Build();
-		Engine.Run(100);
+		TestGame.Start();
 		GameObject chapter = new GameObject("Chapter");
 		chapter.tag = "Chapter";
 		chapter.AddComponent<chapterBase>().Player = new GameObject("Amira");

@@ -3,30 +3,15 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class FrontEndTests
 {
 	static readonly string[] MainMenu = { "Campaign", "Options", "Credits" };
 
-	static string[] Buttons() { return GUI.LastFrameControls.Where(c => c.Kind == "Button").Select(c => c.StyleName).ToArray(); }
-	static bool Shows(string texture) { return GUI.LastFrameControls.Any(c => c.TextureName == texture); }
 	static GUIControl Focused() { return GUI.LastFrameControls.Single(c => c.Focused); }
 	static string LastLevel() { return Application.LevelsRequested.Last(); }
 
-	// One run of the start program on a data folder (a new one unless given). A run is a new process, so the save path
-	// the game caches on first use is not read yet.
-	static void Start(string data = null, string pad = null)
-	{
-		Engine.Reset();
-		typeof(onslaughtMain).GetField("mSaveFileBasePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		Application.SetDataFolder(data ?? Path.Combine(Path.GetTempPath(), "onslaught-test-" + System.Guid.NewGuid().ToString("N")));
-		if (pad != null) Input.SetJoystickNames(pad);
-		FirstScene.Build();
-		Engine.Run(100);
-	}
-
-	static void Press(string button) { Input.PressButton(button); Engine.Run(3); }
-	static void Press(params KeyCode[] keys) { foreach (KeyCode key in keys) { Input.PressKey(key); Engine.Run(3); } }
 	// A click at a point of the 1366x768 GUI space, as the start program's `click X Y`.
 	static void Click(float x, float y)
 	{
@@ -41,20 +26,12 @@ public class FrontEndTests
 	// chapterBase.ChapterComplete does.
 	static string SavedGame(string chapter = "chapter1", int region = 1, bool complete = false)
 	{
-		string data = Path.Combine(Path.GetTempPath(), "onslaught-test-" + System.Guid.NewGuid().ToString("N"));
+		string data = NewDataFolder();
 		Start(data);
 		Press("Select");
 		onslaughtMain main = Onslaught.Instance;
 		if (chapter != "chapter1") { main.StartCoroutine(main.LoadChapter(chapter)); Engine.Run(3); }
-		GameObject root = Engine.CreateInactive(chapter);
-		root.tag = "Chapter";
-		chapterBaseLoader loader = root.AddComponent<chapterBaseLoader>();
-		loader.mRegionDesc = Enumerable.Range(0, region).Select(r => new chapterBaseLoader.RegionDesc()).ToList();
-		loader.mStartAtRegion = region;
-		loader.mScriptsToEnableAfterLoad = new MonoBehaviour[0];
-		root.GetComponent<chapterBase>().Player = new GameObject("Amira", typeof(characterStats));
-		root.SetActive(true);
-		Engine.Run(3);
+		ChapterScene(chapter, region, region);
 		main.TriggerSave(null);
 		if (complete && main.RecordChapterCompletion()) main.SaveCharacterData(main.Options.SaveSlot, true, false);
 		return data;
@@ -135,7 +112,7 @@ public class FrontEndTests
 	[Fact]
 	public void OptionsChangeVolumesTheGamepadAndOpenTheEula()
 	{
-		Start(pad: "Gamepad");
+		Start(null, "Gamepad");
 		Press(KeyCode.DownArrow, KeyCode.A);
 		Press(KeyCode.RightArrow);
 		Assert.Equal(40, Onslaught.Instance.Options.MusicVolume);

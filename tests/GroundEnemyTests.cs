@@ -8,18 +8,6 @@ using Xunit;
 public class GroundEnemyTests
 {
 	// The player as the enemies' perception sees her: an observable target tagged "Player".
-	class Target : MonoBehaviour, IObservableTarget
-	{
-		public bool IsMoving { get { return false; } }
-		public bool IsRunning { get { return false; } }
-		public bool IsAttacking { get { return false; } }
-		public bool IsHit { get { return false; } }
-		public bool IsKnockdowned { get { return false; } }
-		public bool IsIdle { get { return true; } }
-		public bool IsDead { get { return false; } }
-		public Vector3 FacingDirection { get { return transform.forward; } }
-	}
-
 	// An enemy as its prefab holds it: the model child named in the object's name with the head and
 	// pelvis bones and an Animation holding a clip for each of the kind's animation ids.
 	static GameObject Enemy(Type controller, Type ai, Vector3 position)
@@ -61,10 +49,7 @@ public class GroundEnemyTests
 	[Fact]
 	public void EachGroundEnemyKindWakesRunsAndTakesThePlayersLeftSwing()
 	{
-		Engine.Reset();
-		Application.SetDataFolder(Path.Combine(Path.GetTempPath(), "onslaught-test-" + Guid.NewGuid().ToString("N")));
-		FirstScene.Build();
-		Engine.Run(1);
+		TestGame.Start();
 		new GameObject("A*").AddComponent<AstarPath>();
 		// The chapter and its pools, where an enemy takes its damage numbers from.
 		GameObject text = Engine.CreateInactive("OnScreenText");
@@ -84,7 +69,7 @@ public class GroundEnemyTests
 		GameObject player = new GameObject("Amira");
 		player.tag = "Player";
 		player.AddComponent<CharacterController>();
-		player.AddComponent<Target>();
+		player.AddComponent<StandingPlayer>();
 
 		var enemies = new[]
 		{

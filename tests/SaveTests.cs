@@ -5,56 +5,19 @@ using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // Issue 6: progress in the save files and options in PlayerPrefs survive a restart of the start program.
 public class SaveTests
 {
-	// One run of the start program on a data folder: the first scene built and run to the main menu. A real
-	// restart also clears the game's static state: onslaughtMain caches the save folder in a static field.
-	static onslaughtMain Start(string data, params string[] gamepads)
-	{
-		Engine.Reset();
-		typeof(onslaughtMain).GetField("mSaveFileBasePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Application.SetDataFolder(data);
-		Input.SetJoystickNames(gamepads);
-		FirstScene.Build();
-		Engine.Run(100);
-		return Onslaught.Instance;
-	}
-
-	static string NewDataFolder() { return Path.Combine(Path.GetTempPath(), "onslaught-save-" + System.Guid.NewGuid().ToString("N")); }
 	static string CharData0 { get { return Path.Combine(onslaughtMain.SaveFileBasePath, "CharData0.txt"); } }
-	static string[] Buttons() { return GUI.LastFrameControls.Where(c => c.Kind == "Button").Select(c => c.StyleName).ToArray(); }
-	static bool Shows(string texture) { return GUI.LastFrameControls.Any(c => c.TextureName == texture); }
-	static void Press(string button) { Input.PressButton(button); Engine.Run(3); }
-	static void Press(KeyCode key) { Input.PressKey(key); Engine.Run(3); }
-
-	// The root of a chapter's scene as LoadChapter asks for it (scenes are not written): chapterBase with its
-	// loader and HUD, and the player; the loader picks the region to load.
-	static characterStats LoadChapterScene(string name, int regions)
-	{
-		GameObject chapter = Engine.CreateInactive(name);
-		chapter.tag = "Chapter";
-		chapterBase chapterScript = chapter.AddComponent<chapterBase>();
-		chapterBaseLoader loader = chapter.AddComponent<chapterBaseLoader>();
-		loader.mRegionDesc = Enumerable.Range(0, regions).Select(r => new chapterBaseLoader.RegionDesc()).ToList();
-		loader.mScriptsToEnableAfterLoad = new MonoBehaviour[0];
-		GameObject hud = Engine.CreateInactive("HUD");
-		hud.tag = "HUD";
-		hud.transform.parent = chapter.transform;
-		hud.AddComponent<chapterBaseGUI>().enabled = false;
-		chapterScript.Player = new GameObject("Amira");
-		chapter.SetActive(true);
-		Engine.Run(5);
-		return chapterScript.Player.AddComponent<characterStats>();
-	}
 
 	// A first run that plays into chapter 1: Campaign with no save starts it, its first region saves.
 	static void SaveChapterOneProgress(string data)
 	{
 		onslaughtMain main = Start(data);
 		Press("Select");
-		LoadChapterScene("chapter1", 3).Experience = 300;
+		ChapterScene("chapter1", 3).Experience = 300;
 		main.TriggerSave(null);
 	}
 
@@ -64,7 +27,7 @@ public class SaveTests
 		string data = NewDataFolder();
 		onslaughtMain main = Start(data);
 		Press("Select");                       // Campaign with no save: Story starts chapter1
-		characterStats stats = LoadChapterScene("chapter1", 1);
+		characterStats stats = ChapterScene("chapter1", 1);
 		stats.Experience = 15000;
 		main.UnlockItemFromExperienceGain(stats.Experience, main.GetLevelFromExperience(stats.Experience));
 		main.ActiveChapter.Player.AddComponent<InventoryManager>().Acquire(InventoryManager.Item.kGateKey);
@@ -73,7 +36,7 @@ public class SaveTests
 		Engine.Run(100);
 		main.LoadNextRegion();                 // Continue on the chapter complete screen: UpdateSavedRegion("chapter2", 1)
 		Engine.Run(3);
-		LoadChapterScene("chapter2", 4).Experience = 15000;
+		ChapterScene("chapter2", 4).Experience = 15000;
 		main.TriggerSave(null);                // chapter2's first region saves: UpdateHighestRegion
 
 		main = Start(data);
@@ -142,7 +105,7 @@ public class SaveTests
 	public void OptionsChangedOnTheOptionsScreenAreAppliedAtTheNextStart()
 	{
 		string data = NewDataFolder();
-		onslaughtMain main = Start(data, "Gamepad");
+		Start(data, "Gamepad"); onslaughtMain main = Onslaught.Instance;
 		Assert.True(main.Options.UseGamepad);  // gamesettings: the pad is on by default
 		Press(KeyCode.DownArrow);
 		Press("Select");                       // Options
@@ -154,7 +117,7 @@ public class SaveTests
 		Press("Back");
 
 		AudioListener.volume = 1f;             // the engine's listener outlives Engine.Reset; a restart starts at 1
-		main = Start(data, "Gamepad");
+		Start(data, "Gamepad"); main = Onslaught.Instance;
 		Assert.Equal(new[] { 40, 90, 1 }, new[] { PlayerPrefs.GetInt("musicvolume"), PlayerPrefs.GetInt("soundfxvolume"), PlayerPrefs.GetInt("usergamepadoverride") });
 		Assert.Equal(0.4f, GameObject.Find("Music").GetComponent<AudioSource>().volume, 3);
 		Assert.Equal(0.9f, AudioListener.volume, 3);
@@ -171,7 +134,7 @@ public class SaveTests
 		onslaughtMain main = Start(data);
 		main.StartCoroutine(main.LoadChapter("arena1"));
 		Engine.Run(3);
-		LoadChapterScene("arena1", 1).Experience = 5000;
+		ChapterScene("arena1", 1).Experience = 5000;
 		main.TriggerSave(null);
 		main.UpdateSavedRegion("chapter3", 2);
 		Assert.Equal(saved, File.ReadAllBytes(CharData0));
