@@ -68,6 +68,43 @@ public class CinemaAndLevelTests
 
 	static Texture2D Texture(string name, int width, int height) { Texture2D t = new Texture2D(width, height); t.name = name; return t; }
 
+	// What a switch turns on: objects that are switched on and off as a whole.
+	static ActivateableGameObjects Targets(params GameObject[] objects)
+	{
+		var targets = new ActivateableGameObjects();
+		foreach (GameObject go in objects)
+		{
+			if (go.GetComponent<MonoBehaviour>() == null) go.AddComponent<GameObjectActivateable>();
+			targets.mActivateables.Add(new ActivateableGameObject { mGameObject = go });
+		}
+		return targets;
+	}
+
+	// An object with an Animation holding the named clips, each a second long unless given.
+	static GameObject Animated(string name, Vector3 at, params string[] clips)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = at;
+		Animation animation = go.AddComponent<Animation>();
+		foreach (string clip in clips) animation.AddClip(new AnimationClip(clip, 1f), clip);
+		return go;
+	}
+
+	static AnimatableObject Animatable(GameObject go, string clip)
+	{
+		return new AnimatableObject { gameObj = go, animationClip = go.animation.GetClip(clip) };
+	}
+
+	// The chapter's dragonfly, which levers and chests send about.
+	static dragonflyController DragonFly()
+	{
+		GameObject df = new GameObject("DragonFly");
+		df.transform.position = new Vector3(0, 1, 0);
+		new GameObject("ParticleTrail01").AddComponent<ParticleEmitter>().transform.parent = df.transform;
+		Onslaught.Instance.ActiveChapter.DragonFly = df;
+		return df.AddComponent<dragonflyController>();
+	}
+
 	[Fact]
 	public void TheTriggerPlaysTheCinemasTracksInTimeThenTheSkipAndTheAbortButtonsEndThem()
 	{
@@ -207,6 +244,143 @@ public class CinemaAndLevelTests
 		Assert.Null(GameObject.Find("CinemaFadeScreen"));
 		Assert.False(outro.IsPlaying);
 		Assert.False(CinemaManager.IsCinemaPlaying);
+		Assert.Empty(Engine.Exceptions);
+		Application.RegisterLogCallback(null);
+	}
+
+	[Fact]
+	public void TriggersAndSwitchesFireWhatTheyHoldWhenThePlayerStepsOnThem()
+	{
+		Chapter();
+		dragonflyController dragonfly = DragonFly();
+		CharacterController player = Player(new Vector3(0, 0, -10));
+		InventoryManager inventory = player.gameObject.AddComponent<InventoryManager>();
+
+		// A one-time floor trigger that opens a door, and a one-shot trigger that lowers a bridge.
+		GameObject door = Engine.CreateInactive("Door");
+		SimpleTrigger simple = Box("SimpleTrigger", new Vector3(0, 1, 0), new Vector3(2, 2, 2)).AddComponent<SimpleTrigger>();
+		simple.onTriggered = Targets(door);
+		GameObject bridge = Animated("Bridge", new Vector3(0, 0, 20), "BRIDGE_LOWER");
+		OneShotTrigger oneShot = Box("OneShotTrigger", new Vector3(5, 1, 0), new Vector3(2, 2, 2)).AddComponent<OneShotTrigger>();
+		oneShot.affectedObjects = new[] { Animatable(bridge, "BRIDGE_LOWER") };
+		// A crank the player holds for its delay and turn, then a cinema opens the gate; a non-reversing one let go early.
+		GameObject gate = Engine.CreateInactive("CrankGate");
+		var track = new CinemaTrack();
+		CinemaObjectCommandClip open = Clip<CinemaObjectCommandClip>(track, 0, 1);
+		open.Object.PickedObject = gate;
+		open.Command = CinemaObjectCommandClip.CommandType.EnableObject;
+		CinemaController gateCinema = Cinema("GateCinema", null, track);
+		GameObject crankObject = Animated("Crank", new Vector3(10, 1, 0), "CRANK_TURN");
+		crankObject.AddComponent<BoxCollider>().isTrigger = true;
+		crankObject.transform.localScale = new Vector3(2, 2, 2);
+		CrankController crank = crankObject.AddComponent<CrankController>();
+		crank.affectedObjects = new[] { Animatable(crankObject, "CRANK_TURN") };
+		crank.animationStartDelay = 0.5f;
+		crank.dragonFlyTarget = crankObject;
+		crank.cinematicAfterActivation = gateCinema;
+		crank.interactiveAssets = new InteractiveEffectController[0];
+		GameObject wheelObject = Animated("Wheel", new Vector3(15, 1, 0), "WHEEL_TURN");
+		wheelObject.AddComponent<BoxCollider>().isTrigger = true;
+		wheelObject.transform.localScale = new Vector3(2, 2, 2);
+		NonReversingCrankController wheel = wheelObject.AddComponent<NonReversingCrankController>();
+		wheel.affectedObjects = new[] { Animatable(wheelObject, "WHEEL_TURN") };
+		wheel.dragonFlyTarget = wheelObject;
+		wheel.interactiveAssets = new InteractiveEffectController[0];
+		// A hammer switch that needs its key, and three power-pod switches to be stepped on in order.
+		GameObject hammerDoor = Engine.CreateInactive("HammerDoor");
+		HammerSwitchTrigger hammer = Box("HammerSwitch", new Vector3(20, 1, 0), new Vector3(2, 2, 2)).AddComponent<HammerSwitchTrigger>();
+		hammer.requiredInventoryItem = InventoryManager.Item.kHammerKey1C5R1;
+		hammer.keyObject = new GameObject("HammerKey").AddComponent<InventoryObject>();
+		hammer.onActivated = Targets(hammerDoor);
+		GameObject podObject = Animated("PowerPod", new Vector3(30, 3, 10), "C3_R1_PowerPod_Vert_0", "C3_R1_PowerPod_Vert_1", "C3_R1_PowerPod_Vert_2", "C3_R1_PowerPod_Vert_3");
+		podObject.AddComponent<AudioSource>();
+		podObject.AddComponent<AudioManager>();
+		podObject.AddComponent<Rotatable>();
+		PowerPodController pod = podObject.AddComponent<PowerPodController>();
+		GameObject[] lights = { Engine.CreateInactive("Light1"), Engine.CreateInactive("Light2"), Engine.CreateInactive("Light3") };
+		pod.stages = lights.Select(l => Targets(l)).ToArray();
+		GameObject podDoor = Engine.CreateInactive("PodDoor");
+		pod.onComplete = Targets(podDoor);
+		var podSwitches = new Vector3[3];
+		for (int stage = 1; stage <= 3; stage++)
+		{
+			podSwitches[stage - 1] = new Vector3(25 + 5 * stage, 1, 0);
+			PowerPodSwitchController podSwitch = Box("PodSwitch" + stage, podSwitches[stage - 1], new Vector3(2, 2, 2)).AddComponent<PowerPodSwitchController>();
+			podSwitch.powerPod = pod;
+			podSwitch.stage = stage;
+			podSwitch.onActivated = new ActivateableGameObjects();
+		}
+		Engine.Run(3);
+
+		// The floor trigger opens the door once; the bridge trigger lowers the bridge once.
+		player.Move(new Vector3(0, 0, 10));
+		Engine.Run(2);
+		Assert.True(door.activeSelf);
+		Assert.False(simple.collider.enabled);
+		player.transform.position = new Vector3(5, 0, 0);
+		Engine.Run(2);
+		Assert.True(bridge.animation.IsPlaying("BRIDGE_LOWER"));
+		Assert.False(oneShot.collider.enabled);
+
+		// On the crank: it turns after its delay while the dragonfly flies to orbit it, then it hides and its cinema
+		// opens the gate.
+		player.transform.position = new Vector3(10, 0, 0);
+		Engine.Run(10);
+		Assert.Equal(SimpleStateMachine.eState.kActivating, crank.State);
+		Assert.False(crankObject.animation.IsPlaying("CRANK_TURN"));
+		Assert.True(Vector3.Distance(dragonfly.transform.position, crankObject.transform.position) < 3f);
+		Engine.Run(30);
+		Assert.True(crankObject.animation.IsPlaying("CRANK_TURN"));
+		Engine.Run(55);
+		Assert.False(crankObject.activeSelf);
+		Assert.True(gate.activeSelf);
+
+		// The wheel let go before it is round turns back and is left as it was.
+		player.transform.position = new Vector3(15, 0, 0);
+		Engine.Run(20);
+		Assert.Equal(SimpleStateMachine.eState.kActivating, wheel.State);
+		player.transform.position = new Vector3(15, 0, -10);
+		Engine.Run(2);
+		Assert.Equal(SimpleStateMachine.eState.kInactive, wheel.State);
+		Assert.Equal(-1f, wheelObject.animation["WHEEL_TURN"].speed);
+		Assert.True(wheelObject.activeSelf);
+
+		// Without the key the hammer switch stays shut; with it the switch takes the key and opens its door.
+		player.transform.position = new Vector3(20, 0, 0);
+		Engine.Run(2);
+		Assert.False(hammerDoor.activeSelf);
+		player.transform.position = new Vector3(20, 0, -10);
+		Engine.Run(2);
+		inventory.Acquire(InventoryManager.Item.kHammerKey1C5R1);
+		player.transform.position = new Vector3(20, 0, 0);
+		Engine.Run(2);
+		Assert.True(hammerDoor.activeSelf);
+		Assert.False(inventory.IsAcquired(InventoryManager.Item.kHammerKey1C5R1));
+
+		// The pod: the first switch lights the first stage and speeds it; a switch out of turn puts it back to the
+		// start; the three in order light all three and open its door.
+		System.Action<int> stepOn = stage =>
+		{
+			player.transform.position = podSwitches[stage - 1] - Vector3.up;
+			Engine.Run(2);
+			player.transform.position = podSwitches[stage - 1] + new Vector3(0, -1, -10);
+			Engine.Run(2);
+		};
+		stepOn(1);
+		Assert.Equal(1, pod.GetCurrentStage());
+		Assert.True(lights[0].activeSelf);
+		Assert.Equal(162f, podObject.GetComponent<Rotatable>().speed);
+		Assert.True(podObject.animation.IsPlaying("C3_R1_PowerPod_Vert_1"));
+		stepOn(3);
+		Assert.Equal(0, pod.GetCurrentStage());
+		Assert.False(lights[0].activeSelf);
+		stepOn(1);
+		stepOn(2);
+		Assert.False(podDoor.activeSelf);
+		stepOn(3);
+		Assert.Equal(3, pod.GetCurrentStage());
+		Assert.True(lights.All(l => l.activeSelf));
+		Assert.True(podDoor.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 		Application.RegisterLogCallback(null);
 	}
