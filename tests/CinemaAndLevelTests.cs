@@ -384,4 +384,147 @@ public class CinemaAndLevelTests
 		Assert.Empty(Engine.Exceptions);
 		Application.RegisterLogCallback(null);
 	}
+
+	static GameObject Child(string name, GameObject parent, Vector3 localPosition = default(Vector3))
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = localPosition;
+		return go;
+	}
+
+	// A light-puzzle statue with its beam, its glow and the button that turns it.
+	static LightPuzzlePriestController Priest(string name, Vector3 at, float targetAngle, LightPuzzleConnector previous, LightPuzzleConnector next)
+	{
+		GameObject go = Engine.CreateInactive(name);
+		go.transform.position = at;
+		go.AddComponent<LineRenderer>();
+		LightPuzzlePriestController priest = go.AddComponent<LightPuzzlePriestController>();
+		priest.mRotationSpeed = 30f;
+		priest.targetAngle = targetAngle;
+		priest.previousConnector = previous;
+		priest.next = next;
+		priest.start = Child("BeamStart", go, Vector3.up).transform;
+		priest.targetPosition = Child("BeamTarget", go, Vector3.up).transform;
+		priest.onActivePSGameObject = Child("Glow", go);
+		priest.onActivePSGameObject.AddComponent<ParticleSystem>();
+		go.SetActive(true);
+		return priest;
+	}
+
+	// A turning symbol block, and beside it its effects: the glow, the grinding dust, the floor button and its trigger.
+	static SymbolBlockController SymbolBlock(string name, Vector3 at)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = at;
+		GameObject effects = new GameObject(name + "Effects");
+		effects.transform.position = at;
+		Child("Glow", effects).AddComponent<ParticleSystem>();
+		Child("Grind", effects).AddComponent<ParticleSystem>();
+		Child("Button", effects).AddComponent<ParticleSystem>();
+		GameObject trigger = Child("Trigger", effects, new Vector3(0, 1, -3));
+		trigger.transform.localScale = new Vector3(2, 2, 2);
+		trigger.AddComponent<BoxCollider>().isTrigger = true;
+		trigger.AddComponent<SymbolBlockTrigger>();
+		SymbolBlockController block = go.AddComponent<SymbolBlockController>();
+		block.effectsGroup = effects;
+		block.waitTime = 5f;
+		return block;
+	}
+
+	[Fact]
+	public void PuzzlesOpenWhenThePlayerTurnsTheStatuesAndHoldsTheSymbolBlocks()
+	{
+		Chapter();
+		CameraFollow camera = Camera.main.gameObject.AddComponent<CameraFollow>();
+		CharacterController player = Player(new Vector3(0, 0, -10));
+
+		// Two statues whose light must reach the bridge, each turned while the player stands on its button; the
+		// bridge's cinema lowers it.
+		GameObject bridgeSpan = Engine.CreateInactive("BridgeSpan");
+		var track = new CinemaTrack();
+		CinemaObjectCommandClip lower = Clip<CinemaObjectCommandClip>(track, 0, 1);
+		lower.Object.PickedObject = bridgeSpan;
+		lower.Command = CinemaObjectCommandClip.CommandType.EnableObject;
+		GameObject bridgeObject = Engine.CreateInactive("LightBridge");
+		LightPuzzleBridgeController bridge = bridgeObject.AddComponent<LightPuzzleBridgeController>();
+		bridge.cinematic = Cinema("BridgeCinema", null, track);
+		bridge.darkGem = Child("DarkGem", bridgeObject);
+		bridge.lightGem = Child("LightGem", bridgeObject);
+		bridge.targetPosition = bridgeObject.transform;
+		LightPuzzlePriestController first = Priest("Priest1", new Vector3(0, 0, 5), 30f, null, null);
+		LightPuzzlePriestController second = Priest("Priest2", new Vector3(10, 0, 5), 45f, first, bridge);
+		first.next = second;
+		bridge.previousConnector = second;
+		var buttons = new LightPuzzleButtonTrigger[2];
+		for (int i = 0; i < 2; i++)
+		{
+			buttons[i] = Box("LightButton" + (i + 1), new Vector3(10 * i, 1, 0), new Vector3(2, 2, 2)).AddComponent<LightPuzzleButtonTrigger>();
+			buttons[i].targetPriest = i == 0 ? first : second;
+		}
+		bridge.triggers = buttons;
+		bridgeObject.SetActive(true);
+
+		// Two symbol blocks on a console that must both face forward at once; the console then opens its gate.
+		GameObject gate = Animated("SymbolGate", new Vector3(20, 0, 20), "GATE_OPEN");
+		SymbolBlockController[] blocks = { SymbolBlock("Block1", new Vector3(20, 0, 5)), SymbolBlock("Block2", new Vector3(30, 0, 5)) };
+		SymbolConsoleController console = new GameObject("Console").AddComponent<SymbolConsoleController>();
+		console.triggers = blocks.Select(b => b.effectsGroup.GetComponentInChildren<SymbolBlockTrigger>()).ToArray();
+		console.onCompletionAOs = new AnimatableObject[0];
+		console.gateObject = Animatable(gate, "GATE_OPEN");
+		console.keyObject = new GameObject("ConsoleKey").AddComponent<InventoryObject>();
+		Engine.Run(3);
+
+		// On the first button the camera closes in and the statue turns until its light lines up, where it lingers;
+		// off the button the camera is handed back and the statue stays lit.
+		player.transform.position = new Vector3(0, 0, 0);
+		Engine.Run(20);
+		Assert.Equal(CameraFollow.eCameraMode.kGameplayOverride, camera.CameraMode);
+		Assert.Equal(0.75f, camera.CameraZoom);
+		Assert.False(first.isActivated);
+		Engine.Run(40);
+		Assert.True(first.isActivated);
+		Assert.True(first.onActivePSGameObject.GetComponent<ParticleSystem>().isPlaying);
+		Assert.InRange(first.transform.eulerAngles.y, 25f, 35f);
+		player.transform.position = new Vector3(0, 0, -10);
+		Engine.Run(100);
+		Assert.Equal(CameraFollow.eCameraMode.kAction, camera.CameraMode);
+		Assert.True(first.isActivated);
+		Assert.False(bridgeSpan.activeSelf);
+
+		// The second statue lit behind the first: the bridge's cinema lowers the bridge and both buttons go dead.
+		player.transform.position = new Vector3(10, 0, 0);
+		Engine.Run(80);
+		Assert.True(second.isActivated);
+		Engine.Run(3);
+		Assert.True(bridge.isActivated);
+		Assert.True(bridgeSpan.activeSelf);
+		Assert.All(buttons, b => Assert.False(b.collider.enabled));
+		player.transform.position = new Vector3(10, 0, -10);
+		Engine.Run(2);
+
+		// A block held turns to face forward and glows; let go, it turns back after its wait.
+		player.transform.position = new Vector3(20, 0, 2);
+		Engine.Run(100);
+		Assert.True(blocks[0].IsActivated());
+		Assert.InRange(blocks[0].transform.eulerAngles.y, 175f, 185f);
+		player.transform.position = new Vector3(20, 0, -10);
+		Engine.Run(240);
+		Assert.True(blocks[0].IsActivated());
+		Engine.Run(120);
+		Assert.False(blocks[0].IsActivated());
+		Assert.True(blocks[0].transform.eulerAngles.y < 5f || blocks[0].transform.eulerAngles.y > 355f);
+		Assert.False(gate.animation.IsPlaying("GATE_OPEN"));
+
+		// Both held within the wait: the console opens its gate, and the blocks stay as they are.
+		player.transform.position = new Vector3(20, 0, 2);
+		Engine.Run(100);
+		player.transform.position = new Vector3(30, 0, 2);
+		Engine.Run(100);
+		Assert.True(gate.animation.IsPlaying("GATE_OPEN"));
+		Assert.All(console.triggers, t => Assert.False(t.collider.enabled));
+		Assert.True(blocks[0].IsActivated() && blocks[1].IsActivated());
+		Assert.Empty(Engine.Exceptions);
+		Application.RegisterLogCallback(null);
+	}
 }
