@@ -3,37 +3,66 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
+// What the player is sent: damage, the wind's push, falls.
+public class Received : MonoBehaviour
+{
+	public List<damageParams> Damage = new List<damageParams>();
+	public Vector3 Push;
+	public int Falls;
+	void DamageMessage(damageParams damage) { Damage.Add(damage); }
+	void PushMessage(Vector3 force) { Push = force; }
+	void FallMessage() { Falls++; }
+}
+
 public class CinemaAndLevelTests
 {
 	static List<string> sLog = new List<string>();
 
 	// The first scene run to its menu, a chapter on top of it with one region, and the engine's log kept.
-	static characterStats Chapter()
+	static characterStats Chapter(System.Func<GameObject[]> prefabs = null)
 	{
 		TestGame.Start();
 		CinemaManager.Reset();
 		sLog.Clear();
 		Application.RegisterLogCallback((text, stack, type) => sLog.Add(text));
+		if (prefabs != null)
+		{
+			// The chapter's pools, found by the chapter as it wakes.
+			GameObject pools = Engine.CreateInactive("PoolManager");
+			pools.tag = "PoolManager";
+			pools.AddComponent<PoolManager>().poolRecords = prefabs().Select(p => new PoolManager.PoolRecord { prefab = p, maxCount = 2 }).ToList();
+			pools.SetActive(true);
+		}
 		characterStats stats = TestGame.ChapterScene("chapter1", 1);
 		new GameObject("region").tag = "Region";
 		return stats;
 	}
 
 	// The player as the scene holds her: a character controller tagged Player; her body's hit collider (the prefab's
-	// kinematic body under the rig) is tagged Player too.
+	// kinematic body, four levels down her rig) is tagged Player too. She keeps what is sent to her.
 	static CharacterController Player(Vector3 at)
 	{
 		GameObject player = new GameObject("Player");
 		player.tag = "Player";
 		player.transform.position = at;
 		CharacterController controller = player.AddComponent<CharacterController>();
+		player.AddComponent<Received>();
 		GameObject body = new GameObject("Body");
 		body.tag = "Player";
-		body.transform.parent = player.transform;
+		body.transform.parent = Child("A:Spine", Child("A:Pelvis", Child("A:Root", player))).transform;
 		body.transform.localPosition = Vector3.up;
 		body.AddComponent<CapsuleCollider>();
 		body.AddComponent<Rigidbody>().isKinematic = true;
 		return controller;
+	}
+
+	// An object as a prefab holds it: active, kept out of the scene under an inactive holder.
+	static GameObject Prefab(string name)
+	{
+		GameObject holder = GameObject.Find("Prefabs") ?? Engine.CreateInactive("Prefabs");
+		GameObject go = new GameObject(name);
+		go.transform.parent = holder.transform;
+		return go;
 	}
 
 	static GameObject Box(string name, Vector3 at, Vector3 size, bool trigger = true)
@@ -524,6 +553,179 @@ public class CinemaAndLevelTests
 		Assert.True(gate.animation.IsPlaying("GATE_OPEN"));
 		Assert.All(console.triggers, t => Assert.False(t.collider.enabled));
 		Assert.True(blocks[0].IsActivated() && blocks[1].IsActivated());
+		Assert.Empty(Engine.Exceptions);
+		Application.RegisterLogCallback(null);
+	}
+
+	[Fact]
+	public void HazardsAndTrapsHurtPushAndDropThePlayerWhereSheStands()
+	{
+		Chapter(() =>
+		{
+			GameObject spark = Prefab("Spark");
+			spark.AddComponent<effectInstanceManager>();
+			GameObject fireball = Prefab("HiveLampTrapBreak");
+			fireball.AddComponent<BoxCollider>().isTrigger = true;
+			for (int i = 0; i < 5; i++) Child("Particles" + i, fireball).AddComponent<ParticleSystem>();
+			fireball.AddComponent<HiveLampFireballController>();
+			GameObject crosshair = Prefab("HiveLampTrapTarget");
+			crosshair.AddComponent<ParticleSystem>();
+			return new[] { spark, fireball, crosshair };
+		});
+		Camera.main.gameObject.AddComponent<CameraFollow>();
+		CharacterController player = Player(new Vector3(0, 0, -10));
+		Received received = player.GetComponent<Received>();
+		System.Func<int> hazards = () => sLog.Count(l => l.StartsWith("Incremented Hazard Count"));
+
+		// A spike trap switched on by its lever: its warning first, its spikes and hurt after the delay, every step.
+		GameObject warning = Engine.CreateInactive("Warning"), spikes = Engine.CreateInactive("Spikes");
+		GameObject trapObject = Box("SpikeTrap", new Vector3(0, 1, 0), new Vector3(3, 2, 3));
+		trapObject.SetActive(false);
+		trapObject.collider.enabled = false;
+		HazardController trap = trapObject.AddComponent<HazardController>();
+		trap.damageAmount = 10f;
+		trap.damageFlags = new[] { damageParams.eDamageFlag.kNormal };
+		trap.onPreActivate = Targets(warning);
+		trap.onActivated = Targets(spikes);
+		trap.colliderActivateDelay = 0.5f;
+		trapObject.SetActive(true);
+		// A fire, a wind blowing along +x, an electric wall of one arc that is on and off a second each.
+		GameObject fire = Box("Fire", new Vector3(10, 1, 0), new Vector3(3, 2, 3));
+		Child("Flames", fire).AddComponent<ParticleSystem>();
+		fire.AddComponent<FireHazardController>();
+		GameObject windObject = new GameObject("Wind");
+		windObject.transform.position = new Vector3(20, 1, 0);
+		windObject.transform.rotation = Quaternion.LookRotation(Vector3.right);
+		windObject.AddComponent<CapsuleCollider>().isTrigger = true;
+		windObject.transform.localScale = new Vector3(3, 2, 3);
+		GameObject gust = Child("Gust", windObject);
+		gust.AddComponent<MeshRenderer>();
+		WindHazardController wind = windObject.AddComponent<WindHazardController>();
+		wind.onActivated = new ActivateableGameObjects();
+		GameObject wallObject = Engine.CreateInactive("ElectricWall");
+		wallObject.transform.position = new Vector3(30, 1, 0);
+		wallObject.transform.localScale = new Vector3(3, 2, 3);
+		wallObject.AddComponent<BoxCollider>().isTrigger = true;
+		GameObject arc = Child("Arc", wallObject);
+		arc.AddComponent<ParticleSystem>();
+		Child("ArcShadow", arc).AddComponent<ParticleSystem>();
+		Child("SparkPoint", arc);
+		wallObject.AddComponent<ElectricWallController>().enableDisableSequence = new[] { 1f, 1f };
+		wallObject.SetActive(true);
+		// A button that turns a pole until it connects and powers a door; floor tiles that flip in a wave; a
+		// hive lamp over the player that drops, bursts and burns.
+		GameObject poweredDoor = Engine.CreateInactive("PoweredDoor");
+		ElectricPoleController pole = new GameObject("Pole").AddComponent<ElectricPoleController>();
+		pole.transform.position = new Vector3(40, 0, 5);
+		pole.targetAngle = 90f;
+		pole.speed = 4f;
+		pole.onConnected = Targets(poweredDoor);
+		Box("PoleButton", new Vector3(40, 1, 0), new Vector3(2, 2, 2)).AddComponent<ButtonTrigger>().onActivated = Targets(pole.gameObject);
+		GameObject floor = Engine.CreateInactive("FloorTiles");
+		var tiles = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			tiles[i] = Box("Tile" + i, new Vector3(50 + 2 * i, 0, 0), new Vector3(2, 0.2f, 2));
+			tiles[i].AddComponent<Spinable>().tileIndex = i;
+		}
+		FloorTileController floorTiles = floor.AddComponent<FloorTileController>();
+		floorTiles.TileCount = 3;
+		floorTiles.pulses = new[] { Targets(tiles) };
+		floorTiles.TimeBetweenWaves = new[] { 4f };
+		floorTiles.WaveSpeeds = new[] { 0.5f };
+		floorTiles.TileFlipSpeeds = new[] { 1f };
+		floorTiles.WaitForEachTile = new[] { false };
+		floorTiles.ReverseDirection = new[] { false };
+		floorTiles.StartDelay = new[] { 0f };
+		GameObject lampObject = new GameObject("HiveLamp");
+		lampObject.transform.position = new Vector3(70, 6, 0);
+		DroppingLampController lamp = lampObject.AddComponent<DroppingLampController>();
+		DroppingLampTrigger lampTrigger = Box("LampTrigger", new Vector3(70, 1, 0), new Vector3(6, 2, 6)).AddComponent<DroppingLampTrigger>();
+		lampTrigger.mAffectedObjects = new[] { lamp };
+		lampTrigger.mDropTime = 0.5f;
+		Engine.Run(3);
+
+		// The trap hurts nobody until its lever; then the warning, and after the delay the spikes and hurt.
+		player.Move(new Vector3(0, 0, 10));
+		Engine.Run(10);
+		Assert.Empty(received.Damage);
+		trap.Activate();
+		Engine.Run(10);
+		Assert.True(warning.activeSelf);
+		Assert.Empty(received.Damage);
+		Engine.Run(30);
+		Assert.False(warning.activeSelf);
+		Assert.True(spikes.activeSelf);
+		Assert.InRange(received.Damage.Count, 5, 20);
+		Assert.All(received.Damage, d => Assert.Equal(10f, d.mDamageAmount));
+		Assert.Equal(received.Damage.Count, hazards());
+		trap.Deactivate();
+		Engine.Run(2);
+		int hurt = received.Damage.Count;
+		Engine.Run(10);
+		Assert.Equal(hurt, received.Damage.Count);
+
+		// The fire burns her while she stands in it.
+		received.Damage.Clear();
+		player.transform.position = new Vector3(10, 0, 0);
+		Engine.Run(10);
+		Assert.InRange(received.Damage.Count, 5, 10);
+		Assert.All(received.Damage, d => Assert.Equal(20f, d.mDamageAmount));
+
+		// The wind pushes her along it, and stops pushing when switched off or when she leaves.
+		player.transform.position = new Vector3(20, 0, 0);
+		Engine.Run(3);
+		Assert.True((received.Push - Vector3.right).magnitude < 1e-4f);
+		wind.Deactivate();
+		Engine.Run(3);
+		Assert.Equal(Vector3.zero, received.Push);
+		Assert.False(gust.renderer.enabled);
+		wind.Activate();
+		Engine.Run(3);
+		Assert.True((received.Push - Vector3.right).magnitude < 1e-4f);
+		player.transform.position = new Vector3(20, 0, -10);
+		Engine.Run(3);
+		Assert.Equal(Vector3.zero, received.Push);
+
+		// The electric wall zaps her as she steps in, and again each time it comes back on.
+		received.Damage.Clear();
+		player.transform.position = new Vector3(30, 0, 0);
+		Engine.Run(3);
+		int zaps = received.Damage.Count(d => d.mDamageAmount == 75f);
+		Engine.Run(100);
+		Assert.Equal(zaps + 1, received.Damage.Count(d => d.mDamageAmount == 75f));
+		player.transform.position = new Vector3(30, 0, -10);
+		Engine.Run(2);
+
+		// On the button the pole turns until it connects and powers its door.
+		player.transform.position = new Vector3(40, 0, 0);
+		Engine.Run(10);
+		Assert.False(poweredDoor.activeSelf);
+		Engine.Run(100);
+		Assert.Equal(90f, pole.transform.eulerAngles.y, 1);
+		Assert.True(poweredDoor.activeSelf);
+
+		// On the last tile as the floor starts: the wave flips the tiles one after another, reaching hers after 1 s,
+		// and again with the next wave.
+		player.transform.position = new Vector3(54, 0, 0);
+		floor.SetActive(true);
+		Engine.Run(45);
+		Assert.Equal(0, received.Falls);
+		Assert.NotEqual(Quaternion.identity, tiles[1].transform.rotation);
+		Engine.Run(15);
+		Assert.Equal(1, received.Falls);
+		Engine.Run(200);
+		Assert.Equal(2, received.Falls);
+
+		// Under the lamp: it is let go after the drop time, marked on the floor, falls, bursts and burns her.
+		received.Damage.Clear();
+		player.transform.position = new Vector3(70, 0, 0);
+		Engine.Run(40);
+		Assert.Equal(new Vector3(70, 0.01f, 0), GameObject.Find("PoolManager/HiveLampTrapTargetPool/HiveLampTrapTarget").transform.position);
+		Assert.Empty(received.Damage);
+		Engine.Run(250);
+		Assert.Equal(0.5f, lampObject.transform.position.y);
+		Assert.Contains(received.Damage, d => d.mDamageAmount == 100f);
 		Assert.Empty(Engine.Exceptions);
 		Application.RegisterLogCallback(null);
 	}

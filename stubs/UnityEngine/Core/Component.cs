@@ -67,6 +67,8 @@ namespace UnityEngine
 			OnRemoved();
 		}
 		internal virtual void OnRemoved() { }
+		// Engine components that start when their object wakes or comes back on (play on awake) do it here.
+		internal virtual void OnWake() { }
 		// Engine components that change with time (animation, audio) advance here once a frame.
 		internal virtual void EngineUpdate(float deltaTime) { }
 		// Engine components that keep state of their own deep-copy it here after Instantiate.

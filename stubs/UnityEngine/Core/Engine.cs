@@ -109,6 +109,7 @@ namespace UnityEngine
 			c.mAwake = true;
 			var mb = c as MonoBehaviour;
 			if (mb != null) Messages.Call(mb, "Awake");
+			else if (c.mGameObject.activeInHierarchy) c.OnWake();
 			var b = c as Behaviour;
 			if (b != null && b.enabled && !c.mDestroyed && c.mGameObject.activeInHierarchy) EnableComponent(b);
 		}
@@ -137,7 +138,7 @@ namespace UnityEngine
 					if (active)
 					{
 						if (!c.mAwake) AwakeComponent(c);
-						else { var b = c as Behaviour; if (b != null && b.enabled) EnableComponent(b); }
+						else { var b = c as Behaviour; if (b != null && b.enabled) EnableComponent(b); c.OnWake(); }
 					}
 					else
 					{

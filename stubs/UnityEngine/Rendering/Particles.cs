@@ -29,7 +29,6 @@ namespace UnityEngine
 		List<Particle> mParticles = new List<Particle>();
 		bool mPlaying, mEmitting, mControlled;
 		float mTime, mEmitDebt;
-		int mLastUpdateFrame = -1;
 
 		public bool isPlaying { get { return mPlaying; } }
 		public bool isStopped { get { return !mPlaying; } }
@@ -83,12 +82,15 @@ namespace UnityEngine
 			return n;
 		}
 
+		// Woken or reactivated: a play-on-awake system starts at once, before the scripts' next Update, unless a script
+		// told it what to do meanwhile.
+		internal override void OnWake()
+		{
+			if (playOnAwake && !mEmitting && !mControlled) Play(false);
+		}
+
 		internal override void EngineUpdate(float dt)
 		{
-			// Woken or reactivated since the last frame: a play-on-awake system starts, unless a script told it what to do meanwhile.
-			bool woke = mLastUpdateFrame < Time.frameCount - 1;
-			mLastUpdateFrame = Time.frameCount;
-			if (woke && playOnAwake && !mEmitting && !mControlled) Play(false);
 			mControlled = false;
 
 			for (int i = mParticles.Count - 1; i >= 0; i--)
@@ -120,7 +122,6 @@ namespace UnityEngine
 		internal override void OnCloned(Func<object, object> remap)
 		{
 			mParticles = new List<Particle>(mParticles);
-			mLastUpdateFrame = -1;
 			mControlled = false;
 		}
 	}
