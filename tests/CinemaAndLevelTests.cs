@@ -9,7 +9,12 @@ public class Received : MonoBehaviour
 	public List<damageParams> Damage = new List<damageParams>();
 	public Vector3 Push;
 	public int Falls;
+	public float Health, Mana;
+	public List<InventoryManager.Item> Items = new List<InventoryManager.Item>();
 	void DamageMessage(damageParams damage) { Damage.Add(damage); }
+	void ModifyHealthMessage(float amount) { Health += amount; }
+	void ModifyManaMessage(float amount) { Mana += amount; }
+	void PickupInventory(InventoryManager.Item item) { Items.Add(item); }
 	void PushMessage(Vector3 force) { Push = force; }
 	void FallMessage() { Falls++; }
 }
@@ -47,6 +52,7 @@ public class CinemaAndLevelTests
 		player.transform.position = at;
 		CharacterController controller = player.AddComponent<CharacterController>();
 		player.AddComponent<Received>();
+		Onslaught.Instance.ActiveChapter.Player = player;
 		GameObject body = new GameObject("Body");
 		body.tag = "Player";
 		body.transform.parent = Child("A:Spine", Child("A:Pelvis", Child("A:Root", player))).transform;
@@ -726,6 +732,177 @@ public class CinemaAndLevelTests
 		Engine.Run(250);
 		Assert.Equal(0.5f, lampObject.transform.position.y);
 		Assert.Contains(received.Damage, d => d.mDamageAmount == 100f);
+		Assert.Empty(Engine.Exceptions);
+		Application.RegisterLogCallback(null);
+	}
+
+	// The player's swing as her controller sends it to what it reaches.
+	static void Swing(GameObject target, uint flags, float amount = 50f)
+	{
+		damageParams hit = new damageParams();
+		hit.mDamageAmount = amount;
+		hit.mDamageFlags = flags;
+		target.SendMessage("DamageMessage", hit);
+		Engine.Run(2);
+	}
+
+	static GameObject Effect(string name)
+	{
+		GameObject effect = Prefab(name);
+		Child("Particles", effect).AddComponent<ParticleSystem>().loop = false;
+		effect.AddComponent<effectInstanceManager>();
+		return effect;
+	}
+
+	[Fact]
+	public void BreakablesBreakUnderThePlayersSwingsAndTheChestOpensForHer()
+	{
+		Chapter(() =>
+		{
+			GameObject healthPickup = Prefab("HealthPickup");
+			healthPickup.AddComponent<Pickup>().PickupType = Pickup.ePickupType.kHealth;
+			GameObject mana = Prefab("ManaPickup");
+			mana.AddComponent<Pickup>().PickupType = Pickup.ePickupType.kMana;
+			return new[] { Effect("BarrelParticles"), Effect("BarrelWaterSpray"), Effect("FireSteam"), Effect("BarricadeParticles"), Effect("PillarSmash"), healthPickup, mana };
+		});
+		Camera.main.gameObject.AddComponent<CameraFollow>();
+		dragonflyController dragonfly = DragonFly();
+		CharacterController player = Player(new Vector3(0, 0, -2));
+		Received received = player.GetComponent<Received>();
+		uint special = damageParams.kDamageFlagGroundAttack, swing = damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagGroundAttack;
+
+		// A barrel of three looks, a water barrel by a fire, a barricade of three sets of planks, a debris pile of
+		// three, a pillar, a vase that breaks by its animation.
+		GameObject barrel = Engine.CreateInactive("Barrel");
+		for (int i = 0; i < 3; i++) Child("Barrel_" + i, barrel);
+		barrel.AddComponent<BoxCollider>();
+		barrel.AddComponent<BarrelController>();
+		barrel.SetActive(true);
+		GameObject fire = Engine.CreateInactive("BarrelFire");
+		fire.transform.position = new Vector3(10, 0, 2);
+		fire.AddComponent<BoxCollider>().isTrigger = true;
+		Child("Flames", fire).AddComponent<ParticleSystem>();
+		GameObject waterBarrel = Engine.CreateInactive("WaterBarrel");
+		waterBarrel.transform.position = new Vector3(10, 0, 0);
+		for (int i = 0; i < 3; i++) Child("WaterBarrel_" + i, waterBarrel);
+		waterBarrel.AddComponent<BoxCollider>();
+		waterBarrel.AddComponent<AudioSource>();
+		WaterBarrelController water = waterBarrel.AddComponent<WaterBarrelController>();
+		water.fireEffects = new[] { fire.AddComponent<effectInstanceManager>() };
+		water.fireColliderDelay = 0.5f;
+		fire.SetActive(true);
+		waterBarrel.SetActive(true);
+		GameObject barricade = Engine.CreateInactive("Barricade");
+		barricade.transform.position = new Vector3(20, 0, 0);
+		for (int i = 0; i < 3; i++) Child("Plank", Child("Set" + i, barricade));
+		barricade.AddComponent<BoxCollider>();
+		barricade.AddComponent<BarricadeController>();
+		barricade.SetActive(true);
+		GameObject debris = Engine.CreateInactive("DebrisPile");
+		debris.transform.position = new Vector3(30, 0, 0);
+		debris.AddComponent<BoxCollider>();
+		BarricadeDebrisController pile = debris.AddComponent<BarricadeDebrisController>();
+		pile.mSetOrderList = Enumerable.Range(0, 3).Select(i => Child("Debris" + i, debris)).ToList();
+		debris.SetActive(true);
+		GameObject pillar = Engine.CreateInactive("Pillar");
+		pillar.transform.position = new Vector3(40, 0, 0);
+		GameObject whole = Child("Pillar_Normal", pillar), broken = Child("Pillar_Broken", pillar);
+		pillar.AddComponent<BreakableObjectController>().mEffectName = "PillarSmash";
+		pillar.SetActive(true);
+		GameObject vase = Engine.CreateInactive("Vase");
+		vase.transform.position = new Vector3(50, 0, 0);
+		vase.AddComponent<BoxCollider>();
+		Animation vaseBreak = vase.AddComponent<Animation>();
+		vaseBreak.AddClip(new AnimationClip("VASE_BREAK", 1f), "VASE_BREAK");
+		vaseBreak.clip = vaseBreak.GetClip("VASE_BREAK");
+		vaseBreak.playAutomatically = false;
+		vase.AddComponent<BreakableObjectAnimatedController>().mEffectName = "PillarSmash";
+		vase.SetActive(true);
+		// A treasure chest, its dummy rig holding the dragonfly's perch and the key, and the trigger before it.
+		GameObject chestRoot = new GameObject("TreasureChest");
+		chestRoot.transform.position = new Vector3(60, 0, 0);
+		GameObject chest = Animated("Treasure_Chest", new Vector3(60, 0, 3), "TREASURE_CHEST_OPEN");
+		chest.transform.parent = chestRoot.transform;
+		chest.AddComponent<AudioSource>();
+		chest.AddComponent<AudioManager>();
+		GameObject dummy = Child("DummyAnimation_Treasure_Chest", chestRoot);
+		GameObject rig = Animated("DummyAnimation_Treasure_Chest", new Vector3(60, 0, 3), "DUMMY_TREASURE_CHEST_OPEN", "DUMMY_TREASURE_CHEST_LOOP");
+		rig.transform.parent = dummy.transform;
+		Child("Attach_Dragonfly", rig, new Vector3(0, 2, 0));
+		InventoryObject key = Child("Attach_Treasure", rig, Vector3.up).AddComponent<InventoryObject>();
+		key.item = InventoryManager.Item.kGateKey;
+		GameObject chestTrigger = Box("ChestTrigger", new Vector3(60, 1, 1), new Vector3(3, 2, 2));
+		chestTrigger.transform.parent = chestRoot.transform;
+		chestTrigger.AddComponent<TreasureChestController>();
+		Engine.Run(3);
+
+		// The barrel: a light blow cracks it one look further; her swing breaks it, drops a pickup that flies to her.
+		Swing(barrel, special);
+		Assert.True(barrel.transform.GetChild(1).gameObject.activeSelf);
+		Assert.False(barrel.transform.GetChild(0).gameObject.activeSelf);
+		Swing(barrel, swing);
+		Assert.True(barrel.transform.GetChild(2).gameObject.activeSelf);
+		Assert.False(barrel.collider.enabled);
+		Engine.Run(150);
+		Assert.Equal(25f, received.Health + received.Mana);
+
+		// The water barrel's first blow only spills it, putting out the fire beside it; its next swing breaks it.
+		player.transform.position = new Vector3(10, 0, -2);
+		Swing(waterBarrel, swing);
+		Assert.True(waterBarrel.transform.GetChild(1).gameObject.activeSelf);
+		Assert.True(fire.collider.enabled);
+		Engine.Run(30);
+		Assert.False(fire.collider.enabled);
+		Swing(waterBarrel, swing);
+		Assert.True(waterBarrel.transform.GetChild(2).gameObject.activeSelf);
+
+		// The barricade loses a set of planks for each third of its health, and is down at the last.
+		Swing(barricade, swing, 40f);
+		Assert.False(barricade.transform.GetChild(0).gameObject.activeSelf);
+		Assert.True(barricade.transform.GetChild(1).gameObject.activeSelf);
+		Swing(barricade, swing, 40f);
+		Swing(barricade, swing, 40f);
+		Assert.False(barricade.transform.GetChild(2).gameObject.activeSelf);
+		Assert.False(barricade.collider.enabled);
+
+		// The debris pile shows its next heap each time a heap's health is spent, and is cleared at the last.
+		Swing(debris, swing, 120f);
+		Assert.True(pile.mSetOrderList[1].activeSelf);
+		Assert.False(pile.mSetOrderList[0].activeSelf);
+		Swing(debris, swing, 120f);
+		Assert.True(pile.mSetOrderList[2].activeSelf);
+		Assert.False(debris.collider.enabled);
+
+		// The pillar shows its broken model; the vase plays its breaking and drops a health pickup.
+		Swing(pillar, swing);
+		Assert.False(whole.activeSelf);
+		Assert.True(broken.activeSelf);
+		float health = received.Health;
+		player.transform.position = new Vector3(50, 0, -2);
+		Swing(vase, swing);
+		Assert.True(vaseBreak.IsPlaying("VASE_BREAK"));
+		Assert.False(vase.collider.enabled);
+		Engine.Run(150);
+		Assert.Equal(health + 25f, received.Health);
+
+		// At the chest: it opens and the dragonfly perches on it while it does; after 3 s the key is hers to take.
+		player.transform.position = new Vector3(60, 0, 0);
+		Engine.Run(2);
+		Assert.True(chest.animation.IsPlaying("TREASURE_CHEST_OPEN"));
+		Assert.True(rig.animation.IsPlaying("DUMMY_TREASURE_CHEST_OPEN"));
+		Assert.False(chestTrigger.activeSelf);
+		Engine.Run(30);
+		Vector3 perch = rig.transform.Find("Attach_Dragonfly").position;
+		Assert.True(Vector3.Distance(dragonfly.transform.position, perch) < 1f);
+		Engine.Run(30);
+		Assert.True(Vector3.Distance(dragonfly.transform.position, perch) > 1f);
+		Assert.Empty(received.Items);
+		Engine.Run(100);
+		Assert.Empty(received.Items);
+		player.transform.position = new Vector3(60, 0, 2);
+		Engine.Run(2);
+		Assert.Equal(InventoryManager.Item.kGateKey, Assert.Single(received.Items));
+		Assert.False(key.gameObject.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 		Application.RegisterLogCallback(null);
 	}
