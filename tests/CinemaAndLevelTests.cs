@@ -906,4 +906,149 @@ public class CinemaAndLevelTests
 		Assert.Empty(Engine.Exceptions);
 		Application.RegisterLogCallback(null);
 	}
+
+	[Fact]
+	public void AButtonSwitchesEveryKindOfActivateableAndCameraVolumesReframeThePlayer()
+	{
+		Chapter(() =>
+		{
+			GameObject flamePrefab = Prefab("TorchFlame");
+			flamePrefab.AddComponent<ParticleSystem>().playOnAwake = false;
+			flamePrefab.AddComponent<ParticleSystemActivateable>();
+			return new[] { flamePrefab };
+		});
+		CameraFollow camera = Camera.main.gameObject.AddComponent<CameraFollow>();
+		CharacterController player = Player(new Vector3(0, 0, -10));
+
+		// What one floor button holds: a bridge that appears, an invisible wall that goes (turned off), a chime, a gate
+		// whose opening raises dust and then plays a cinema, a torch lit from the pool, a brazier's flames.
+		GameObject bridge = Engine.CreateInactive("Bridge");
+		bridge.AddComponent<GameObjectActivateable>();
+		GameObject wall = Box("InvisibleWall", new Vector3(0, 1, 10), new Vector3(4, 2, 1), false);
+		wall.AddComponent<ColliderActivateable>();
+		GameObject chime = new GameObject("Chime");
+		chime.AddComponent<AudioSource>().clip = AudioClip.Create("sfx_chime", 44100 * 2, 1, 44100, false, false);
+		chime.AddComponent<AudioActivateable>();
+		GameObject dust = new GameObject("Dust");
+		dust.AddComponent<ParticleSystem>().playOnAwake = false;
+		dust.AddComponent<ParticleSystemActivateable>();
+		GameObject opened = Engine.CreateInactive("GateOpenedMarker");
+		var track = new CinemaTrack();
+		CinemaObjectCommandClip mark = Clip<CinemaObjectCommandClip>(track, 0, 1);
+		mark.Object.PickedObject = opened;
+		mark.Command = CinemaObjectCommandClip.CommandType.EnableObject;
+		GameObject cinemaHolder = new GameObject("GateCinemaTrigger");
+		cinemaHolder.AddComponent<CinematicActivateable>().cinema = Cinema("GateCinema", null, track);
+		GameObject gate = Animated("Gate", new Vector3(0, 0, 12), "GATE_RAISE");
+		AnimationActivateable gateOpening = gate.AddComponent<AnimationActivateable>();
+		gateOpening.ao = Animatable(gate, "GATE_RAISE");
+		gateOpening.onAnimating = Targets(dust);
+		gateOpening.onComplete = Targets(cinemaHolder);
+		GameObject torchHolder = new GameObject("TorchHolder");
+		torchHolder.transform.position = new Vector3(3, 2, 0);
+		InstancedPSActivateable torch = torchHolder.AddComponent<InstancedPSActivateable>();
+		torch.particleSystemName = "TorchFlame";
+		torch.looping = true;
+		GameObject brazier = new GameObject("Brazier");
+		brazier.AddComponent<ParticleSystem>().playOnAwake = false;
+		Child("Embers", brazier).AddComponent<ParticleSystem>().playOnAwake = false;
+		brazier.AddComponent<ParticleSystemActivateable>();
+		ButtonTrigger button = Box("FloorButton", new Vector3(0, 1, 0), new Vector3(2, 2, 2)).AddComponent<ButtonTrigger>();
+		button.onActivated = Targets(bridge, wall, chime, gate, torchHolder, brazier);
+		button.onActivated.mActivateables[1].mTurnOn = false;
+
+		// Camera volumes on her way: an offset, a far clip plane, a close-up volume, and two side triggers that set
+		// the camera's mode and turn as she leaves them to one side.
+		Box("CameraOffset", new Vector3(20, 1, 0), new Vector3(2, 2, 2)).AddComponent<CameraOffsetTrigger>().cameraOffset = new Vector3(0, 5, 0);
+		Box("FarClip", new Vector3(25, 1, 0), new Vector3(2, 2, 2)).AddComponent<CameraFarClipPlaneTrigger>().mfarClipDistance = 80f;
+		Box("CloseUp", new Vector3(30, 1, 0), new Vector3(2, 2, 2)).AddComponent<CameraModeVolumeTrigger>().cameraZoom = 0.2f;
+		CameraModeTrigger modes = Box("ModeSides", new Vector3(35, 1, 0), new Vector3(2, 2, 2)).AddComponent<CameraModeTrigger>();
+		modes.rightSideMode = CameraFollow.eCameraMode.kMovement;
+		modes.leftSideMode = CameraFollow.eCameraMode.kAction;
+		CameraRotationTrigger turns = Box("TurnSides", new Vector3(40, 1, 0), new Vector3(2, 2, 2)).AddComponent<CameraRotationTrigger>();
+		turns.rightSideRotation = new CameraFollow.RotateParams { targetAngle = 45f, smoothTime = 1f };
+		turns.leftSideRotation = new CameraFollow.RotateParams { targetAngle = -45f, smoothTime = 2f };
+		Engine.Run(3);
+
+		// On the button: everything it holds switches; the gate's dust while it rises, then its cinema.
+		player.Move(new Vector3(0, 0, 10));
+		Engine.Run(2);
+		Assert.True(bridge.activeSelf);
+		Assert.False(wall.collider.enabled);
+		Assert.True(chime.audio.isPlaying);
+		Assert.True(gate.animation.IsPlaying("GATE_RAISE"));
+		Assert.True(dust.GetComponent<ParticleSystem>().isPlaying);
+		Assert.True(brazier.GetComponent<ParticleSystem>().isPlaying && brazier.transform.Find("Embers").GetComponent<ParticleSystem>().isPlaying);
+		GameObject flame = GameObject.Find("PoolManager/TorchFlamePool/TorchFlame");
+		Assert.Equal(torchHolder.transform.position, flame.transform.position);
+		Assert.True(flame.GetComponent<ParticleSystem>().isPlaying);
+		Assert.False(opened.activeSelf);
+		Engine.Run(55);
+		Assert.False(dust.GetComponent<ParticleSystem>().isPlaying);
+		Assert.True(opened.activeSelf);
+
+		// Off the button: the bridge goes, the wall is back, the chime stops, the torch and brazier go out.
+		player.transform.position = new Vector3(0, 0, -10);
+		Engine.Run(2);
+		Assert.False(bridge.activeSelf);
+		Assert.True(wall.collider.enabled);
+		Assert.False(chime.audio.isPlaying);
+		Assert.False(flame.GetComponent<ParticleSystem>().isPlaying);
+		Assert.False(brazier.GetComponent<ParticleSystem>().isPlaying);
+
+		// The camera follows her: an offset volume lifts it while she is inside and lets it back down after.
+		camera.Target = player.transform;
+		player.transform.position = new Vector3(20, 0, -10);
+		Engine.Run(200);
+		float height = camera.transform.position.y;
+		player.transform.position = new Vector3(20, 0, 0);
+		Engine.Run(200);
+		Assert.True(camera.transform.position.y > height + 0.5f);
+		player.transform.position = new Vector3(20, 0, -10);
+		Engine.Run(200);
+		Assert.Equal(height, camera.transform.position.y, 1);
+
+		// The far clip plane is short inside its volume and restored after.
+		float far = Camera.main.farClipPlane;
+		player.transform.position = new Vector3(25, 0, 0);
+		Engine.Run(2);
+		Assert.Equal(80f, Camera.main.farClipPlane);
+		player.transform.position = new Vector3(25, 0, -10);
+		Engine.Run(2);
+		Assert.Equal(far, Camera.main.farClipPlane);
+
+		// The close-up volume overrides the zoom while she is in it.
+		player.transform.position = new Vector3(30, 0, 0);
+		Engine.Run(2);
+		Assert.Equal(CameraFollow.eCameraMode.kGameplayOverride, camera.CameraMode);
+		Assert.Equal(0.2f, camera.CameraZoom);
+		player.transform.position = new Vector3(30, 0, -10);
+		Engine.Run(2);
+		Assert.Equal(CameraFollow.eCameraMode.kReset, camera.CameraMode);
+
+		// Leaving the side triggers to their right and to their left.
+		player.transform.position = new Vector3(35, 0, 0);
+		Engine.Run(2);
+		player.transform.position = new Vector3(37, 0, 0);
+		Engine.Run(2);
+		Assert.Equal(CameraFollow.eCameraMode.kMovement, camera.CameraMode);
+		player.transform.position = new Vector3(35, 0, 0);
+		Engine.Run(2);
+		player.transform.position = new Vector3(33, 0, 0);
+		Engine.Run(2);
+		Assert.Equal(CameraFollow.eCameraMode.kAction, camera.CameraMode);
+		player.transform.position = new Vector3(40, 0, 0);
+		Engine.Run(2);
+		player.transform.position = new Vector3(42, 0, 0);
+		Engine.Run(2);
+		Assert.Equal(45f, camera.RequestedRotation.targetAngle);
+		player.transform.position = new Vector3(40, 0, 0);
+		Engine.Run(2);
+		player.transform.position = new Vector3(38, 0, 0);
+		Engine.Run(2);
+		Assert.Equal(-45f, camera.RequestedRotation.targetAngle);
+		Assert.Equal(2f, camera.RequestedRotation.smoothTime);
+		Assert.Empty(Engine.Exceptions);
+		Application.RegisterLogCallback(null);
+	}
 }
