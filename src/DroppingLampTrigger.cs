@@ -297,6 +297,14 @@ public class DroppingLampTrigger : MonoBehaviour, ICheckPointSupport
 	
 	void RandomizeLamps()
 	{
+		// Shuffles the order the lamps drop in, so each start of the trigger drops them in a new order.
+		for(int i=0; i<mAffectedObjects.Length; i++)
+		{
+			int swap = Random.Range(i, mAffectedObjects.Length);
+			DroppingLampController lamp = mAffectedObjects[swap];
+			mAffectedObjects[swap] = mAffectedObjects[i];
+			mAffectedObjects[i] = lamp;
+		}
 	}
 
 	#region ICheckPointSupport implementation

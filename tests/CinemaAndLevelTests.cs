@@ -575,7 +575,7 @@ public class CinemaAndLevelTests
 			for (int i = 0; i < 5; i++) Child("Particles" + i, fireball).AddComponent<ParticleSystem>();
 			fireball.AddComponent<HiveLampFireballController>();
 			GameObject crosshair = Prefab("HiveLampTrapTarget");
-			crosshair.AddComponent<ParticleSystem>();
+			crosshair.AddComponent<ParticleSystem>().playOnAwake = false;
 			return new[] { spark, fireball, crosshair };
 		});
 		Camera.main.gameObject.AddComponent<CameraFollow>();
@@ -643,11 +643,14 @@ public class CinemaAndLevelTests
 		floorTiles.WaitForEachTile = new[] { false };
 		floorTiles.ReverseDirection = new[] { false };
 		floorTiles.StartDelay = new[] { 0f };
-		GameObject lampObject = new GameObject("HiveLamp");
-		lampObject.transform.position = new Vector3(70, 6, 0);
-		DroppingLampController lamp = lampObject.AddComponent<DroppingLampController>();
+		var lamps = new DroppingLampController[2];
+		for (int i = 0; i < 2; i++)
+		{
+			lamps[i] = new GameObject("HiveLamp" + i).AddComponent<DroppingLampController>();
+			lamps[i].transform.position = new Vector3(70, 6, 0.4f * i);
+		}
 		DroppingLampTrigger lampTrigger = Box("LampTrigger", new Vector3(70, 1, 0), new Vector3(6, 2, 6)).AddComponent<DroppingLampTrigger>();
-		lampTrigger.mAffectedObjects = new[] { lamp };
+		lampTrigger.mAffectedObjects = lamps.ToArray();
 		lampTrigger.mDropTime = 0.5f;
 		Engine.Run(3);
 
@@ -723,15 +726,19 @@ public class CinemaAndLevelTests
 		Engine.Run(200);
 		Assert.Equal(2, received.Falls);
 
-		// Under the lamp: it is let go after the drop time, marked on the floor, falls, bursts and burns her.
+		// Under the lamps: one is let go after the drop time, its mark lit, falls, bursts and burns her; then the other.
 		received.Damage.Clear();
 		player.transform.position = new Vector3(70, 0, 0);
 		Engine.Run(40);
-		Assert.Equal(new Vector3(70, 0.01f, 0), GameObject.Find("PoolManager/HiveLampTrapTargetPool/HiveLampTrapTarget").transform.position);
+		Assert.True(GameObject.Find("PoolManager/HiveLampTrapTargetPool/HiveLampTrapTarget").GetComponent<ParticleSystem>().isPlaying);
 		Assert.Empty(received.Damage);
 		Engine.Run(250);
-		Assert.Equal(0.5f, lampObject.transform.position.y);
-		Assert.Contains(received.Damage, d => d.mDamageAmount == 100f);
+		Assert.Equal(0.5f, lampTrigger.mAffectedObjects[0].transform.position.y);
+		Assert.Equal(6f, lampTrigger.mAffectedObjects[1].transform.position.y);
+		Assert.Equal(1, received.Damage.Count(d => d.mDamageAmount == 100f));
+		Engine.Run(250);
+		Assert.Equal(0.5f, lampTrigger.mAffectedObjects[1].transform.position.y);
+		Assert.Equal(2, received.Damage.Count(d => d.mDamageAmount == 100f));
 		Assert.Empty(Engine.Exceptions);
 		Application.RegisterLogCallback(null);
 	}
@@ -1027,25 +1034,20 @@ public class CinemaAndLevelTests
 		Assert.Equal(CameraFollow.eCameraMode.kReset, camera.CameraMode);
 
 		// Leaving the side triggers to their right and to their left.
-		player.transform.position = new Vector3(35, 0, 0);
-		Engine.Run(2);
-		player.transform.position = new Vector3(37, 0, 0);
-		Engine.Run(2);
+		System.Action<float, float> leave = (inside, outside) =>
+		{
+			player.transform.position = new Vector3(inside, 0, 0);
+			Engine.Run(2);
+			player.transform.position = new Vector3(outside, 0, 0);
+			Engine.Run(2);
+		};
+		leave(35, 37);
 		Assert.Equal(CameraFollow.eCameraMode.kMovement, camera.CameraMode);
-		player.transform.position = new Vector3(35, 0, 0);
-		Engine.Run(2);
-		player.transform.position = new Vector3(33, 0, 0);
-		Engine.Run(2);
+		leave(35, 33);
 		Assert.Equal(CameraFollow.eCameraMode.kAction, camera.CameraMode);
-		player.transform.position = new Vector3(40, 0, 0);
-		Engine.Run(2);
-		player.transform.position = new Vector3(42, 0, 0);
-		Engine.Run(2);
+		leave(40, 42);
 		Assert.Equal(45f, camera.RequestedRotation.targetAngle);
-		player.transform.position = new Vector3(40, 0, 0);
-		Engine.Run(2);
-		player.transform.position = new Vector3(38, 0, 0);
-		Engine.Run(2);
+		leave(40, 38);
 		Assert.Equal(-45f, camera.RequestedRotation.targetAngle);
 		Assert.Equal(2f, camera.RequestedRotation.smoothTime);
 		Assert.Empty(Engine.Exceptions);
