@@ -206,6 +206,9 @@ public class CinemaAndLevelTests
 		Clip<CinemaChangeGameStateClip>(skipTrack, 0, 1).ChangeAction = CinemaChangeGameStateClip.ChangeType.EnableGameCameraControl;
 		CinemaController introSkip = Cinema("Intro Skip", cinemas.transform, skipTrack);
 		Assert.Equal(600, intro.LengthInFrames);
+		// Each clip kind is registered under its name for the cinema editor.
+		Assert.Equal(15, CinemaClipRegistry.ClipDescriptors.Count);
+		Assert.Same(move.GetDescriptor(), CinemaClipRegistry.FindDescriptorByUiName("Go To Transform"));
 
 		// The trigger in front of the player, with the cutscene flag on it.
 		GameObject trigger = Box("CinemaTrigger", new Vector3(0, 1, 5), new Vector3(4, 4, 2));
