@@ -1,0 +1,258 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class BossAndEffectTests
+{
+	// The chapter the fights stand in: pathfinding, the chapter with the damage numbers' pool, the level, the player
+	// tagged "Player", the chapter camera's post effects.
+	static GameObject Arena()
+	{
+		new GameObject("A*").AddComponent<AstarPath>();
+		GameObject text = Engine.CreateInactive("OnScreenText");
+		text.AddComponent<TextMesh>();
+		text.AddComponent<MeshRenderer>();
+		text.AddComponent<OnScreenFont>();
+		GameObject pools = Engine.CreateInactive("PoolManager");
+		pools.tag = "PoolManager";
+		pools.AddComponent<PoolManager>().poolRecords = new System.Collections.Generic.List<PoolManager.PoolRecord> { new PoolManager.PoolRecord { prefab = text, maxCount = 8 } };
+		pools.SetActive(true);
+		GameObject chapter = new GameObject("chapter1");
+		chapter.tag = "Chapter";
+		chapter.AddComponent<chapterBase>();
+		new GameObject("Region").tag = "Region";
+		GameObject floor = new GameObject("Floor");
+		floor.layer = LayerMask.NameToLayer("Floor");
+		floor.transform.position = new Vector3(0, -0.5f, 0);
+		floor.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+		Camera.main.gameObject.AddComponent<PostEffectsManager>();
+		GameObject player = new GameObject("Amira");
+		player.tag = "Player";
+		player.AddComponent<CharacterController>();
+		player.AddComponent<StandingPlayer>();
+		return player;
+	}
+
+	// A bone path under a root, made where missing.
+	static Transform Bone(Transform root, string path)
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = root.FindChild(name);
+			if (child == null) { child = new GameObject(name).transform; child.parent = root; }
+			root = child;
+		}
+		return root;
+	}
+
+	// An enemy as its prefab holds it: root "<model>(Clone)", the model child with its animations (a clip for each
+	// animation id of the controller) and the bones the controller looks for.
+	static enemyController Enemy(string model, Type controller, Vector3 at, params string[] bones)
+	{
+		GameObject root = Engine.CreateInactive(model + "(Clone)");
+		root.layer = LayerMask.NameToLayer("Enemy");
+		GameObject body = new GameObject(model);
+		body.transform.parent = root.transform;
+		Animation animation = body.AddComponent<Animation>();
+		foreach (FieldInfo f in controller.GetNestedType("AnimationIds").GetFields().Where(f => f.FieldType == typeof(string)))
+			animation.AddClip(new AnimationClip((string)f.GetValue(null), 1f), (string)f.GetValue(null));
+		body.AddComponent<AnimationController>();
+		foreach (string bone in new[] { "Head", "Pelvis" }.Concat(bones)) Bone(root.transform, bone);
+		root.transform.position = at;
+		root.AddComponent<CharacterController>();
+		root.AddComponent<Seeker>();
+		root.AddComponent<AudioSource>();
+		root.AddComponent<AudioManager>();
+		root.AddComponent<EffectManager>();
+		root.AddComponent<EnemyBuffEffectController>();
+		root.AddComponent<characterStats>();
+		enemyController enemy = (enemyController)root.AddComponent(controller);
+		enemy.mHeadLocation = "Head";
+		enemy.mPelvisAttachPointName = "Pelvis";
+		enemy.mMaxHealth = 100f;
+		enemy.mArmor = new DamageAmount();
+		enemy.mArmor.Add("none", 1f, 0f, 0f);
+		enemy.mAttackDamage = new DamageAmount { mBaseValue = 5f };
+		enemy.mAttackDamage.Add("hit", 1f, 1f, 1f);
+		return enemy;
+	}
+
+	static void Hit(enemyController enemy, float amount, uint flags)
+	{
+		enemy.SendMessage("DamageMessage", new damageParams { mDamageAmount = amount, mDamageFlags = flags });
+		Engine.Run(3);
+	}
+
+	// The chapter's quick time event as its scene holds it: the manager tagged "QTE Manager", one event with its three
+	// cinemas (the QTE cinema turns on bullet time and the input), and under it the touch button and the gamepad button
+	// with its ring of slices.
+	static QuickTimeEvent QuickTimeEventRig()
+	{
+		GameObject manager = Engine.CreateInactive("QTE Manager");
+		manager.tag = "QTE Manager";
+		manager.AddComponent<AudioSource>();
+		manager.AddComponent<AudioManager>();
+		manager.AddComponent<QuickTimeEventManager>();
+		GameObject qte = new GameObject("QTE_Baron");
+		qte.transform.parent = manager.transform;
+		QuickTimeEvent quickTimeEvent = qte.AddComponent<QuickTimeEvent>();
+		foreach (string name in new[] { "QTE", "Success", "Failure" })
+		{
+			CinemaController cinema = name == "QTE" ? qte.GetComponent<CinemaController>() : qte.AddComponent<CinemaController>();
+			cinema.CinemaName = name;
+			cinema.AutoPlay = false;
+			cinema.CinemaData = new Cinema { Length = 15 };
+		}
+		CinemaTrack track = new CinemaTrack();
+		foreach (string message in new[] { "BulletTimeOn", "InputOn" })
+		{
+			CinemaObjectCommandClip clip = CinemaClip.CreateInstance<CinemaObjectCommandClip>();
+			clip.Command = CinemaObjectCommandClip.CommandType.SendMessage;
+			clip.Message = message;
+			clip.Object.PickedObject = qte;
+			clip.BaseClip.Duration = 1;
+			track.AddClip(clip);
+		}
+		qte.GetComponent<CinemaController>().CinemaData.Tracks.Add(track);
+
+		GameObject touch = new GameObject("Button");
+		touch.transform.parent = qte.transform;
+		QuickTimeEventButton button = touch.AddComponent<QuickTimeEventButton>();
+		button.mGlow = button.mRing = button.mRing2 = button.mTimer = new Texture2D(64, 64);
+		button.mButton = new Texture2D(64, 64) { name = "qte_button" };
+
+		GameObject gamepad = Engine.CreateInactive("ButtonGamepad");
+		gamepad.transform.parent = qte.transform;
+		QuickTimeEventButtonGamepad pad = gamepad.AddComponent<QuickTimeEventButtonGamepad>();
+		pad.mScreenPosition = new Vector2(600, 300);
+		pad.mProgressDepletionForce = new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 0.5f));
+		pad.mProgressSlice = Slice(gamepad, "ProgressSlice");
+		pad.mTimeSlice = Slice(gamepad, "TimeSlice");
+		pad.mButtonUp = Slice(gamepad, "ButtonUp");
+		pad.mButtonDown = Slice(gamepad, "ButtonDown");
+		pad.mBackground = Slice(gamepad, "Background");
+		gamepad.SetActive(true);
+		manager.SetActive(true);
+		return quickTimeEvent;
+	}
+
+	// A picture of the gamepad button with its appear animation.
+	static GuiTexture Slice(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		GuiTexture texture = go.AddComponent<GuiTexture>();
+		texture.mTexture = new Texture2D(32, 32) { name = name };
+		GuiAnimationClip appear = new GuiAnimationClip { Name = QuickTimeEventButtonGamepad.AnimationIds.kAppear };
+		AnimationCurve none = new AnimationCurve();
+		appear.mPositionX = appear.mPositionY = appear.mRotation = appear.mColorR = appear.mColorG = appear.mColorB = none;
+		appear.mScaleX = appear.mScaleY = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.2f, 1f));
+		appear.mColorA = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.2f, 1f));
+		go.AddComponent<GuiAnimation>().mAnimations = new System.Collections.Generic.List<GuiAnimationClip> { appear };
+		return texture;
+	}
+
+	// The baron with the bones its fire ball and eye trail attach to, and its eye trail.
+	static enemyController Baron(Vector3 at)
+	{
+		const string hub = "Baron/m:Compensator/m:CATRigHub001/m:CATRigSpineCATRigSpine1/m:CATRigSpine2/m:CATRigSpine3/m:CATRigHub002/";
+		enemyController baron = Enemy("Baron", typeof(enemyBaronController), at, enemyBaronController.BoneNames.CameraAttach,
+			enemyBaronController.BoneNames.FireBallAttach, hub + "m:CATRigSpine/m:CATRigHub003/m:Attach_Effect_Eye");
+		baron.transform.FindChild("Baron").gameObject.AddComponent<BaronEventHandler>();
+		new GameObject("BaronEyeTrail").transform.parent = baron.transform;
+		baron.gameObject.AddComponent<enemyBaronAIController>();
+		BossPerceptionController perception = baron.GetComponent<BossPerceptionController>();
+		perception.mAttackDistance = 20f;
+		perception.mPursueDistance = 30f;
+		perception.mViewingDistance = 40f;
+		baron.gameObject.SetActive(true);
+		return baron;
+	}
+
+	static Vector2 ScreenPoint(Transform t) { return Camera.main.WorldToScreenPoint(t.position); }
+
+	[Fact]
+	public void TheBaronFightsToItsQuickTimeEventWhichAnEarlyTouchFailsAndAMashedGamepadWins()
+	{
+		TestGame.Start();
+		Arena();
+		QuickTimeEvent qte = QuickTimeEventRig();
+		enemyController baron = Baron(new Vector3(0, 1, 12));
+		Engine.Run(150);
+		Assert.False(string.IsNullOrEmpty(baron.AnimationController.PlayingAnimationId));
+
+		// A storm special stuns it; a hit while stunned brings it under its quick time event's health.
+		Hit(baron, 30, damageParams.kDamageFlagSpecialAttack | damageParams.kDamageFlagStormAttack);
+		Assert.Equal(enemyBaronController.AnimationIds.Stunned, baron.AnimationController.PlayingAnimationId);
+		Hit(baron, 30, damageParams.kDamageFlagNormalAttack);
+		Engine.Run(5);
+		Assert.Equal(40f, baron.Health);
+		Assert.Equal(0.1f, Time.timeScale);
+		Assert.True(TestGame.Shows("qte_button"));
+
+		// Touched while it appears: the event fails, time runs again and the baron gets its health back.
+		Input.SetTouches(new Touch { fingerId = 1, phase = TouchPhase.Began, position = ScreenPoint(qte.GetComponentInChildren<QuickTimeEventButton>().transform) });
+		Engine.Run(20);
+		Assert.Equal(1f, Time.timeScale);
+		Engine.Run(20);
+		Assert.Equal(100f, baron.Health);
+		Assert.False(qte.enabled);
+
+		// Brought down again with the gamepad on: the button is mashed and the baron dies.
+		Onslaught.Instance.Options.UseGamepad = true;
+		Hit(baron, 60, damageParams.kDamageFlagNormalAttack);
+		Engine.Run(30);
+		Assert.True(TestGame.Shows("TimeSlice"));
+		for (int i = 0; i < 40; i++) { Input.PressKey(KeyCode.A); Engine.Run(2); }
+		Engine.Run(20);
+		Assert.True(baron.IsDead);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void AFireBallBurnsTheBaronInItsPathAndABladeStormTheOneInItsCircleAndBothEnd()
+	{
+		TestGame.Start();
+		Arena();
+		enemyController inPath = Baron(new Vector3(0, 1, 10));
+		enemyController aside = Baron(new Vector3(6, 1, 0));
+		Engine.Run(5);
+
+		// A fire ball thrown down the z axis, as the baron's power attack throws it.
+		GameObject prefab = Engine.CreateInactive("FireBall");
+		prefab.AddComponent<SphereCollider>().isTrigger = true;
+		prefab.AddComponent<ParticleEmitter>();
+		prefab.AddComponent<fireBallController>();
+		GameObject ball = (GameObject)UnityEngine.Object.Instantiate(prefab, new Vector3(0, 1, 0), Quaternion.identity);
+		ball.SetActive(true);
+		fireBallController fireBall = ball.GetComponent<fireBallController>();
+		fireBall.Direction = Vector3.forward;
+		fireBall.Speed = 15f;
+		fireBall.DamageAmount = 20f;
+		Engine.Run(50);
+		Assert.Equal(80f, inPath.Health);
+		Assert.Equal(100f, aside.Health);
+		Assert.False(ball.GetComponent<ParticleEmitter>().emit);
+
+		// A blade storm let loose beside the other: it stuns that one only, then ends.
+		GameObject storm = Engine.CreateInactive("BladeStorm");
+		storm.transform.position = new Vector3(5, 1, 0);
+		ParticleSystem vortex = new GameObject("Vortex").AddComponent<ParticleSystem>();
+		vortex.transform.parent = storm.transform;
+		vortex.startLifetime = 0.5f;
+		bladeStormEffectController blades = storm.AddComponent<bladeStormEffectController>();
+		blades.AttackDamage = 30f;
+		storm.SetActive(true);
+		blades.Activate();
+		Engine.Run(60);
+		Assert.Equal(70f, aside.Health);
+		Assert.Equal(80f, inPath.Health);
+		Assert.Equal(enemyBaronController.AnimationIds.Stunned, aside.AnimationController.PlayingAnimationId);
+		Engine.Run(200);
+		Assert.False(storm.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
+}
