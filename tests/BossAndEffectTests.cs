@@ -8,7 +8,7 @@ public class BossAndEffectTests
 {
 	// The chapter the fights stand in: pathfinding, the chapter with the damage numbers' pool, the level, the player
 	// tagged "Player", the chapter camera's post effects.
-	static GameObject Arena()
+	static void Arena()
 	{
 		new GameObject("A*").AddComponent<AstarPath>();
 		GameObject text = Engine.CreateInactive("OnScreenText");
@@ -32,7 +32,6 @@ public class BossAndEffectTests
 		player.tag = "Player";
 		player.AddComponent<CharacterController>();
 		player.AddComponent<StandingPlayer>();
-		return player;
 	}
 
 	// A bone path under a root, made where missing.
