@@ -18,7 +18,7 @@ public static class FirstScene
 		GameObject root = Engine.CreateInactive("Onslaught");
 		root.AddComponent<onslaughtMain>();
 		root.AddComponent<gameOptions>();
-		root.AddComponent<PopUpManager>().mPopUps = new List<PopUpManager.PopUp>();
+		root.AddComponent<PopUpManager>().mPopUps = PopUps(Child("PopUps", root));
 		SplashScreenGUI splash = root.AddComponent<SplashScreenGUI>();
 		splash.mSplashScreenTexture = Resources.Load("SplashScreen", typeof(Texture2D)) as Texture2D;
 		splash.mUnityLogoTexture = Resources.Load("EngineLogo", typeof(Texture2D)) as Texture2D;
@@ -31,6 +31,7 @@ public static class FirstScene
 		GameObject camera = Child("Main Camera", root);
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
+		camera.AddComponent<CameraFollow>().enabled = false;
 		GameObject effects = Child("EffectsAudio", camera);
 		effects.AddComponent<AudioSource>();
 		effects.AddComponent<AudioManager>();
@@ -54,6 +55,30 @@ public static class FirstScene
 		root.SetActive(true);
 		gui.SetActive(true);
 		return root;
+	}
+
+	// The pop-ups the game asks for by name (PopUpManager.PopUpIds): each a picture in the middle of the screen that
+	// fades in, holds and fades out.
+	static List<PopUpManager.PopUp> PopUps(GameObject parent)
+	{
+		var popUps = new List<PopUpManager.PopUp>();
+		foreach (System.Reflection.FieldInfo id in typeof(PopUpManager.PopUpIds).GetFields())
+		{
+			string name = (string)id.GetValue(null);
+			GameObject go = Child(name, parent);
+			GuiTexture texture = go.AddComponent<GuiTexture>();
+			texture.mTexture = Resources.Load("PopUps/popup_" + name, typeof(Texture2D)) as Texture2D;
+			texture.mPosition = new Vector2((1366 - texture.mTexture.width) / 2, 120);
+			GuiAnimation animation = go.AddComponent<GuiAnimation>();
+			var show = new GuiAnimationClip { Name = "Show", mPositionX = new AnimationCurve(), mPositionY = new AnimationCurve(),
+				mRotation = new AnimationCurve(), mScaleX = new AnimationCurve(), mScaleY = new AnimationCurve(), mColorR = new AnimationCurve(),
+				mColorG = new AnimationCurve(), mColorB = new AnimationCurve(),
+				mColorA = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.25f, 1f), new Keyframe(1.75f, 1f), new Keyframe(2f, 0f)) };
+			animation.mAnimations = new List<GuiAnimationClip> { show };
+			var gui = new PopUpManager.PopUp.AnimatedGui { mTexture = texture, mAnimation = animation, mAnimationId = show.Name };
+			popUps.Add(new PopUpManager.PopUp { Name = name, mGuis = new List<PopUpManager.PopUp.AnimatedGui> { gui } });
+		}
+		return popUps;
 	}
 
 	static GameObject Child(string name, GameObject parent)

@@ -16,7 +16,7 @@ TEXTURES = {
 	# drawn centred at their own size
 	'FrontEnd/Concepts_01': (1000, 600), 'FrontEnd/Concepts_02': (1000, 600), 'FrontEnd/Concepts_03': (1000, 600),
 	'FrontEnd/p_gamepad_reconnect': (600, 200),
-	'FrontEnd/m_backplate': (670, 370), 'FrontEnd/p_backplate': (580, 200),
+	'FrontEnd/m_backplate': (670, 370), 'FrontEnd/p_backplate': (580, 200), 'FrontEnd/Message_box': (1030, 250),
 	'FrontEnd/m_backplate_horizontal': (880, 300), 'FrontEnd/m_backplate_vertical': (400, 740),
 	'FrontEnd/m_backplate_vertical_active': (400, 740),
 	'FrontEnd/m_game_areyousure': (550, 120), 'FrontEnd/m_game_quit_confirm': (550, 120), 'FrontEnd/m_game_delete_conf': (550, 120),
@@ -28,6 +28,10 @@ TEXTURES = {
 	# item pictures named by GUINAME in gamesettings, and the unlock-level badges of character customization
 	'FrontEnd/gui_amira_sword': (240, 240), 'FrontEnd/gui_cragmores_rage': (240, 240), 'FrontEnd/gui_amira_costume': (240, 240),
 }
+# the pop-ups of the first scene, one per name the game asks for (PopUpManager.PopUpIds)
+for popup in ['CheckPoint', 'LevelUp', 'NewWeapon', 'NewArmor'] + ['Special%s%s' % (boss, step) for boss in ('Baron', 'Bishop', 'Tombre', 'Frore')
+		for step in ('Unlock', 'LevelUp1', 'LevelUp2', 'LevelUp3')]:
+	TEXTURES['PopUps/popup_' + popup] = (600, 150)
 for chapter, regions in ((1, 3), (2, 4), (3, 3), (4, 3), (5, 2)):
 	for region in range(1, regions + 1):
 		TEXTURES['FrontEnd/m_chapter_%d_%d_slot' % (chapter, region)] = SLOT
