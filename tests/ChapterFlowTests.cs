@@ -125,11 +125,82 @@ public static class ChapterWorld
 
 public class ChapterFlowTests
 {
+	static void Dump(string file)
+	{
+		System.IO.File.WriteAllLines(file, ChapterWorld.Log.Concat(Application.LevelsRequested).Concat(Engine.Exceptions.Select(e => e.ToString())));
+	}
+
+	static string[] Controls() { return GUI.LastFrameControls.Select(c => c.Kind + ":" + c.StyleName + ":" + c.TextureName + (c.Focused ? "*" : "")).ToArray(); }
+
+	static readonly string[] Pause = { "Resume", "Main Menu", "Pause Options", "Help" };
+
+	[Fact]
+	public void PauseOpensResumeOptionsHelpAndMainMenuAfterItsConfirmation()
+	{
+		ChapterWorld.Start();
+		chapterBaseGUI hud = Onslaught.Instance.ActiveChapterGUI;
+		Assert.True(hud.enabled);
+		Press(KeyCode.Escape);
+		Assert.Equal(Pause, Buttons());
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(hud.enabled);
+		Press(KeyCode.A); // Resume
+		Assert.Empty(Buttons());
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(hud.enabled);
+
+		Press("Start");
+		Press(KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.A); // Options
+		Assert.Contains(GUI.LastFrameControls, c => c.Kind == "HorizontalSlider");
+		Press("Back");
+		Press(KeyCode.LeftArrow, KeyCode.A); // Help, from Resume to the left
+		Assert.True(Shows("HelpScreen1"));
+		Press("Back");
+		Assert.Equal(Pause, Buttons());
+		Press(KeyCode.RightArrow, KeyCode.A); // Main Menu asks first; No keeps the game
+		Assert.True(Shows("m_game_areyousure"));
+		Press("Back");
+		Assert.Equal(Pause, Buttons());
+		Press(KeyCode.RightArrow, KeyCode.A, KeyCode.RightArrow, KeyCode.A);
+		Assert.Equal(new[] { "Campaign", "Options", "Credits" }, Buttons());
+		Assert.Null(Onslaught.Instance.ActiveChapter);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact]
 	public void Explore()
 	{
 		ChapterWorld.Start();
 		ChapterWorld.Run(100);
-		System.IO.File.WriteAllLines("/tmp/flow.log", ChapterWorld.Log.Concat(Application.LevelsRequested).Concat(Engine.Exceptions.Select(e => e.ToString())).Concat(Buttons()));
+		var o = new List<string>();
+		o.Add("HUD " + Onslaught.Instance.ActiveChapterGUI.enabled + " ts " + Time.timeScale);
+		Input.PressKey(KeyCode.Escape); ChapterWorld.Run(3);
+		o.Add("after esc ts " + Time.timeScale + " " + string.Join(",", Controls()));
+		Input.PressKey(KeyCode.RightArrow); ChapterWorld.Run(3);
+		Input.PressKey(KeyCode.RightArrow); ChapterWorld.Run(3);
+		o.Add("right2 " + string.Join(",", Controls()));
+		Input.PressKey(KeyCode.A); ChapterWorld.Run(3);
+		o.Add("options " + string.Join(",", Controls()));
+		Input.PressButton("Back"); ChapterWorld.Run(3);
+		o.Add("back " + string.Join(",", Controls()));
+		Input.PressKey(KeyCode.RightArrow); ChapterWorld.Run(3);
+		Input.PressKey(KeyCode.A); ChapterWorld.Run(3);
+		o.Add("help " + string.Join(",", Controls()));
+		Input.PressButton("Back"); ChapterWorld.Run(3);
+		o.Add("back " + string.Join(",", Controls()));
+		Input.PressKey(KeyCode.LeftArrow); ChapterWorld.Run(3);
+		Input.PressKey(KeyCode.LeftArrow); ChapterWorld.Run(3);
+		Input.PressKey(KeyCode.A); ChapterWorld.Run(3);
+		o.Add("mainmenu " + string.Join(",", Controls()));
+		Input.PressButton("Back"); ChapterWorld.Run(3);
+		o.Add("no " + string.Join(",", Controls()));
+		Input.PressKey(KeyCode.A); ChapterWorld.Run(3);
+		Input.PressKey(KeyCode.RightArrow); ChapterWorld.Run(3);
+		Input.PressKey(KeyCode.A); ChapterWorld.Run(3);
+		o.Add("yes " + string.Join(",", Controls()) + " chapter " + (Onslaught.Instance.ActiveChapter != null));
+		Input.PressButton("Start"); ChapterWorld.Run(3);
+		o.Add("start " + string.Join(",", Controls()));
+		System.IO.File.WriteAllLines("/tmp/pause.txt", o);
+		Dump("/tmp/flow.log");
 	}
 }
