@@ -21,11 +21,13 @@ public static class ChapterWorld
 		sLevelsBuilt = 0;
 		sRegions = regions;
 		Application.RegisterLogCallback((text, stack, type) => Log.Add(type + ": " + text));
-		Press("Select");
+		TestGame.Press("Select");
 		Run(30);
 	}
 
 	static int sRegions;
+
+	public static void Press(params KeyCode[] keys) { foreach (KeyCode key in keys) { Input.PressKey(key); Run(3); } }
 
 	// Runs frames, building each scene the game asked for at the end of the frame that asked.
 	public static void Run(int frames)
@@ -104,6 +106,7 @@ public static class ChapterWorld
 	// A region's scene: its root (tag Region) with region and regionLoader, and the checkpoint manager with one checkpoint.
 	static void Region(string name)
 	{
+		int number = int.Parse(name.Substring(name.LastIndexOf('n') + 1));
 		GameObject region = Engine.CreateInactive(name);
 		region.tag = "Region";
 		region.AddComponent<region>();
@@ -112,7 +115,17 @@ public static class ChapterWorld
 		checkPoints.tag = "Check Point Manager";
 		checkPoints.AddComponent<checkPointManager>();
 		Child("CheckPoint1", checkPoints).AddComponent<checkPoint>().mSavePoint = true;
+		Trigger("RegionBarrier", region, new Vector3(0, 0, 30 * number)).AddComponent<loadRegionBarrier>();
+		Trigger("EndGame", region, new Vector3(0, 0, -30)).AddComponent<endGameTrigger>();
 		region.SetActive(true);
+	}
+
+	static GameObject Trigger(string name, GameObject parent, Vector3 at)
+	{
+		GameObject go = Child(name, parent);
+		go.transform.position = at;
+		go.AddComponent<BoxCollider>().isTrigger = true;
+		return go;
 	}
 
 	public static GameObject Child(string name, GameObject parent)
@@ -168,39 +181,51 @@ public class ChapterFlowTests
 	}
 
 	[Fact]
-	public void Explore()
+	public void RegionAndChapterCompletionMoveOnAndTheEndTriggerEndsTheGame()
 	{
-		ChapterWorld.Start();
-		ChapterWorld.Run(100);
-		var o = new List<string>();
-		o.Add("HUD " + Onslaught.Instance.ActiveChapterGUI.enabled + " ts " + Time.timeScale);
-		Input.PressKey(KeyCode.Escape); ChapterWorld.Run(3);
-		o.Add("after esc ts " + Time.timeScale + " " + string.Join(",", Controls()));
-		Input.PressKey(KeyCode.RightArrow); ChapterWorld.Run(3);
-		Input.PressKey(KeyCode.RightArrow); ChapterWorld.Run(3);
-		o.Add("right2 " + string.Join(",", Controls()));
-		Input.PressKey(KeyCode.A); ChapterWorld.Run(3);
-		o.Add("options " + string.Join(",", Controls()));
-		Input.PressButton("Back"); ChapterWorld.Run(3);
-		o.Add("back " + string.Join(",", Controls()));
-		Input.PressKey(KeyCode.RightArrow); ChapterWorld.Run(3);
-		Input.PressKey(KeyCode.A); ChapterWorld.Run(3);
-		o.Add("help " + string.Join(",", Controls()));
-		Input.PressButton("Back"); ChapterWorld.Run(3);
-		o.Add("back " + string.Join(",", Controls()));
-		Input.PressKey(KeyCode.LeftArrow); ChapterWorld.Run(3);
-		Input.PressKey(KeyCode.LeftArrow); ChapterWorld.Run(3);
-		Input.PressKey(KeyCode.A); ChapterWorld.Run(3);
-		o.Add("mainmenu " + string.Join(",", Controls()));
-		Input.PressButton("Back"); ChapterWorld.Run(3);
-		o.Add("no " + string.Join(",", Controls()));
-		Input.PressKey(KeyCode.A); ChapterWorld.Run(3);
-		Input.PressKey(KeyCode.RightArrow); ChapterWorld.Run(3);
-		Input.PressKey(KeyCode.A); ChapterWorld.Run(3);
-		o.Add("yes " + string.Join(",", Controls()) + " chapter " + (Onslaught.Instance.ActiveChapter != null));
-		Input.PressButton("Start"); ChapterWorld.Run(3);
-		o.Add("start " + string.Join(",", Controls()));
-		System.IO.File.WriteAllLines("/tmp/pause.txt", o);
-		Dump("/tmp/flow.log");
+		ChapterWorld.Start(2);
+		onslaughtMain main = Onslaught.Instance;
+		GameObject player = main.ActiveChapter.Player;
+		player.transform.position = new Vector3(0, 0, 30); // into the first region's barrier
+		ChapterWorld.Run(30);
+		Assert.Equal("chapter1_Region2", Application.LevelsRequested.Last());
+		Assert.Equal("chapter1_Region2", main.PersistentData.mCharacters[0].mRegion);
+		Assert.True(main.ActiveChapterGUI.enabled);
+
+		// The boss dies: its experience goes to the player, then the chapter completes (enemyController.cs:817-825).
+		player.GetComponent<amiraController>().ModifyExperience(150);
+		main.ActiveChapter.ChapterComplete();
+		ChapterWorld.Run(300);
+		Assert.Equal(new[] { "Continue" }, Buttons());
+		Assert.True(Shows("m_backplate_horizontal"));
+		Assert.Contains(GUI.LastFrameControls, c => c.StyleName == "LastSaveText" && c.Text == "2"); // the level reached
+		Assert.Contains(GUI.LastFrameControls, c => c.StyleName == "Crest Amira");
+		Assert.Equal(1, main.GetChapterCompleteCount());
+		ChapterWorld.Press(KeyCode.A); // Continue
+		Assert.Equal(new[] { "chapter2", "chapter2_Region1" }, Application.LevelsRequested.Skip(3));
+		Assert.Equal("chapter2_Region1", main.PersistentData.mCharacters[0].mRegion);
+
+		main.ActiveChapter.Player.transform.position = new Vector3(0, 0, -30); // into the end of the game
+		ChapterWorld.Run(10);
+		Assert.True(Shows("ComingSoonScreen_03"));
+		Assert.False(main.ActiveChapterGUI.enabled);
+		ChapterWorld.Run(250);
+		Assert.Equal(new[] { "Main Menu" }, Buttons());
+		ChapterWorld.Press(KeyCode.A);
+		Assert.True(Shows("m_chapter_2_1_slot"));
+		Assert.Empty(Engine.Exceptions);
+
+		// The last chapter unlocks Cragmore's Rage (chapterBase.cs:454-469): its screen shows it, Continue goes to the credits.
+		ChapterWorld.Start(1);
+		main = Onslaught.Instance;
+		main.StartCoroutine(main.LoadChapter("chapter5"));
+		ChapterWorld.Run(30);
+		main.ActiveChapter.ChapterComplete();
+		ChapterWorld.Run(300);
+		Assert.Equal(new[] { "Continue", "View Unlocked Items", "Equip" }, Buttons());
+		Assert.True(Shows("gui_cragmores_rage"));
+		ChapterWorld.Press(KeyCode.A);
+		Assert.True(Shows("CreditsScreen"));
+		Assert.Empty(Engine.Exceptions);
 	}
 }
