@@ -10,22 +10,18 @@ using static TestGame;
 // engine would load it, on top of the first scene.
 public static class ChapterWorld
 {
-	public static readonly List<string> Log = new List<string>();
-	static int sLevelsBuilt;
+	static int sLevelsBuilt, sRegions;
 
-	// The first scene to its main menu, then Campaign with no save: chapter 1 is asked for and played to its first region.
-	public static void Start(int regions = 2)
+	// The first scene to its main menu, then Campaign with no save: chapter 1 (of as many regions as asked; each chapter
+	// loaded then has as many) is asked for and played to its first region.
+	public static void Start(int regions)
 	{
 		TestGame.Start();
-		Log.Clear();
 		sLevelsBuilt = 0;
 		sRegions = regions;
-		Application.RegisterLogCallback((text, stack, type) => Log.Add(type + ": " + text));
 		TestGame.Press("Select");
 		Run(30);
 	}
-
-	static int sRegions;
 
 	public static void Press(params KeyCode[] keys) { foreach (KeyCode key in keys) { Input.PressKey(key); Run(3); } }
 
@@ -103,7 +99,8 @@ public static class ChapterWorld
 		return player;
 	}
 
-	// A region's scene: its root (tag Region) with region and regionLoader, and the checkpoint manager with one checkpoint.
+	// A region's scene: its root (tag Region) with region and regionLoader, the checkpoint manager with a save point where
+	// the region starts and a checkpoint ahead, a locked gate behind, the barrier to the next region and the end of the game.
 	static void Region(string name)
 	{
 		int number = int.Parse(name.Substring(name.LastIndexOf('n') + 1));
@@ -115,6 +112,11 @@ public static class ChapterWorld
 		checkPoints.tag = "Check Point Manager";
 		checkPoints.AddComponent<checkPointManager>();
 		Child("CheckPoint1", checkPoints).AddComponent<checkPoint>().mSavePoint = true;
+		Trigger("CheckPoint2", checkPoints, new Vector3(0, 0, 15)).AddComponent<checkPoint>();
+		FortGateController gate = Trigger("FortGate", region, new Vector3(0, 0, -15)).AddComponent<FortGateController>();
+		gate.requiredInventoryItem = InventoryManager.Item.kGateKeyC2R3;
+		gate.promptForKey = true;
+		gate.affectedObjects = new AnimatableObject[0];
 		Trigger("RegionBarrier", region, new Vector3(0, 0, 30 * number)).AddComponent<loadRegionBarrier>();
 		Trigger("EndGame", region, new Vector3(0, 0, -30)).AddComponent<endGameTrigger>();
 		region.SetActive(true);
@@ -138,19 +140,12 @@ public static class ChapterWorld
 
 public class ChapterFlowTests
 {
-	static void Dump(string file)
-	{
-		System.IO.File.WriteAllLines(file, ChapterWorld.Log.Concat(Application.LevelsRequested).Concat(Engine.Exceptions.Select(e => e.ToString())));
-	}
-
-	static string[] Controls() { return GUI.LastFrameControls.Select(c => c.Kind + ":" + c.StyleName + ":" + c.TextureName + (c.Focused ? "*" : "")).ToArray(); }
-
 	static readonly string[] Pause = { "Resume", "Main Menu", "Pause Options", "Help" };
 
 	[Fact]
 	public void PauseOpensResumeOptionsHelpAndMainMenuAfterItsConfirmation()
 	{
-		ChapterWorld.Start();
+		ChapterWorld.Start(1);
 		chapterBaseGUI hud = Onslaught.Instance.ActiveChapterGUI;
 		Assert.True(hud.enabled);
 		Press(KeyCode.Escape);
@@ -226,6 +221,32 @@ public class ChapterFlowTests
 		Assert.True(Shows("gui_cragmores_rage"));
 		ChapterWorld.Press(KeyCode.A);
 		Assert.True(Shows("CreditsScreen"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void PopUpsAndMessagesShowAndPopUpsLowerTheMusic()
+	{
+		ChapterWorld.Start(1);
+		GameObject player = Onslaught.Instance.ActiveChapter.Player;
+		AudioSource music = GameObject.Find("Music").GetComponent<AudioSource>();
+		float volume = music.volume;
+		player.transform.position = new Vector3(0, 0, 15); // the checkpoint ahead
+		ChapterWorld.Run(10);
+		Assert.True(Shows("popup_CheckPoint"));
+		Assert.Equal(0.4f * volume, music.volume, 4);
+		ChapterWorld.Run(100);
+		Assert.False(Shows("popup_CheckPoint"));
+		Assert.Equal(volume, music.volume, 4);
+
+		player.transform.position = new Vector3(0, 0, -15); // the gate, with no key
+		ChapterWorld.Run(3);
+		Assert.True(Shows("Message_box"));
+		Assert.Contains(GUI.LastFrameControls, c => c.Text == "Collect the key to gain access");
+		Assert.Equal(0f, Time.timeScale);
+		ChapterWorld.Press(KeyCode.A);
+		Assert.False(Shows("Message_box"));
+		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(Engine.Exceptions);
 	}
 }
