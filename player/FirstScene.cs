@@ -70,9 +70,9 @@ public static class FirstScene
 			texture.mTexture = Resources.Load("PopUps/popup_" + name, typeof(Texture2D)) as Texture2D;
 			texture.mPosition = new Vector2((1366 - texture.mTexture.width) / 2, 120);
 			GuiAnimation animation = go.AddComponent<GuiAnimation>();
-			var show = new GuiAnimationClip { Name = "Show", mPositionX = new AnimationCurve(), mPositionY = new AnimationCurve(),
-				mRotation = new AnimationCurve(), mScaleX = new AnimationCurve(), mScaleY = new AnimationCurve(), mColorR = new AnimationCurve(),
-				mColorG = new AnimationCurve(), mColorB = new AnimationCurve(),
+			AnimationCurve none = new AnimationCurve();
+			var show = new GuiAnimationClip { Name = "Show", mPositionX = none, mPositionY = none, mRotation = none, mScaleX = none,
+				mScaleY = none, mColorR = none, mColorG = none, mColorB = none,
 				mColorA = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.25f, 1f), new Keyframe(1.75f, 1f), new Keyframe(2f, 0f)) };
 			animation.mAnimations = new List<GuiAnimationClip> { show };
 			var gui = new PopUpManager.PopUp.AnimatedGui { mTexture = texture, mAnimation = animation, mAnimationId = show.Name };
