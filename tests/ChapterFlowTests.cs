@@ -73,8 +73,9 @@ public static class ChapterWorld
 		chapterScript.Player = Player(chapter);
 	}
 
-	// The player as the chapter's instantiator makes her once the chapter is loaded, as her prefab holds her: the model child named as she is, with the pelvis and camera attach points and
-	// an Animation holding a clip for each of her animation ids.
+	// The player, made once the chapter has woken as its instantiator makes her (ActorInstantiatorController), as her
+	// prefab holds her: the model child named as she is, with the pelvis and camera attach points and an Animation holding
+	// a clip for each of her animation ids.
 	static GameObject Player(GameObject chapter)
 	{
 		GameObject player = Child("Amira", chapter);
@@ -130,7 +131,7 @@ public static class ChapterWorld
 		return go;
 	}
 
-	public static GameObject Child(string name, GameObject parent)
+	static GameObject Child(string name, GameObject parent)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
