@@ -27,7 +27,8 @@ public class EnemyFightTests
 		foreach (Type type in components.Concat(new[] { typeof(enemyController), typeof(enemyGroundController), typeof(enemyAirController) }))
 			foreach (string clip in (IEnumerable<string>)clipNames.Invoke(null, new object[] { type })) animation.AddClip(new AnimationClip(clip, 1f), clip);
 		model.AddComponent<AnimationController>();
-		foreach (Type type in new[] { typeof(CharacterController), typeof(Seeker), typeof(AudioSource), typeof(AudioManager), typeof(EffectManager), typeof(EnemyBuffEffectController), typeof(characterStats) }.Concat(components))
+		root.AddComponent<CharacterController>().center = Vector3.up;
+		foreach (Type type in new[] { typeof(Seeker), typeof(AudioSource), typeof(AudioManager), typeof(EffectManager), typeof(EnemyBuffEffectController), typeof(characterStats) }.Concat(components))
 			root.AddComponent(type);
 		enemyController enemy = root.GetComponent<enemyController>();
 		enemy.mHeadLocation = "Head";
@@ -42,8 +43,34 @@ public class EnemyFightTests
 		return root;
 	}
 
+	// A nomad soldier with its spear in its hand, a trigger its attack clips switch on between their damage events.
+	static GameObject Soldier()
+	{
+		GameObject prefab = Prefab("NomadSoldier", typeof(NomadSoldierController), typeof(NomadSoldierAIController));
+		GameObject model = prefab.transform.GetChild(0).gameObject;
+		model.AddComponent<NomadSoldierEventHandler>();
+		foreach (AnimationState state in model.GetComponent<Animation>())
+			if (state.name.StartsWith("ATTACK"))
+			{
+				state.clip.AddEvent(new AnimationEvent { time = 0.3f, functionName = "OnDamageStartEvent" });
+				state.clip.AddEvent(new AnimationEvent { time = 0.6f, functionName = "OnDamageEndEvent" });
+			}
+		new GameObject("Hand").transform.parent = model.transform;
+		GameObject spear = new GameObject("Spear");
+		spear.transform.parent = prefab.transform;
+		BoxCollider blade = spear.AddComponent<BoxCollider>();
+		blade.isTrigger = true;
+		blade.size = new Vector3(0.3f, 0.3f, 4f);
+		blade.center = new Vector3(0, 1, 1.5f);
+		WeaponController weapon = spear.AddComponent<WeaponController>();
+		weapon.mOwnerTransform = prefab.transform;
+		weapon.mAttachPointName = "Hand";
+		return prefab;
+	}
+
 	// What a chapter's scene holds around its enemies: the pools the enemies' hit numbers come from, the chapter
-	// (tagged "Chapter", with its loader) and its prefab list, and the player, tagged "Player", idle on the floor.
+	// (tagged "Chapter", with its loader) and its prefab list, and the player, tagged "Player", idle on the floor,
+	// with what takes the enemies' blows.
 	static GameObject Chapter(params GameObject[] prefabs)
 	{
 		new GameObject("A*").AddComponent<AstarPath>();
@@ -63,8 +90,16 @@ public class EnemyFightTests
 		GameObject player = stats.gameObject;
 		player.tag = "Player";
 		player.layer = LayerMask.NameToLayer("Player");
-		player.AddComponent<CharacterController>();
+		player.AddComponent<CharacterController>().center = Vector3.up;
 		player.AddComponent<StandingPlayer>();
+		player.AddComponent<DamageTaker>().Taken = new List<damageParams>();
+		// Her damage trigger, as amiraController makes it.
+		GameObject body = new GameObject("AmiraCLDR");
+		body.tag = "Player";
+		body.transform.parent = player.transform;
+		body.transform.localPosition = Vector3.up;
+		body.AddComponent<CapsuleCollider>().isTrigger = true;
+		body.AddComponent<Rigidbody>().isKinematic = true;
 		GameObject list = Engine.CreateInactive("Prefabs");
 		PrefabManager manager = ScriptableObject.CreateInstance<PrefabManager>();
 		foreach (GameObject prefab in prefabs) manager.Add(prefab);
@@ -75,11 +110,11 @@ public class EnemyFightTests
 	}
 
 	// The player's weak swing from the ground as amiraController sends it.
-	static void Swing(GameObject enemy, GameObject player, float damage)
+	static void Swing(GameObject enemy, GameObject player, float damage, uint flags = damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagLeftAttack)
 	{
 		damageParams hit = new damageParams();
 		hit.mDamageAmount = damage;
-		hit.mDamageFlags = damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagGroundAttack | damageParams.kDamageFlagLeftAttack;
+		hit.mDamageFlags = flags | damageParams.kDamageFlagGroundAttack;
 		hit.mDamageDirection = (enemy.transform.position - player.transform.position).normalized;
 		enemy.SendMessage("DamageMessage", hit);
 	}
@@ -157,4 +192,120 @@ public class EnemyFightTests
 		Assert.Equal(0, manager.GetSpawnedEnemies(enemyController.EnemyType.Weak).Count);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void AGroundEnemyPerceivesApproachesAttacksIsHitKnockedDownAndDiesThroughItsTree()
+	{
+		TestGame.Start();
+		sPrefabs = Engine.CreateInactive("Prefab assets").transform;
+		GameObject player = Chapter(Soldier());
+		List<damageParams> taken = player.GetComponent<DamageTaker>().Taken;
+
+		// Two soldiers of a squad, spawned by the chapter's loader facing the player 12 units off.
+		GameObject squadGo = new GameObject("Squad");
+		enemySquadController squad = squadGo.AddComponent<enemySquadController>();
+		squad.mWeakAttackMax = 1;
+		chapterBaseLoader loader = Onslaught.Instance.ActiveChapter.GetComponent<chapterBaseLoader>();
+		var soldiers = new[] { 2f, -2f }.Select(x => loader.SpawnEnemy("NomadSoldier", new Vector3(x, 0, 12), Quaternion.LookRotation(Vector3.back)).GetComponent<enemyController>()).ToArray();
+		foreach (enemyController soldier in soldiers)
+		{
+			soldier.JoinSquad(squadGo);
+			soldier.AI.SetTarget(player);
+		}
+		// The actions the soldiers' trees enter, as their controllers trace them.
+		var entered = new HashSet<string>();
+		Application.RegisterLogCallback((line, stack, type) => { if (line.StartsWith("Entering behavior : ")) entered.Add(line.Substring(20)); });
+		foreach (enemyController soldier in soldiers) soldier.GetComponent<BehaviorTreeController>().mDebug = true;
+		var played = soldiers.Select(e => new HashSet<string>()).ToArray();
+		Action<int> run = frames =>
+		{
+			for (int f = 0; f < frames; f++)
+			{
+				Engine.Step();
+				for (int i = 0; i < soldiers.Length; i++) played[i].Add(soldiers[i].AnimationController.PlayingAnimationId);
+			}
+		};
+		run(600);
+
+		// Both saw her and ran up to her; the squad lets one attack at a time, so they took turns at close range,
+		// the spears' blows reaching her, while the other took its place in the engage ring around her.
+		Assert.All(soldiers, e => Assert.True(e.GetComponent<PerceptionController>().Knowledge.TargetDetected));
+		Assert.All(played, p => Assert.Contains("RUN", p));
+		Assert.Subset(entered, new HashSet<string> { "NomadSoldierApproachTargetAction", "ApproachAndAttackAction", "NomadSoldierGetIntoEngageFormationAction" });
+		Assert.Contains(soldiers, e => e.GetDistanceToTarget() < 2f);
+		Assert.NotEmpty(taken);
+		Assert.All(taken, d => Assert.Equal(damageParams.kDamageFlagNormalAttack, d.mDamageFlags));
+
+		// Her swings: a weak one from the left is taken with the left hit reaction, a strong one knocks the
+		// soldier off his feet, and once his health is gone he dies on the ground.
+		enemyController target = soldiers[0];
+		Swing(target.gameObject, player, 10f, damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagLeftAttack);
+		run(3);
+		Assert.Equal("TAKEDAMAGE_L", target.AnimationController.PlayingAnimationId);
+		Assert.Equal(90f, target.Health);
+		run(90);
+		Swing(target.gameObject, player, 10f, damageParams.kDamageFlagStrongAttack);
+		run(3);
+		Assert.Equal("KNOCKDOWN_AIRFLOP", target.AnimationController.PlayingAnimationId);
+		run(200);
+		Swing(target.gameObject, player, 100f, damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagLeftAttack);
+		run(200);
+		Assert.True(target.IsDead);
+		Assert.Contains("KNOCKDOWN_GROUND_DEATH", played[0]);
+		Assert.Subset(entered, new HashSet<string> { "NomadSoldierHitAction", "NomadSoldierDeathAction" });
+		Application.RegisterLogCallback(null);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void TheCommanderBuffsASoldierOfItsSquadWhoseBlowsThenHitHarder()
+	{
+		TestGame.Start();
+		sPrefabs = Engine.CreateInactive("Prefab assets").transform;
+		GameObject commander = Prefab("Commander", typeof(enemyCommanderController), typeof(enemyCommanderAIController));
+		// Its spell lasts two and a half seconds and leaves from the bone at the end of its rig's arm.
+		commander.transform.GetChild(0).GetComponent<Animation>().AddClip(new AnimationClip("MAGIC_CAST", 2.5f), "MAGIC_CAST");
+		Transform bone = commander.transform.GetChild(0);
+		foreach (string name in enemyCommanderController.BoneNames.BuffEffect.Split('/').Skip(1))
+		{
+			Transform child = new GameObject(name).transform;
+			child.parent = bone;
+			bone = child;
+		}
+		GameObject player = Chapter(Soldier(), commander);
+		List<damageParams> taken = player.GetComponent<DamageTaker>().Taken;
+		// The main camera looks at the fight from behind her (the commander buffs only allies on screen).
+		Camera.main.transform.position = new Vector3(0, 3, -8);
+
+		// A soldier and the commander of one squad, spawned by the chapter's loader facing the player.
+		GameObject squadGo = new GameObject("Squad");
+		squadGo.AddComponent<enemySquadController>();
+		chapterBaseLoader loader = Onslaught.Instance.ActiveChapter.GetComponent<chapterBaseLoader>();
+		enemyController soldier = loader.SpawnEnemy("NomadSoldier", new Vector3(-2, 0, 12), Quaternion.LookRotation(Vector3.back)).GetComponent<enemyController>();
+		enemyController leader = loader.SpawnEnemy("Commander", new Vector3(3, 0, 9), Quaternion.LookRotation(Vector3.back)).GetComponent<enemyController>();
+		foreach (enemyController e in new[] { soldier, leader })
+		{
+			e.JoinSquad(squadGo);
+			e.AI.SetTarget(player);
+		}
+		int frames = 0;
+		while (!soldier.HasAttackBuff && !soldier.HasArmorBuff && frames++ < 600) Engine.Step();
+
+		// The commander casts its spell on the soldier; its blows then carry one and a half times its damage (5).
+		Assert.Equal("MAGIC_CAST", leader.AnimationController.PlayingAnimationId);
+		Assert.True(soldier.HasAttackBuff);
+		Assert.False(leader.HasAttackBuff);
+		taken.Clear();
+		Engine.Run(300);
+		Assert.NotEmpty(taken);
+		Assert.All(taken, d => Assert.Equal(7.5f, d.mDamageAmount));
+		Assert.Empty(Engine.Exceptions);
+	}
+}
+
+// What takes the enemies' blows on the player: the DamageMessage their weapons send.
+public class DamageTaker : MonoBehaviour
+{
+	public List<damageParams> Taken;
+	void DamageMessage(damageParams damage) { Taken.Add(damage); }
 }
