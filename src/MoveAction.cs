@@ -77,7 +77,7 @@ public class MoveAction : BaseAction
         float speed = 0;
         bool running = false;
         bool windpush = false;
-        if (mCameraScript.CameraType == CameraFollow.eCameraType.kArena)
+        if (mCameraScript.CameraType == CameraFollow.eCameraType.kNormal || mCameraScript.CameraType == CameraFollow.eCameraType.kArena)
         {
             mController.FaceDirection(mDirection);
             // Speed scales with the remaining offset and is capped at the run speed. For example,
@@ -119,7 +119,7 @@ public class MoveAction : BaseAction
         }
         else
         {
-            // Outside cutscene and arena cameras, the boss position must exist. The angle between
+            // In a boss battle the boss position must exist. The angle between
             // mDirection and the line to the boss picks forward, strafe or backward movement.
             Vector3 bishopToPlayer = Onslaught.Instance.ActiveChapter.Boss.transform.position - mController.transform.position;
             float angle = Vector3.Angle(bishopToPlayer.normalized, mDirection);

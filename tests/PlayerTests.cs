@@ -1,0 +1,216 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// A chapter's scene as its file would hold it, built on the first scene after Campaign asked for chapter1: the root
+// (tag Chapter) with chapterBase, its loader and children (the HUD, the actor instantiator that spawns the player and
+// her sword from their prefabs), the pools; and, when the loader asks for it, the region with its checkpoints.
+static class PlayerScene
+{
+	// Prefabs sit under an inactive holder, out of the scene, as assets do: their clones wake when instantiated.
+	static GameObject sPrefabs;
+
+	public static GameObject Prefab(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = sPrefabs.transform;
+		return go;
+	}
+
+	public static GameObject Child(string name, GameObject parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// A clip for each name, with the events its handler takes: an attack opens the sword's damage window, then its
+	// combo window (an interrupt of equal priority).
+	static void AddClips(Animation animation, IEnumerable<string> names, float length)
+	{
+		foreach (string name in names)
+		{
+			AnimationClip clip = new AnimationClip(name, name == "DEATH" ? 1f : length);
+			if (name.StartsWith("ATTACK"))
+			{
+				clip.AddEvent(new AnimationEvent { time = 0.1f, functionName = "OnDamageStartEvent" });
+				clip.AddEvent(new AnimationEvent { time = 0.25f, functionName = "OnDamageEndEvent" });
+				clip.AddEvent(new AnimationEvent { time = 0.3f, functionName = "OnInterruptableStartEvent", intParameter = (int)BaseAction.eInterruptType.kEqual });
+				clip.AddEvent(new AnimationEvent { time = 0.55f, functionName = "OnInterruptableEndEvent" });
+			}
+			animation.AddClip(clip, name);
+		}
+	}
+
+	static IEnumerable<string> Names(System.Type holder)
+	{
+		return holder.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(null)).Distinct();
+	}
+
+	// Amira's prefab: the components amiraController reads, the model child (named as the prefab) with its rig, the
+	// camera attach point, the Animation with her clips, and the handler of their events.
+	static void Amira()
+	{
+		GameObject amira = Prefab("Amira_Costume2");
+		amira.AddComponent<CharacterController>();
+		amira.AddComponent<AudioSource>();
+		amira.AddComponent<AudioManager>();
+		amira.AddComponent<EffectManager>();
+		amira.AddComponent<characterStats>();
+		amira.AddComponent<InventoryManager>();
+		amira.AddComponent<amiraController>().mPelvisAttachPointName = "A:CATRigHub001_A";
+		GameObject model = Child("Amira_Costume2", amira);
+		GameObject bone = model;
+		foreach (string name in amiraController.BoneNames.WeaponAttach.Split('/')) bone = Child(name, bone);
+		bone.transform.localPosition = new Vector3(0f, 1f, 0.8f);
+		Child(amiraController.BoneNames.CameraAttach, model);
+		AddClips(model.AddComponent<Animation>(), Names(typeof(amiraController.AnimationIds)), 0.7f);
+		model.AddComponent<AnimationController>();
+		model.AddComponent<AmiraEventHandler>();
+
+		// Her sword: the weapon's trigger, a reach in front of the hand, and its trail manager.
+		GameObject sword = Prefab("Amira_Sword_02");
+		BoxCollider blade = sword.AddComponent<BoxCollider>();
+		blade.isTrigger = true;
+		blade.center = new Vector3(0f, 0f, 0.6f);
+		blade.size = new Vector3(0.3f, 0.3f, 1.2f);
+		sword.AddComponent<WeaponController>();
+		Child("Trails", sword).AddComponent<WeaponTrailManager>().trailPrefabs = new List<GameObject>();
+		Onslaught.Instance.ResourceManager.AddResource(amira);
+		Onslaught.Instance.ResourceManager.AddResource(sword);
+	}
+
+	static PoolManager.PoolRecord Pool(GameObject prefab, int count) { return new PoolManager.PoolRecord { prefab = prefab, maxCount = count }; }
+
+	static GameObject PickupPrefab(string name, Pickup.ePickupType type)
+	{
+		GameObject go = Prefab(name);
+		go.AddComponent<Pickup>().PickupType = type;
+		return go;
+	}
+
+	// The first scene after Campaign, the chapter's scene, and its region once asked for: the player stands at
+	// CheckPoint1 with the HUD on.
+	public static amiraController Build()
+	{
+		TestGame.Start();
+		TestGame.Press("Select");
+		sPrefabs = Engine.CreateInactive("Prefabs");
+		// chapterBase turns on the camera follow script that the first scene's camera holds.
+		Camera.main.gameObject.AddComponent<CameraFollow>().enabled = false;
+		new GameObject("A*").AddComponent<AstarPath>();
+		Amira();
+
+		GameObject text = Prefab("OnScreenText");
+		text.AddComponent<TextMesh>();
+		text.AddComponent<MeshRenderer>();
+		text.AddComponent<OnScreenFont>();
+		GameObject pools = Engine.CreateInactive("PoolManager");
+		pools.tag = "PoolManager";
+		pools.AddComponent<PoolManager>().poolRecords = new List<PoolManager.PoolRecord>
+		{
+			Pool(text, 8), Pool(PickupPrefab("HealthPickup", Pickup.ePickupType.kHealth), 4), Pool(PickupPrefab("ManaPickup", Pickup.ePickupType.kMana), 4),
+		};
+		pools.SetActive(true);
+
+		GameObject chapter = Engine.CreateInactive("chapter1");
+		chapter.tag = "Chapter";
+		chapterBase chapterScript = chapter.AddComponent<chapterBase>();
+		chapterBaseLoader loader = chapter.AddComponent<chapterBaseLoader>();
+		loader.mRegionDesc = new List<chapterBaseLoader.RegionDesc> { new chapterBaseLoader.RegionDesc() };
+		loader.mScriptsToEnableAfterLoad = new MonoBehaviour[0];
+		GameObject hud = Child("HUD", chapter);
+		hud.tag = "HUD";
+		chapterBaseGUI gui = hud.AddComponent<chapterBaseGUI>();
+		gui.mParent = chapterScript;
+		gui.enabled = false;
+		GameObject actors = Child("Actors", chapter);
+		actors.AddComponent<ActorInstantiatorController>().mInstantiateList = new[] { new ActorInstantiatorController.InstantiateEntry { mId = ActorInstantiatorController.InstantiateIds.Amira, Parent = actors.transform } };
+		chapter.SetActive(true);
+		for (int i = 0; i < 20 && !Application.LevelsRequested.Contains("chapter1_region1"); i++) Engine.Run(1);
+
+		// The region's scene, as LoadLevelAsync would bring it in.
+		GameObject region = Engine.CreateInactive("chapter1_Region1");
+		region.tag = "Region";
+		region.AddComponent<region>();
+		region.AddComponent<regionLoader>();
+		GameObject checkPoints = Child("CheckPointManager", region);
+		checkPoints.tag = "Check Point Manager";
+		checkPoints.AddComponent<checkPointManager>();
+		GameObject first = Child("CheckPoint1", checkPoints);
+		first.AddComponent<BoxCollider>().isTrigger = true;
+		first.AddComponent<checkPoint>().mSavePoint = true;
+		region.SetActive(true);
+		Engine.Run(10);
+		return Onslaught.Instance.ActiveChapter.Player.GetComponent<amiraController>();
+	}
+
+	// A touch on the middle of a HUD control as it is drawn (its texture's pixel rectangle), held for a frame.
+	public static void Tap(string control, float dx = 0f)
+	{
+		Rect r = GameObject.Find(control + "NormalTexture").GetComponent<GUITexture>().pixelInset;
+		Input.SetTouches(new Touch { position = new Vector2(r.center.x + dx * r.width, r.center.y), phase = TouchPhase.Began });
+		Engine.Run(1);
+		Input.SetTouches();
+		Engine.Run(1);
+	}
+}
+
+public class PlayerTests
+{
+	static string Errors() { return string.Join("\n", Engine.Exceptions.Select(e => e.ToString()).Distinct()); }
+	static string Playing(amiraController amira) { return amira.AnimationController.PlayingAnimationId; }
+
+	[Fact]
+	public void HudTouchesAndKeysMoveThePlayerAndStartHerAttacksCombosEvadeAndSpecial()
+	{
+		amiraController amira = PlayerScene.Build();
+		Assert.True(Onslaught.Instance.ActiveChapterGUI.enabled);
+		Assert.True(amira.IsIdle);
+
+		// The right arrow held moves her to the camera's right, walking, then running.
+		Vector3 start = amira.transform.position;
+		Input.SetKey(KeyCode.RightArrow, true);
+		Engine.Run(30);
+		Assert.True(amira.IsRunning, Playing(amira));
+		Input.SetKey(KeyCode.RightArrow, false);
+		Vector3 moved = amira.transform.position - start;
+		Assert.True(Vector3.Dot(moved, Camera.main.transform.right) > 1f, moved.ToString());
+		Engine.Run(30);
+		Assert.True(amira.IsIdle, Playing(amira));
+
+		// The attack button starts a swing; a tap in its combo window chains the next; the strong attack key the one after.
+		PlayerScene.Tap("WeakAttackButton");
+		Assert.Equal("ATTACK_FORWARD_BRANCH_WEAK_A", Playing(amira));
+		Engine.Run(13);
+		PlayerScene.Tap("WeakAttackButton");
+		Assert.Equal("ATTACK_FORWARD_BRANCH_WEAK_B", Playing(amira));
+		Engine.Run(13);
+		Input.SetButton("StrAttack", true);
+		Engine.Run(1);
+		Input.SetButton("StrAttack", false);
+		Engine.Run(3);
+		Assert.Equal("ATTACK_FORWARD_BRANCH_WEAK_F", Playing(amira));
+		Engine.Run(40);
+		Assert.True(amira.IsIdle, Playing(amira));
+
+		// Three quick taps on the right of the move pad: the last two make an evade.
+		PlayerScene.Tap("DPad", 0.4f);
+		PlayerScene.Tap("DPad", 0.4f);
+		PlayerScene.Tap("DPad", 0.4f);
+		Assert.Equal("EVADE_FORWARD_2", Playing(amira));
+		Engine.Run(40);
+
+		// With a full bar (four mana pickups' worth) the power sword opens the specials, and the first casts the blade storm.
+		amira.SendMessage("ModifyManaMessage", amiraController.kMaxMana);
+		Engine.Run(2);
+		PlayerScene.Tap("PowerSwordButton");
+		Engine.Run(30);
+		PlayerScene.Tap("TornadoSpecial");
+		Assert.Equal("BLADESTORM", Playing(amira));
+		Assert.Equal(0f, amira.Mana);
+		Assert.Equal("", Errors());
+	}
+}
