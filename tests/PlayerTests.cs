@@ -54,7 +54,7 @@ static class PlayerScene
 	static void Amira()
 	{
 		GameObject amira = Prefab("Amira_Costume2");
-		amira.AddComponent<CharacterController>();
+		amira.AddComponent<CharacterController>().center = Vector3.up;
 		amira.AddComponent<AudioSource>();
 		amira.AddComponent<AudioManager>();
 		amira.AddComponent<EffectManager>();
@@ -64,7 +64,8 @@ static class PlayerScene
 		GameObject model = Child("Amira_Costume2", amira);
 		GameObject bone = model;
 		foreach (string name in amiraController.BoneNames.WeaponAttach.Split('/')) bone = Child(name, bone);
-		bone.transform.localPosition = new Vector3(0f, 1f, 0.8f);
+		bone.transform.localPosition = new Vector3(0f, 0f, 0.8f);
+		model.transform.Find("A:Dummy_Compensator/A:CATRigHub001_A").localPosition = Vector3.up;
 		Child(amiraController.BoneNames.CameraAttach, model);
 		AddClips(model.AddComponent<Animation>(), Names(typeof(amiraController.AnimationIds)), 0.7f);
 		model.AddComponent<AnimationController>();
@@ -74,8 +75,8 @@ static class PlayerScene
 		GameObject sword = Prefab("Amira_Sword_02");
 		BoxCollider blade = sword.AddComponent<BoxCollider>();
 		blade.isTrigger = true;
-		blade.center = new Vector3(0f, 0f, 0.6f);
-		blade.size = new Vector3(0.3f, 0.3f, 1.2f);
+		blade.center = new Vector3(0f, 0f, 1f);
+		blade.size = new Vector3(0.3f, 0.3f, 2f);
 		sword.AddComponent<WeaponController>();
 		Child("Trails", sword).AddComponent<WeaponTrailManager>().trailPrefabs = new List<GameObject>();
 		Onslaught.Instance.ResourceManager.AddResource(amira);
@@ -136,6 +137,11 @@ static class PlayerScene
 		region.tag = "Region";
 		region.AddComponent<region>();
 		region.AddComponent<regionLoader>();
+		// Its ground, around the start.
+		GameObject ground = Child("Ground", region);
+		ground.layer = LayerMask.NameToLayer("Floor");
+		ground.AddComponent<BoxCollider>().size = new Vector3(8f, 1f, 8f);
+		ground.transform.localPosition = new Vector3(0f, -0.5f, 0f);
 		GameObject checkPoints = Child("CheckPointManager", region);
 		checkPoints.tag = "Check Point Manager";
 		checkPoints.AddComponent<checkPointManager>();
@@ -145,6 +151,39 @@ static class PlayerScene
 		region.SetActive(true);
 		Engine.Run(10);
 		return Onslaught.Instance.ActiveChapter.Player.GetComponent<amiraController>();
+	}
+
+	// A weak soldier as its prefab holds it (a model child with its clips, head and pelvis at hip height, on the Enemy
+	// layer), dropping one mana pickup as it dies.
+	public static enemyController Soldier(Vector3 position)
+	{
+		GameObject go = Engine.CreateInactive("enemyWeakAController");
+		go.layer = LayerMask.NameToLayer("Enemy");
+		GameObject model = Child("enemyWeakAController", go);
+		Child("Head", model).transform.localPosition = new Vector3(0f, 1.6f, 0f);
+		Child("Pelvis", model).transform.localPosition = new Vector3(0f, 1f, 0f);
+		AddClips(model.AddComponent<Animation>(), Names(typeof(enemyWeakAController).GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic).First(t => t.Name == "AnimationIds")), 1f);
+		model.AddComponent<AnimationController>();
+		go.AddComponent<CharacterController>().center = Vector3.up;
+		go.AddComponent<Seeker>();
+		go.AddComponent<AudioSource>();
+		go.AddComponent<AudioManager>();
+		go.AddComponent<EffectManager>();
+		go.AddComponent<characterStats>();
+		enemyWeakAController enemy = go.AddComponent<enemyWeakAController>();
+		enemy.mHeadLocation = "Head";
+		enemy.mPelvisAttachPointName = "Pelvis";
+		enemy.mMaxHealth = 100f;
+		enemy.mArmor = new DamageAmount();
+		enemy.mArmor.Add("none", 1f, 0f, 0f);
+		enemy.mAttackDamage = new DamageAmount();
+		enemy.mAttackDamage.Add("hit", 1f, 1f, 1f);
+		enemy.mPickupType = new RandomPickupTypeVariable { mProbabilityDistribution = new List<PickupTypeBucket> { new PickupTypeBucket { mProbability = 1f, value = Pickup.ePickupType.kMana } } };
+		enemy.mPickupSpawnCount = new RandomIntegerVariable { mProbabilityDistribution = new List<IntBucket> { new IntBucket { mProbability = 1f, value = 1 } } };
+		go.AddComponent<enemyWeakAAIController>();
+		go.transform.position = position;
+		go.SetActive(true);
+		return enemy;
 	}
 
 	// A touch on the middle of a HUD control as it is drawn (its texture's pixel rectangle), held for a frame.
@@ -211,6 +250,32 @@ public class PlayerTests
 		PlayerScene.Tap("TornadoSpecial");
 		Assert.Equal("BLADESTORM", Playing(amira));
 		Assert.Equal(0f, amira.Mana);
+		Assert.Equal("", Errors());
+	}
+
+	[Fact]
+	public void ThePlayersSwordHitsAnEnemyForHerWeaponsDamageAndItsDeathGivesExperienceAndAPickup()
+	{
+		amiraController amira = PlayerScene.Build();
+		enemyController enemy = PlayerScene.Soldier(new Vector3(0f, 0f, 2f));
+		Engine.Run(15);
+
+		// Her first swing: the sword's damage window opens on the clip's event, and its trigger meets the soldier's hit
+		// collider: Amira_Sword_02's base damage 0.5 makes a weak hit of 50, rolled 0.75-1.25 (critical 1.25-1.75).
+		PlayerScene.Tap("WeakAttackButton");
+		Engine.Run(12);
+		Assert.InRange(enemy.Health, 100f - 87.5f, 100f - 37.5f);
+
+		// Two more swings of the combo finish it: experience for a weak enemy (gamesettings' ENEMYINFO), and its mana
+		// pickup flies to her.
+		PlayerScene.Tap("WeakAttackButton");
+		Engine.Run(13);
+		PlayerScene.Tap("WeakAttackButton");
+		Engine.Run(13);
+		Assert.Equal(0f, enemy.Health);
+		Engine.Run(100);
+		Assert.Equal(10, amira.GetComponent<characterStats>().Experience);
+		Assert.Equal(25f, amira.Mana);
 		Assert.Equal("", Errors());
 	}
 }
