@@ -207,7 +207,7 @@ public class PlayerTests
 	{
 		amiraController amira = PlayerScene.Build();
 		Assert.True(Onslaught.Instance.ActiveChapterGUI.enabled);
-		Assert.True(amira.IsIdle);
+		Assert.True(amira.IsIdle, Playing(amira));
 
 		// The right arrow held moves her to the camera's right, walking, then running.
 		Vector3 start = amira.transform.position;
@@ -276,6 +276,60 @@ public class PlayerTests
 		Engine.Run(100);
 		Assert.Equal(10, amira.GetComponent<characterStats>().Experience);
 		Assert.Equal(25f, amira.Mana);
+		Assert.Equal("", Errors());
+	}
+
+	[Fact]
+	public void ZonesAndHazardsTakeHerHealthAndAtZeroSheDiesThenRestartsAtTheCheckpoint()
+	{
+		amiraController amira = PlayerScene.Build();
+		Vector3 checkPoint = amira.transform.position;
+
+		// A poison zone beside the start (a health modifier under its manager), and a fire hazard beyond it.
+		GameObject zones = new GameObject("PoisonZones");
+		zones.AddComponent<HealthModifierManager>();
+		GameObject poison = PlayerScene.Child("Poison", zones);
+		poison.transform.position = new Vector3(4f, 1f, 0f);
+		poison.AddComponent<BoxCollider>().isTrigger = true;
+		poison.AddComponent<HealthModifier>().HealthParams = new BuffParams.Health { mAmount = -300, mDurationInSec = -1, mIntervalInSec = 0.5f };
+		GameObject fire = new GameObject("Fire");
+		fire.SetActive(false);
+		fire.transform.position = new Vector3(-4f, 1f, 0f);
+		fire.AddComponent<BoxCollider>().isTrigger = true;
+		HazardController hazard = fire.AddComponent<HazardController>();
+		hazard.damageAmount = 1000f;
+		hazard.damageFlags = new[] { damageParams.eDamageFlag.kStrong };
+		hazard.onPreActivate = new ActivateableGameObjects();
+		hazard.onActivated = new ActivateableGameObjects();
+		fire.SetActive(true);
+
+		// In the zone, its buff takes 300 at once and 300 each half second.
+		amira.transform.position = poison.transform.position - Vector3.up;
+		Engine.Run(26);
+		Assert.Equal(1400f, amira.Health);
+
+		// Out of it the buff stops; the fire's strong hit knocks her down through her armor.
+		amira.transform.position = fire.transform.position - Vector3.up;
+		Engine.Run(2);
+		Assert.True(amira.IsKnockdowned, Playing(amira));
+		Assert.InRange(amira.Health, 1400f - 1000f * (1f - 0.4f * 0.5f * 0.75f), 1400f - 1000f * (1f - 0.4f * 0.5f * 1.25f));
+
+		// Hit again once she is up, she dies: the dead screen replaces the HUD.
+		for (int i = 0; i < 400 && !amira.IsDead; i++) Engine.Run(1);
+		Assert.True(amira.IsDead, Playing(amira));
+		Engine.Run(1);
+		Assert.True(TestGame.Shows("PlayerDeadScreen"));
+		Assert.False(Onslaught.Instance.ActiveChapterGUI.enabled);
+
+		// Four seconds on, the game restarts her at the checkpoint, whole, behind the restart fade; then the HUD is back.
+		Engine.Run(220);
+		Assert.True(TestGame.Shows("PlayerAliveScreen"));
+		Assert.False(amira.IsDead);
+		Assert.Equal(2000f, amira.Health);
+		Assert.Equal(checkPoint, amira.transform.position);
+		Engine.Run(60);
+		Assert.True(Onslaught.Instance.ActiveChapterGUI.enabled);
+		Assert.True(amira.IsIdle, Playing(amira));
 		Assert.Equal("", Errors());
 	}
 }
