@@ -144,8 +144,10 @@ public class CinemaAndLevelTests
 	public void TheTriggerPlaysTheCinemasTracksInTimeThenTheSkipAndTheAbortButtonsEndThem()
 	{
 		Chapter();
+		// The scene's render settings: no fog (they are the engine's, kept from test to test).
+		RenderSettings.fog = false;
 		GameObject camera = Camera.main.gameObject;
-		camera.AddComponent<CameraFollow>();
+		Assert.True(camera.GetComponent<CameraFollow>().enabled);
 		GameObject actor = new GameObject("Priest");
 		actor.AddComponent<Animation>().AddClip(new AnimationClip("PRIEST_RAISE", 2f), "PRIEST_RAISE");
 		actor.AddComponent<AudioSource>();
@@ -293,6 +295,7 @@ public class CinemaAndLevelTests
 		dragonflyController dragonfly = DragonFly();
 		CharacterController player = Player(new Vector3(0, 0, -10));
 		InventoryManager inventory = player.gameObject.AddComponent<InventoryManager>();
+		GameObject.FindWithTag("Chapter").AddComponent<OnslaughtMessageGUI>().enabled = false;
 
 		// A one-time floor trigger that opens a door, and a one-shot trigger that lowers a bridge.
 		GameObject door = Engine.CreateInactive("Door");
@@ -324,10 +327,11 @@ public class CinemaAndLevelTests
 		wheel.affectedObjects = new[] { Animatable(wheelObject, "WHEEL_TURN") };
 		wheel.dragonFlyTarget = wheelObject;
 		wheel.interactiveAssets = new InteractiveEffectController[0];
-		// A hammer switch that needs its key, and three power-pod switches to be stepped on in order.
+		// A hammer switch that asks for its key, and three power-pod switches to be stepped on in order.
 		GameObject hammerDoor = Engine.CreateInactive("HammerDoor");
 		HammerSwitchTrigger hammer = Box("HammerSwitch", new Vector3(20, 1, 0), new Vector3(2, 2, 2)).AddComponent<HammerSwitchTrigger>();
 		hammer.requiredInventoryItem = InventoryManager.Item.kHammerKey1C5R1;
+		hammer.promptForKey = true;
 		hammer.keyObject = new GameObject("HammerKey").AddComponent<InventoryObject>();
 		hammer.onActivated = Targets(hammerDoor);
 		GameObject podObject = Animated("PowerPod", new Vector3(30, 3, 10), "C3_R1_PowerPod_Vert_0", "C3_R1_PowerPod_Vert_1", "C3_R1_PowerPod_Vert_2", "C3_R1_PowerPod_Vert_3");
@@ -383,10 +387,15 @@ public class CinemaAndLevelTests
 		Assert.Equal(-1f, wheelObject.animation["WHEEL_TURN"].speed);
 		Assert.True(wheelObject.activeSelf);
 
-		// Without the key the hammer switch stays shut; with it the switch takes the key and opens its door.
+		// Without the key the hammer switch stays shut and pauses the game on its prompt until answered; with the key
+		// it takes it and opens its door.
 		player.transform.position = new Vector3(20, 0, 0);
 		Engine.Run(2);
 		Assert.False(hammerDoor.activeSelf);
+		Assert.True(TestGame.Shows("Message_box"));
+		Assert.Equal(0f, Time.timeScale);
+		TestGame.Press(KeyCode.A);
+		Assert.Equal(1f, Time.timeScale);
 		player.transform.position = new Vector3(20, 0, -10);
 		Engine.Run(2);
 		inventory.Acquire(InventoryManager.Item.kHammerKey1C5R1);
@@ -474,7 +483,7 @@ public class CinemaAndLevelTests
 	public void PuzzlesOpenWhenThePlayerTurnsTheStatuesAndHoldsTheSymbolBlocks()
 	{
 		Chapter();
-		CameraFollow camera = Camera.main.gameObject.AddComponent<CameraFollow>();
+		CameraFollow camera = Camera.main.GetComponent<CameraFollow>();
 		CharacterController player = Player(new Vector3(0, 0, -10));
 
 		// Two statues whose light must reach the bridge, each turned while the player stands on its button; the
@@ -581,7 +590,6 @@ public class CinemaAndLevelTests
 			crosshair.AddComponent<ParticleSystem>().playOnAwake = false;
 			return new[] { spark, fireball, crosshair };
 		});
-		Camera.main.gameObject.AddComponent<CameraFollow>();
 		CharacterController player = Player(new Vector3(0, 0, -10));
 		Received received = player.GetComponent<Received>();
 		System.Func<int> hazards = () => sLog.Count(l => l.StartsWith("Incremented Hazard Count"));
@@ -775,7 +783,6 @@ public class CinemaAndLevelTests
 			mana.AddComponent<Pickup>().PickupType = Pickup.ePickupType.kMana;
 			return new[] { Effect("BarrelParticles"), Effect("BarrelWaterSpray"), Effect("FireSteam"), Effect("BarricadeParticles"), Effect("PillarSmash"), healthPickup, mana };
 		});
-		Camera.main.gameObject.AddComponent<CameraFollow>();
 		dragonflyController dragonfly = DragonFly();
 		CharacterController player = Player(new Vector3(0, 0, -2));
 		Received received = player.GetComponent<Received>();
@@ -927,7 +934,7 @@ public class CinemaAndLevelTests
 			flamePrefab.AddComponent<ParticleSystemActivateable>();
 			return new[] { flamePrefab };
 		});
-		CameraFollow camera = Camera.main.gameObject.AddComponent<CameraFollow>();
+		CameraFollow camera = Camera.main.GetComponent<CameraFollow>();
 		CharacterController player = Player(new Vector3(0, 0, -10));
 
 		// What one floor button holds: a bridge that appears, an invisible wall that goes (turned off), a chime, a gate
