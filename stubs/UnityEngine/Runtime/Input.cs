@@ -29,7 +29,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		// The buttons and axes set up for the game (its input settings); asking for another name is an error, as in the engine.
-		static readonly string[] sButtons = { "Select", "Back", "Start", "SpecialModifier", "EvadeModifier", "NrmAttack", "YKey" };
+		static readonly string[] sButtons = { "Select", "Back", "Start", "SpecialModifier", "EvadeModifier", "NrmAttack", "StrAttack", "YKey", "Special0", "Special1", "Special2", "Special3", "Special4" };
 		static readonly string[] sAxes = { "Horizontal", "Vertical" };
 
 		static readonly HashSet<string> sHeld = new HashSet<string>(), sDown = new HashSet<string>(), sUp = new HashSet<string>();
