@@ -128,8 +128,9 @@ public class DragonMiniGameGUI : OnslaughtBaseGUI, ICheckPointSupport
 		SetupGamepad();
 	}
 
-	private void OnEnable()
+	protected override void OnEnable()
 	{
+		base.OnEnable();
 		mBackgroundMusic = null;
 		
 		mCurrColumn = mStartColumn;
@@ -323,6 +324,11 @@ public class DragonMiniGameGUI : OnslaughtBaseGUI, ICheckPointSupport
 		else if(IsButtonPressed(eButtons.kDown))
 		{
 			StepGUISelection(2);
+		}
+		
+		if(IsButtonPressed(eButtons.kSelect))
+		{
+			OnControlPressed(mSelectedControlIndex);
 		}
 		
 		UpdateStats();

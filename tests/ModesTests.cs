@@ -19,26 +19,29 @@ public class ModesTests
 		amira.tag = "Player";
 		amira.AddComponent<CharacterController>();
 		amira.AddComponent<EffectManager>();
-		GameObject model = new GameObject("Amira_Costume2");
-		model.transform.parent = amira.transform;
+		GameObject model = Child("Amira_Costume2", amira);
 		Animation animation = model.AddComponent<Animation>();
 		foreach (var f in typeof(amiraController.AnimationIds).GetFields().Where(f => f.FieldType == typeof(string)))
 			animation.AddClip(new AnimationClip((string)f.GetValue(null), 0.7f), (string)f.GetValue(null));
 		model.AddComponent<AnimationController>();
 		model.AddComponent<AmiraEventHandler>();
-		GameObject trails = new GameObject("Trails");
-		trails.transform.parent = model.transform;
-		trails.AddComponent<WeaponTrailManager>().trailPrefabs = new List<GameObject>();
-		amira.AddComponent<amiraController>();
+		GameObject sword = Child("Amira_Sword_02", model);
+		sword.AddComponent<BoxCollider>().isTrigger = true;
+		WeaponController weapon = sword.AddComponent<WeaponController>();
+		weapon.mOwnerTransform = amira.transform;
+		weapon.mAttachPointName = "";
+		Child("Trails", sword).AddComponent<WeaponTrailManager>().trailPrefabs = new List<GameObject>();
+		amira.AddComponent<amiraController>().SetupWeaponArmorParameters(sword.name, model.name);
 	}
 
 	// Attract mode: the HUD loads the "AttractMode" replay and plays its inputs through its own controls, with no one
-	// touching the device: the recorded stick forward, then three swings, a turn and a strong attack.
+	// touching the device: the recorded stick forward, then three swings, a turn and a strong attack; and it puts Amira
+	// where the recording had her.
 	[Fact]
 	public void AttractModePlaysTheAttractModeReplayThroughTheHud()
 	{
 		Start().AttractMode = true;
-		GameObject.Find("Main Camera").AddComponent<CameraFollow>();
+		GameObject.Find("Main Camera").AddComponent<CameraFollow>().SetType(CameraFollow.eCameraType.kArena);
 		ChapterScene("chapter1", 1);
 		chapterBase chapter = GameObject.FindWithTag("Chapter").GetComponent<chapterBase>();
 		GameObject.FindWithTag("HUD").GetComponent<chapterBaseGUI>().mParent = chapter;
@@ -49,5 +52,123 @@ public class ModesTests
 		Assert.Equal("Move " + Vector3.forward, log.received[0]);
 		Assert.Equal(new[] { "kWeakAttack", "kWeakAttack", "kWeakAttack", "kStrongAttack" }, log.received.Where(m => !m.StartsWith("Move")));
 		Assert.Equal("Move " + Vector3.right, log.received[log.received.Count - 2]);
+		Assert.True(Vector3.Distance(new Vector3(1.891429f, 0, 6), chapter.Player.transform.position) < 0.001f);
+	}
+
+	class DamageLog : MonoBehaviour
+	{
+		public List<float> hits = new List<float>();
+		void DamageMessage(damageParams p) { hits.Add(p.mDamageAmount); }
+	}
+
+	static GameObject Child(string name, GameObject parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// A prefab: under an inactive holder, out of the scene as assets are; its clones wake when instantiated.
+	static GameObject sPrefabs;
+	static GameObject Prefab(string name, params System.Type[] components)
+	{
+		GameObject go = Child(name, sPrefabs);
+		foreach (System.Type c in components) go.AddComponent(c);
+		Onslaught.Instance.ResourceManager.AddResource(go);
+		return go;
+	}
+
+	// The dragon's region as chapter 2's scene holds it: the dragon (its rig with the nose, the model with its clips, whose
+	// attack clips spawn the fireball), its perch, its camera over the field, the field's ground, and the "DRAGON HUD";
+	// the fireballs, splash and crosshair are prefabs the resource manager instantiates.
+	static DragonMiniGameGUI DragonRegion(chapterBase chapter)
+	{
+		sPrefabs = Engine.CreateInactive("Prefabs");
+		Prefab("Crosshairs", typeof(MeshRenderer)).renderer.sharedMaterial = new Material((Shader)null);
+		Prefab("DragonFireball", typeof(SphereCollider), typeof(Rigidbody), typeof(DragonFireballController)).GetComponent<SphereCollider>().isTrigger = true;
+		Prefab("DragonFireballExhaust", typeof(SphereCollider), typeof(Rigidbody), typeof(DragonFireballController)).GetComponent<SphereCollider>().isTrigger = true;
+		Prefab("DragonFireballSplash");
+		GameObject region = new GameObject("Region2");
+		region.tag = "Region";
+		GameObject dragon = Engine.CreateInactive("Dragon");
+		dragon.transform.parent = region.transform;
+		GameObject model = Child("Dragon_Model", dragon);
+		GameObject bone = model;
+		foreach (string name in dragonTurretController.mNoseBoneName.Split('/')) bone = Child(name, bone);
+		Animation animation = model.AddComponent<Animation>();
+		foreach (string name in new[] { "IDLE", "ATTACKFIRE", "ATTACK_NO_AMMO", "TAKEDAMAGE" })
+		{
+			AnimationClip clip = new AnimationClip(name, 0.6f);
+			if (name.StartsWith("ATTACK"))
+				clip.AddEvent(new AnimationEvent { time = 0.2f, functionName = "OnSpawnObjectEvent", stringParameter = name == "ATTACKFIRE" ? "DragonFireball" : "DragonFireballExhaust" });
+			animation.AddClip(clip, name);
+		}
+		model.AddComponent<AnimationController>();
+		model.AddComponent<DragonTurretEventHandler>();
+		dragon.AddComponent<dragonTurretController>();
+		dragon.SetActive(true);
+		GameObject perch = Child("DragonTurretPerch", region);
+		perch.transform.position = new Vector3(0, 0, -12);
+		GameObject camera = Child("DragonMiniGameCamera", region);
+		camera.tag = "MainCamera";
+		camera.transform.position = new Vector3(0, 30, 0);
+		camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+		camera.AddComponent<Camera>().enabled = false;
+		camera.AddComponent<CameraViewer>();
+		GameObject ground = Child("Field", region);
+		ground.layer = LayerMask.NameToLayer("Dragon Game");
+		ground.AddComponent<BoxCollider>().size = new Vector3(60, 0.2f, 60);
+		GameObject hud = Engine.CreateInactive("DragonHUD");
+		hud.tag = "DRAGON HUD";
+		DragonMiniGameGUI gui = hud.AddComponent<DragonMiniGameGUI>();
+		gui.enabled = false;
+		gui.mParent = chapter;
+		hud.SetActive(true);
+		return gui;
+	}
+
+	// The mini game as chapter 2 opens it: ActivateDragonMiniGameGUI opens the dragon HUD and hands the view to the
+	// dragon's camera; a click on an enemy aims the dragon, whose attack clip spawns a fireball that flies to the enemy
+	// and burns it with the settings' damage, costing flame (the overheat bar grows, then refills); with the settings'
+	// kills made (as the enemies' deaths count them) it completes, and after its end time gives the view and HUD back.
+	[Fact]
+	public void DragonMiniGameFiresAtWhatIsClickedAndEndsAfterItsKills()
+	{
+		onslaughtMain main = Start();
+		Press("Select");
+		main.StartCoroutine(main.LoadChapter("chapter2"));
+		Engine.Run(3);
+		ChapterScene("chapter2", 4, 2);
+		chapterBase chapter = main.ActiveChapter;
+		GameObject.FindWithTag("HUD").GetComponent<chapterBaseGUI>().mParent = chapter;
+		Amira(chapter.Player);
+		DragonMiniGameGUI gui = DragonRegion(chapter);
+		GameObject enemy = new GameObject("Enemy");
+		enemy.layer = LayerMask.NameToLayer("Enemy");
+		enemy.transform.position = new Vector3(6, 0, 4);
+		enemy.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+		DamageLog burns = enemy.AddComponent<DamageLog>();
+		new GameObject("DragonTrigger").AddComponent<ActivateDragonMiniGameGUI>();
+		Engine.Run(3);
+		Assert.True(gui.enabled);
+		Assert.Equal("DragonMiniGameCamera", Camera.main.name);
+
+		Vector3 screen = Camera.main.WorldToScreenPoint(enemy.transform.position);
+		Input.SetMouse(new Vector2(screen.x, screen.y), false);
+		Input.PressKey(KeyCode.Mouse0);
+		Engine.Run(2);
+		GUITexture overheat = GameObject.Find("DragonStatsDragonOverheatBarTexture").GetComponent<GUITexture>();
+		Assert.True(overheat.pixelInset.width > 0);
+		Engine.Run(50);
+		Assert.Equal(new[] { 50f }, burns.hits);
+		Assert.Equal(0, overheat.pixelInset.width);
+
+		for (int kill = 0; kill < main.GameSettings.GetDragonMiniGameInfo().mEnemyKillsToProgress; kill++) main.IncrementChapterKillCount();
+		Engine.Run(150);
+		Assert.True(gui.enabled);
+		Engine.Run(60);
+		Assert.False(gui.enabled);
+		Assert.False(chapter.DragonTurret.activeSelf);
+		Assert.Equal("Main Camera", Camera.main.name);
 	}
 }
