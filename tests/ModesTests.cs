@@ -171,4 +171,88 @@ public class ModesTests
 		Assert.False(chapter.DragonTurret.activeSelf);
 		Assert.Equal("Main Camera", Camera.main.name);
 	}
+
+	// The characterCustomization scene as LoadChapter asks for it: its root (tag Chapter, named as the code expects) with
+	// the chapter, its loader (no regions) that enables the customization screen, its camera and the player's start;
+	// Amira stands in it with her sword on her weapon bone; Cragmore's Rage is a prefab to equip.
+	static CharacterCustomizationGUI CustomizationScene(onslaughtMain main)
+	{
+		sPrefabs = Engine.CreateInactive("Prefabs");
+		Prefab("Cragmores_Rage", typeof(BoxCollider), typeof(WeaponController));
+		GameObject root = Engine.CreateInactive("CharacterCustomization");
+		root.tag = "Chapter";
+		characterCustomization chapter = root.AddComponent<characterCustomization>();
+		chapterBaseLoader loader = root.AddComponent<chapterBaseLoader>();
+		CharacterCustomizationGUI gui = root.AddComponent<CharacterCustomizationGUI>();
+		gui.enabled = false;
+		loader.mRegionDesc = new List<chapterBaseLoader.RegionDesc>();
+		loader.mScriptsToEnableAfterLoad = new MonoBehaviour[] { gui };
+		GameObject camera = Child("Camera", root);
+		camera.AddComponent<Camera>().enabled = false;
+		camera.AddComponent<CameraViewer>();
+		camera.AddComponent<PostEffectsManager>();
+		Child("PlayerStart", root).transform.position = new Vector3(0, 0, 3);
+		chapter.Player = new GameObject("Amira_Costume2");
+		chapter.Player.AddComponent<EffectManager>();
+		GameObject bone = Child("Amira_Costume2", chapter.Player);
+		foreach (string name in amiraController.BoneNames.WeaponAttach.Split('/')) bone = Child(name, bone);
+		GameObject swordGo = Child("Amira_Sword_02", bone);
+		swordGo.AddComponent<BoxCollider>();
+		WeaponController sword = swordGo.AddComponent<WeaponController>();
+		sword.mOwnerTransform = chapter.Player.transform;
+		sword.mAttachPointName = bone.name;
+		root.SetActive(true);
+		Engine.Run(5);
+		return gui;
+	}
+
+	// Customization from a saved game where Cragmore's Rage has been won (as chapter 4's completion unlocks, records and
+	// saves it): Story's Character Customize asks for the scene; the screen shows Amira's sword equipped, browses to
+	// Cragmore's Rage (unlocked, so it offers Equip), equips it on her and in the save (a new run reads it back); Back
+	// closes the popup, Back again asks to exit and Yes returns to the Story screen.
+	[Fact]
+	public void CustomizationEquipsAnUnlockedWeaponIntoTheSaveAndExitsToStory()
+	{
+		string data = NewDataFolder();
+		onslaughtMain main = Start(data);
+		Press("Select");
+		ChapterScene("chapter1", 1);
+		main.TriggerSave(null);
+		int slot = main.Options.SaveSlot;
+		main.GameSettings.GetUnlockItemInfo("Cragmore's Rage").Unlock(slot);
+		main.Options.SetUnlockedItem("Cragmore's Rage", 1);
+		main.RecordAnyUnlockedItems(slot);
+		main.SaveCharacterData(slot);
+
+		main = Start(data);
+		Press("Select");
+		Press(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.A);
+		Assert.Equal("characterCustomization", Application.LevelsRequested.Last());
+		CharacterCustomizationGUI gui = CustomizationScene(main);
+		Assert.True(gui.enabled);
+
+		Press(KeyCode.RightArrow);
+		Press("Select");
+		Assert.True(Shows("gui_amira_sword"));
+		Assert.Contains("Equipped", Buttons());
+		Press(KeyCode.RightArrow);
+		Assert.True(Shows("gui_cragmores_rage"));
+		Assert.Contains("Equip", Buttons());
+		Press("Select");
+		Assert.Equal("Cragmores_Rage", main.PersistentData.mCharacters[slot].mWeapon);
+		Assert.Null(GameObject.Find("Amira_Sword_02"));
+		Assert.Equal("A:Attach_Weapon", GameObject.Find("Cragmores_Rage").transform.parent.name);
+
+		Press("Back");
+		Press("Back");
+		Assert.False(gui.enabled);
+		Press(KeyCode.LeftArrow);
+		Press("Select");
+		Assert.True(GameObject.Find("GUI").GetComponent<OnslaughtStoryGUI>().enabled);
+
+		main = Start(data);
+		Press("Select");
+		Assert.Equal("Cragmores_Rage", main.PersistentData.mCharacters[slot].mWeapon);
+	}
 }
+
