@@ -254,5 +254,73 @@ public class ModesTests
 		Press("Select");
 		Assert.Equal("Cragmores_Rage", main.PersistentData.mCharacters[slot].mWeapon);
 	}
-}
 
+	static GUIText ViewerText(string name, GameObject parent, float x, float y, string text)
+	{
+		GameObject go = Child(name, parent);
+		go.transform.position = new Vector3(x, y, 0);
+		GUIText label = go.AddComponent<GUIText>();
+		label.text = text;
+		return label;
+	}
+
+	// Holds the mouse on a viewer label (a point inside its upper-left corner) for the given frames.
+	static void HoldMouseOn(GUIText label, int frames)
+	{
+		Input.SetMouse(new Vector2(label.transform.position.x * Screen.width + 2, label.transform.position.y * Screen.height - 2), true);
+		Engine.Run(frames);
+		Input.SetMouse(Vector2.zero, false);
+		Engine.Run(2);
+	}
+
+	// The Amira viewer scene: the chapterAmiraView root (tag Chapter) with its loader, camera and spawn points, Amira's
+	// model with her clips, a camera on a pivot that keeps looking at it (viewerCamera), and the viewer GUI: turn and
+	// animation labels (viewerGuiInput) and the clip name (viewerGuiAnimLabel) under viewerGuiController. Holding the
+	// right label turns her a degree a frame; a click on next plays her next clip and names it.
+	[Fact]
+	public void ViewerTurnsTheModelAndStepsThroughItsAnimations()
+	{
+		Start();
+		GameObject root = Engine.CreateInactive("AmiraView");
+		root.tag = "Chapter";
+		chapterAmiraView chapter = root.AddComponent<chapterAmiraView>();
+		chapterAmiraViewLoader loader = root.AddComponent<chapterAmiraViewLoader>();
+		loader.mRegionDesc = new List<chapterBaseLoader.RegionDesc>();
+		loader.mScriptsToEnableAfterLoad = new MonoBehaviour[0];
+		GameObject camera = Child("Camera", root);
+		camera.AddComponent<Camera>().enabled = false;
+		camera.AddComponent<CameraViewer>();
+		Child("SpawnPoints", root);
+		chapter.Player = new GameObject("Amira");
+		Animation animation = Child("Amira_Costume2", chapter.Player).AddComponent<Animation>();
+		foreach (string clip in new[] { "IDLE", "RUN_FAST", "ATTACK1" }) animation.AddClip(new AnimationClip(clip, 1f), clip);
+		GameObject pivot = new GameObject("Pivot");
+		pivot.transform.position = new Vector3(0, 1, 0);
+		GameObject orbit = Child("ViewerCamera", pivot);
+		orbit.transform.localPosition = new Vector3(3, 1, -4);
+		orbit.AddComponent<viewerCamera>();
+		GameObject gui = Engine.CreateInactive("ViewerGUI");
+		viewerGuiController controller = gui.AddComponent<viewerGuiController>();
+		controller.Entity = chapter.Player;
+		GUIText right = ViewerText("gRight", gui, 0.9f, 0.1f, ">");
+		GUIText next = ViewerText("gNext", gui, 0.9f, 0.9f, "Next");
+		ViewerText("gLeft", gui, 0.1f, 0.1f, "<");
+		ViewerText("gPrev", gui, 0.1f, 0.9f, "Prev");
+		foreach (GUIText label in gui.GetComponentsInChildren<GUIText>(true)) label.gameObject.AddComponent<viewerGuiInput>();
+		GUIText clipName = ViewerText("gAnim", gui, 0.5f, 0.9f, "");
+		clipName.gameObject.AddComponent<viewerGuiAnimLabel>();
+		root.SetActive(true);
+		gui.SetActive(true);
+		Engine.Run(3);
+		Assert.Equal("IDLE", clipName.text);
+		Assert.True(animation.IsPlaying("IDLE"));
+		Assert.True(camera.GetComponent<Camera>().enabled);
+
+		HoldMouseOn(right, 30);
+		Assert.Equal(30f, chapter.Player.transform.eulerAngles.y, 1);
+		HoldMouseOn(next, 1);
+		Assert.Equal("RUN_FAST", clipName.text);
+		Assert.True(animation.IsPlaying("RUN_FAST"));
+		Assert.True(Vector3.Angle(orbit.transform.forward, pivot.transform.position - orbit.transform.position) < 0.1f);
+	}
+}
