@@ -323,4 +323,64 @@ public class ModesTests
 		Assert.True(animation.IsPlaying("RUN_FAST"));
 		Assert.True(Vector3.Angle(orbit.transform.forward, pivot.transform.position - orbit.transform.position) < 0.1f);
 	}
+
+	// Sound at the options' volumes and messages in the device's language: the Options screen turns music and effects
+	// down a step each (the music, and the listener the effects play through); a chapter 3 boss region's music
+	// controller plays its boss theme while the boss intro cinema is not playing; an ambient zone starts the camera's
+	// ambient loop when Amira walks in; an AudioClipPlayer plays a loop through its object's AudioManager. The popup
+	// messages are English on an English device, and the not-supported notice on another.
+	[Fact]
+	public void AudioPlaysAtTheOptionsVolumesAndMessagesFollowTheDeviceLanguage()
+	{
+		onslaughtMain main = Start();
+		Assert.Equal("Collect the key to gain access", main.Localization.GetLocalizedMessage(Localization.eMessageIds.kC2R3FortGate)[0]);
+		AudioSource music = GameObject.Find("Music").GetComponent<AudioSource>();
+		int musicVolume = main.Options.MusicVolume, effectsVolume = main.Options.SoundFxVolume;
+		Press(KeyCode.DownArrow);
+		Press("Select");
+		Press(KeyCode.LeftArrow);
+		Press(KeyCode.DownArrow);
+		Press(KeyCode.LeftArrow);
+		Assert.Equal((musicVolume - 10) / 100f, music.volume, 3);
+		Assert.Equal((effectsVolume - 10) / 100f, AudioListener.volume, 3);
+		Press("Back");
+
+		ChapterScene("chapter3", 3, 3);
+		GameObject region = new GameObject("Region3");
+		region.tag = "Region";
+		Child("Cinema 3-3 - Boss Intro", Child("Cinematics", region)).AddComponent<CinemaController>();
+		AudioClip theme = Resources.Load("Mus_SnapDragonDemo_2") as AudioClip;
+		Child("BossMusic", region).AddComponent<BackgroundMusicController>().mMusicClip = theme;
+		GameObject zone = Child("AmbientZone", region);
+		zone.transform.position = new Vector3(0, 0, 10);
+		zone.AddComponent<BoxCollider>().isTrigger = true;
+		AudioClip wind = Resources.Load("Onslaught_death_1") as AudioClip;
+		zone.AddComponent<AmbientAudioController>().mAmbientClip = wind;
+		GameObject amira = main.ActiveChapter.Player;
+		amira.tag = "Player";
+		CharacterController walker = amira.AddComponent<CharacterController>();
+		Engine.Run(3);
+		Assert.Same(theme, music.clip);
+		Assert.True(music.isPlaying);
+		Assert.Equal((musicVolume - 10) / 100f, music.volume, 3);
+		walker.Move(new Vector3(0, 0, 10));
+		Engine.Run(2);
+		Assert.Same(wind, main.AmbientAudio.clip);
+		Assert.True(main.AmbientAudio.isPlaying);
+
+		GameObject torch = Engine.CreateInactive("Torch");
+		torch.AddComponent<AudioSource>();
+		torch.AddComponent<AudioManager>();
+		torch.SetActive(true);
+		AudioClipPlayer player = new AudioClipPlayer();
+		player.Initialize(torch);
+		player.Play(wind, true);
+		Assert.Same(wind, torch.audio.clip);
+		Assert.True(torch.audio.isPlaying && torch.audio.loop);
+
+		System.Environment.SetEnvironmentVariable("DEVICE_LANGUAGE", "Deutsch");
+		try { main = Start(); }
+		finally { System.Environment.SetEnvironmentVariable("DEVICE_LANGUAGE", null); }
+		Assert.Equal("This language is not supported by popup messages!", main.Localization.GetLocalizedMessage(Localization.eMessageIds.kC2R3FortGate)[0]);
+	}
 }
