@@ -144,8 +144,6 @@ public class CinemaAndLevelTests
 	public void TheTriggerPlaysTheCinemasTracksInTimeThenTheSkipAndTheAbortButtonsEndThem()
 	{
 		Chapter();
-		// The scene's render settings: no fog (they are the engine's, kept from test to test).
-		RenderSettings.fog = false;
 		GameObject camera = Camera.main.gameObject;
 		Assert.True(camera.GetComponent<CameraFollow>().enabled);
 		GameObject actor = new GameObject("Priest");

@@ -116,7 +116,6 @@ public class SaveTests
 		Press("Select");                       // gamepad off
 		Press("Back");
 
-		AudioListener.volume = 1f;             // the engine's listener outlives Engine.Reset; a restart starts at 1
 		Start(data, "Gamepad"); main = Onslaught.Instance;
 		Assert.Equal(new[] { 40, 90, 1 }, new[] { PlayerPrefs.GetInt("musicvolume"), PlayerPrefs.GetInt("soundfxvolume"), PlayerPrefs.GetInt("usergamepadoverride") });
 		Assert.Equal(0.4f, GameObject.Find("Music").GetComponent<AudioSource>().volume, 3);

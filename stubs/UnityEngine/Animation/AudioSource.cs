@@ -84,7 +84,8 @@ namespace UnityEngine
 
 	public sealed class AudioListener : Behaviour
 	{
-		static AudioListener() { volume = 1f; }
+		static AudioListener() { Reset(); }
+		internal static void Reset() { volume = 1f; }
 		// The master volume of every source heard.
 		public static float volume { get; set; }
 	}

@@ -25,13 +25,13 @@ namespace UnityEngine
 		internal static IEnumerable<GameObject> AllGameObjects() { return sObjects.Where(g => !g.mDestroyed).ToList(); }
 		internal static void ScheduleDestroy(Object obj, float at) { sDestroys.Add(new KeyValuePair<Object, float>(obj, at)); }
 
-		// Clears the world, time, input and the quit flag: for a host that starts over (tests).
+		// Clears the world, time, input, render settings, the listener's volume and the quit flag: for a host that starts over (tests).
 		public static void Reset()
 		{
 			foreach (GameObject go in sObjects.ToList()) if (go.mTransform.mParent == null) go.DestroyNow();
 			sObjects.Clear(); sDestroys.Clear(); sCoroutines.Clear(); Exceptions.Clear();
 			sFixedAccumulator = 0f; QuitRequested = false;
-			Time.Reset(); Input.ResetAll(); Application.ResetLevels();
+			Time.Reset(); Input.ResetAll(); Application.ResetLevels(); RenderSettings.Reset(); AudioListener.Reset();
 		}
 
 		// Creates an object the way a scene file would: inactive objects are created without waking their components.

@@ -69,8 +69,10 @@ namespace UnityEngine
 		public static Material skybox { get; set; }
 		public static float haloStrength { get; set; }
 		public static float flareStrength { get; set; }
-		static RenderSettings()
+		static RenderSettings() { Reset(); }
+		internal static void Reset()
 		{
+			fog = false; fogStartDistance = 0f; skybox = null;
 			fogColor = new Color(0.5f, 0.5f, 0.5f, 1f); fogDensity = 0.01f; fogMode = FogMode.ExponentialSquared;
 			fogEndDistance = 300f; ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f); haloStrength = 0.5f; flareStrength = 1f;
 		}
