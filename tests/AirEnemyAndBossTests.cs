@@ -7,31 +7,6 @@ using Xunit;
 
 public class AirEnemyAndBossTests
 {
-	// The player as the enemies observe it: standing idle.
-	// The clip names a controller plays: its name constants and the strings its methods load (ldstr).
-	static IEnumerable<string> ClipNames(Type type)
-	{
-		const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
-		var names = new List<string>();
-		foreach (Type t in new[] { type }.Concat(type.GetNestedTypes(all)))
-		{
-			foreach (FieldInfo f in t.GetFields(all).Where(f => f.IsStatic))
-			{
-				if (f.FieldType == typeof(string)) names.Add((string)f.GetValue(null));
-				else if (f.FieldType == typeof(string[])) names.AddRange((string[])f.GetValue(null));
-			}
-			foreach (MethodBase m in t.GetMethods(all).Cast<MethodBase>().Concat(t.GetConstructors(all)))
-			{
-				MethodBody body = m.GetMethodBody();
-				byte[] il = body == null ? new byte[0] : body.GetILAsByteArray();
-				for (int i = 0; i + 4 < il.Length; i++)
-					if (il[i] == 0x72 && il[i + 4] == 0x70)
-						try { names.Add(t.Module.ResolveString(BitConverter.ToInt32(il, i + 1))); } catch (ArgumentException) { }
-			}
-		}
-		return names.Where(n => !string.IsNullOrEmpty(n)).Distinct();
-	}
-
 	// An enemy as its prefab holds it: a root "<name>(Clone)" with the controller, its AI and perception,
 	// and a model child "<name>" with the animation, a head and a pelvis.
 	static GameObject Enemy(string name, Vector3 at, EffectRecord[] effects, params Type[] components)
@@ -42,7 +17,7 @@ public class AirEnemyAndBossTests
 		model.transform.parent = root.transform;
 		Animation animation = model.AddComponent<Animation>();
 		foreach (Type type in components.Concat(new[] { typeof(enemyController), typeof(enemyGroundController), typeof(enemyAirController) }))
-			foreach (string clip in ClipNames(type)) animation.AddClip(new AnimationClip(clip, 1.0f), clip);
+			foreach (string clip in TestGame.ClipNames(type)) animation.AddClip(new AnimationClip(clip, 1.0f), clip);
 		model.AddComponent<AnimationController>();
 		new GameObject("Head").transform.parent = model.transform;
 		new GameObject("Pelvis").transform.parent = model.transform;
@@ -55,14 +30,7 @@ public class AirEnemyAndBossTests
 		root.AddComponent<BehaviorTreeController>();
 		foreach (Type type in components) root.AddComponent(type);
 		enemyController controller = root.GetComponent<enemyController>();
-		controller.mHeadLocation = "Head";
-		controller.mPelvisAttachPointName = "Pelvis";
-		// Health, attack damage and no armor, as the prefab's serialized values.
-		controller.mMaxHealth = 100;
-		controller.mAttackDamage = new DamageAmount { mBaseValue = 5 };
-		controller.mAttackDamage.Add("", 1, 1, 1);
-		controller.mArmor = new DamageAmount();
-		controller.mArmor.Add("", 1, 1, 1);
+		TestGame.PrefabValues(controller);
 		root.SetActive(true);
 		return root;
 	}

@@ -11,22 +11,12 @@ public class BossAndEffectTests
 	static void Arena()
 	{
 		new GameObject("A*").AddComponent<AstarPath>();
-		GameObject text = Engine.CreateInactive("OnScreenText");
-		text.AddComponent<TextMesh>();
-		text.AddComponent<MeshRenderer>();
-		text.AddComponent<OnScreenFont>();
-		GameObject pools = Engine.CreateInactive("PoolManager");
-		pools.tag = "PoolManager";
-		pools.AddComponent<PoolManager>().poolRecords = new System.Collections.Generic.List<PoolManager.PoolRecord> { new PoolManager.PoolRecord { prefab = text, maxCount = 8 } };
-		pools.SetActive(true);
+		TestGame.DamageTextPool();
 		GameObject chapter = new GameObject("chapter1");
 		chapter.tag = "Chapter";
 		chapter.AddComponent<chapterBase>();
 		new GameObject("Region").tag = "Region";
-		GameObject floor = new GameObject("Floor");
-		floor.layer = LayerMask.NameToLayer("Floor");
-		floor.transform.position = new Vector3(0, -0.5f, 0);
-		floor.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+		TestGame.Floor();
 		Camera.main.gameObject.AddComponent<PostEffectsManager>();
 		GameObject player = new GameObject("Amira");
 		player.tag = "Player";
@@ -68,13 +58,7 @@ public class BossAndEffectTests
 		root.AddComponent<EnemyBuffEffectController>();
 		root.AddComponent<characterStats>();
 		enemyController enemy = (enemyController)root.AddComponent(controller);
-		enemy.mHeadLocation = "Head";
-		enemy.mPelvisAttachPointName = "Pelvis";
-		enemy.mMaxHealth = 100f;
-		enemy.mArmor = new DamageAmount();
-		enemy.mArmor.Add("none", 1f, 0f, 0f);
-		enemy.mAttackDamage = new DamageAmount { mBaseValue = 5f };
-		enemy.mAttackDamage.Add("hit", 1f, 1f, 1f);
+		TestGame.PrefabValues(enemy);
 		return enemy;
 	}
 

@@ -23,21 +23,14 @@ public class EnemyFightTests
 		new GameObject("Head").transform.parent = model.transform;
 		new GameObject("Pelvis").transform.parent = model.transform;
 		Animation animation = model.AddComponent<Animation>();
-		MethodInfo clipNames = typeof(AirEnemyAndBossTests).GetMethod("ClipNames", BindingFlags.NonPublic | BindingFlags.Static);
 		foreach (Type type in components.Concat(new[] { typeof(enemyController), typeof(enemyGroundController), typeof(enemyAirController) }))
-			foreach (string clip in (IEnumerable<string>)clipNames.Invoke(null, new object[] { type })) animation.AddClip(new AnimationClip(clip, 1f), clip);
+			foreach (string clip in TestGame.ClipNames(type)) animation.AddClip(new AnimationClip(clip, 1f), clip);
 		model.AddComponent<AnimationController>();
 		root.AddComponent<CharacterController>().center = Vector3.up;
 		foreach (Type type in new[] { typeof(Seeker), typeof(AudioSource), typeof(AudioManager), typeof(EffectManager), typeof(EnemyBuffEffectController), typeof(characterStats) }.Concat(components))
 			root.AddComponent(type);
 		enemyController enemy = root.GetComponent<enemyController>();
-		enemy.mHeadLocation = "Head";
-		enemy.mPelvisAttachPointName = "Pelvis";
-		enemy.mMaxHealth = 100f;
-		enemy.mArmor = new DamageAmount();
-		enemy.mArmor.Add("none", 1f, 0f, 0f);
-		enemy.mAttackDamage = new DamageAmount { mBaseValue = 5f };
-		enemy.mAttackDamage.Add("hit", 1f, 1f, 1f);
+		TestGame.PrefabValues(enemy);
 		enemy.mPickupSpawnCount = new RandomIntegerVariable();
 		enemy.mPickupSpawnCount.Add(new IntBucket { mProbability = 1f, value = 0 });
 		return root;
@@ -74,18 +67,8 @@ public class EnemyFightTests
 	static GameObject Chapter(params GameObject[] prefabs)
 	{
 		new GameObject("A*").AddComponent<AstarPath>();
-		GameObject floor = new GameObject("Floor");
-		floor.layer = LayerMask.NameToLayer("Floor");
-		floor.transform.position = new Vector3(0, -0.5f, 0);
-		floor.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
-		GameObject text = Engine.CreateInactive("OnScreenText");
-		text.AddComponent<TextMesh>();
-		text.AddComponent<MeshRenderer>();
-		text.AddComponent<OnScreenFont>();
-		GameObject pools = Engine.CreateInactive("PoolManager");
-		pools.tag = "PoolManager";
-		pools.AddComponent<PoolManager>().poolRecords = new List<PoolManager.PoolRecord> { new PoolManager.PoolRecord { prefab = text, maxCount = 8 } };
-		pools.SetActive(true);
+		TestGame.Floor();
+		TestGame.DamageTextPool();
 		characterStats stats = TestGame.ChapterScene("chapter1", 1);
 		GameObject player = stats.gameObject;
 		player.tag = "Player";

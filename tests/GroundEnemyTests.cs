@@ -33,14 +33,7 @@ public class GroundEnemyTests
 		go.AddComponent<EffectManager>();
 		go.AddComponent<characterStats>();
 		enemyController enemy = (enemyController)go.AddComponent(controller);
-		enemy.mHeadLocation = "Head";
-		enemy.mPelvisAttachPointName = "Pelvis";
-		enemy.mMaxHealth = 100f;
-		enemy.mArmor = new DamageAmount();
-		enemy.mArmor.Add("none", 1f, 0f, 0f);
-		enemy.mAttackDamage = new DamageAmount();
-		enemy.mAttackDamage.mBaseValue = 5f;
-		enemy.mAttackDamage.Add("hit", 1f, 1f, 1f);
+		TestGame.PrefabValues(enemy);
 		go.AddComponent(ai);
 		go.SetActive(true);
 		return go;
@@ -52,17 +45,7 @@ public class GroundEnemyTests
 		TestGame.Start();
 		new GameObject("A*").AddComponent<AstarPath>();
 		// The chapter and its pools, where an enemy takes its damage numbers from.
-		GameObject text = Engine.CreateInactive("OnScreenText");
-		text.AddComponent<TextMesh>();
-		text.AddComponent<MeshRenderer>();
-		text.AddComponent<OnScreenFont>();
-		GameObject pools = Engine.CreateInactive("PoolManager");
-		pools.tag = "PoolManager";
-		PoolManager.PoolRecord record = new PoolManager.PoolRecord();
-		record.prefab = text;
-		record.maxCount = 4;
-		pools.AddComponent<PoolManager>().poolRecords = new System.Collections.Generic.List<PoolManager.PoolRecord> { record };
-		pools.SetActive(true);
+		TestGame.DamageTextPool();
 		GameObject chapter = new GameObject("chapter1");
 		chapter.tag = "Chapter";
 		chapter.AddComponent<chapterBase>();

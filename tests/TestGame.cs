@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 // The start program's runs as the tests make them.
@@ -40,6 +43,64 @@ public static class TestGame
 		chapter.SetActive(true);
 		Engine.Run(5);
 		return stats;
+	}
+
+	// The clip names a controller plays: its name constants and the strings its methods load (ldstr).
+	public static IEnumerable<string> ClipNames(Type type)
+	{
+		const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+		var names = new List<string>();
+		foreach (Type t in new[] { type }.Concat(type.GetNestedTypes(all)))
+		{
+			foreach (FieldInfo f in t.GetFields(all).Where(f => f.IsStatic))
+			{
+				if (f.FieldType == typeof(string)) names.Add((string)f.GetValue(null));
+				else if (f.FieldType == typeof(string[])) names.AddRange((string[])f.GetValue(null));
+			}
+			foreach (MethodBase m in t.GetMethods(all).Cast<MethodBase>().Concat(t.GetConstructors(all)))
+			{
+				MethodBody body = m.GetMethodBody();
+				byte[] il = body == null ? new byte[0] : body.GetILAsByteArray();
+				for (int i = 0; i + 4 < il.Length; i++)
+					if (il[i] == 0x72 && il[i + 4] == 0x70)
+						try { names.Add(t.Module.ResolveString(BitConverter.ToInt32(il, i + 1))); } catch (ArgumentException) { }
+			}
+		}
+		return names.Where(n => !string.IsNullOrEmpty(n)).Distinct();
+	}
+
+	// An enemy prefab's serialized values: its head and pelvis bones, 100 health, 5 attack damage, no armor.
+	public static void PrefabValues(enemyController enemy)
+	{
+		enemy.mHeadLocation = "Head";
+		enemy.mPelvisAttachPointName = "Pelvis";
+		enemy.mMaxHealth = 100f;
+		enemy.mArmor = new DamageAmount();
+		enemy.mArmor.Add("none", 1f, 0f, 0f);
+		enemy.mAttackDamage = new DamageAmount { mBaseValue = 5f };
+		enemy.mAttackDamage.Add("hit", 1f, 1f, 1f);
+	}
+
+	// The chapter's pool of damage numbers (tag "PoolManager"), where a hit takes its text from.
+	public static void DamageTextPool()
+	{
+		GameObject text = Engine.CreateInactive("OnScreenText");
+		text.AddComponent<TextMesh>();
+		text.AddComponent<MeshRenderer>();
+		text.AddComponent<OnScreenFont>();
+		GameObject pools = Engine.CreateInactive("PoolManager");
+		pools.tag = "PoolManager";
+		pools.AddComponent<PoolManager>().poolRecords = new List<PoolManager.PoolRecord> { new PoolManager.PoolRecord { prefab = text, maxCount = 8 } };
+		pools.SetActive(true);
+	}
+
+	// Level ground on the "Floor" layer, its top at y = 0.
+	public static void Floor()
+	{
+		GameObject floor = new GameObject("Floor");
+		floor.layer = LayerMask.NameToLayer("Floor");
+		floor.transform.position = new Vector3(0, -0.5f, 0);
+		floor.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
 	}
 
 	public static string[] Buttons() { return GUI.LastFrameControls.Where(c => c.Kind == "Button").Select(c => c.StyleName).ToArray(); }
