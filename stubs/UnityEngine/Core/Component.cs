@@ -62,7 +62,7 @@ namespace UnityEngine
 			if (mAwake) Messages.Call(this, "OnDestroy");
 			mDestroyed = true;
 			var mb = this as MonoBehaviour;
-			if (mb != null) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
+			if (mb != null) { mb.StopAllCoroutines(); mb.mInvokes.Clear(); }
 			if (!mGameObject.mDestroying) mGameObject.mComponents.Remove(this);
 			OnRemoved();
 		}
@@ -97,7 +97,6 @@ namespace UnityEngine
 		[NonSerialized] internal List<Coroutine> mCoroutines = new List<Coroutine>();
 		[NonSerialized] internal List<Engine.InvokeEntry> mInvokes = new List<Engine.InvokeEntry>();
 		[NonSerialized] internal bool mStarted;
-		public bool useGUILayout { get; set; }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -108,7 +107,6 @@ namespace UnityEngine
 			if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return Engine.StartCoroutine(this, routine, methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(string methodName)
 		{
 			foreach (Coroutine c in mCoroutines.ToArray()) if (c.mMethodName == methodName) c.Stop();
@@ -120,13 +118,7 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in mCoroutines.ToArray()) c.Stop(); }
 
-		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { mInvokes.Clear(); }
-		public void CancelInvoke(string methodName) { mInvokes.RemoveAll(i => i.method == methodName); }
-		public bool IsInvoking(string methodName) { return mInvokes.Exists(i => i.method == methodName); }
-		public bool IsInvoking() { return mInvokes.Count > 0; }
+		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

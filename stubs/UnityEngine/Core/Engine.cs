@@ -173,11 +173,11 @@ namespace UnityEngine
 				if (!co.mDone && (co.mYieldFrame < Time.frameCount || co.mWait is WaitForEndOfFrame) && phase(co) && co.Ready()) co.MoveNext();
 		}
 
-		// Invoke and InvokeRepeating.
-		public class InvokeEntry { internal MonoBehaviour owner; internal string method; internal float at; internal float repeat; }
-		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+		// Invoke.
+		public class InvokeEntry { internal MonoBehaviour owner; internal string method; internal float at; }
+		internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
 		{
-			owner.mInvokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + delay, repeat = repeat });
+			owner.mInvokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + delay });
 		}
 		static void RunInvokes()
 		{
@@ -185,7 +185,7 @@ namespace UnityEngine
 				foreach (InvokeEntry e in mb.mInvokes.ToList())
 				{
 					if (e.at > Time.time + 1e-5f || mb.mDestroyed || !mb.mInvokes.Contains(e)) continue;
-					if (e.repeat > 0f) e.at += e.repeat; else mb.mInvokes.Remove(e);
+					mb.mInvokes.Remove(e);
 					Guard(() => Messages.Invoke(mb, e.method, null, false));
 				}
 		}
@@ -213,11 +213,5 @@ namespace UnityEngine
 			return null;
 		}
 
-		// Level loads: every object not kept with DontDestroyOnLoad goes.
-		internal static void UnloadScene()
-		{
-			foreach (GameObject go in sObjects.ToList())
-				if (go.mTransform.mParent == null && !go.mDontDestroyOnLoad) go.DestroyNow();
-		}
 	}
 }

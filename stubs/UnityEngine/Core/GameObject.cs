@@ -78,7 +78,6 @@ namespace UnityEngine
 			return comp;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { Type t = Engine.FindType(className); return t == null ? null : AddComponent(t); }
 
 		IEnumerable<Component> Live() { return mComponents.Where(c => !c.mDestroyed); }
 

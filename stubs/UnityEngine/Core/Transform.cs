@@ -38,7 +38,7 @@ namespace UnityEngine
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 
-		public Matrix4x4 localToWorldMatrix
+		internal Matrix4x4 localToWorldMatrix
 		{
 			get
 			{
@@ -46,14 +46,13 @@ namespace UnityEngine
 				return mParent == null ? local : mParent.localToWorldMatrix * local;
 			}
 		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 		public Transform parent
 		{
 			get { return mParent; }
 			set { SetParent(value, true); }
 		}
-		public void SetParent(Transform newParent, bool worldPositionStays)
+		void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (newParent == mParent) return;
 			for (Transform t = newParent; t != null; t = t.mParent)
@@ -72,11 +71,10 @@ namespace UnityEngine
 			bool isActive = gameObject.activeInHierarchy;
 			if (wasActive != isActive) Engine.HierarchyActivationChanged(gameObject, isActive);
 		}
+		internal bool IsChildOf(Transform other) { for (Transform t = this; t != null; t = t.mParent) if (t == other) return true; return false; }
 		public Transform root { get { Transform t = this; while (t.mParent != null) t = t.mParent; return t; } }
 		public int childCount { get { return mChildren.Count; } }
 		public Transform GetChild(int index) { return mChildren[index]; }
-		public void DetachChildren() { foreach (Transform c in mChildren.ToList()) c.parent = null; }
-		public bool IsChildOf(Transform other) { for (Transform t = this; t != null; t = t.mParent) if (t == other) return true; return false; }
 
 		public Transform Find(string name)
 		{
@@ -102,7 +100,7 @@ namespace UnityEngine
 
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
 		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-		public Vector3 InverseTransformPoint(Vector3 p)
+		Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 local = mParent == null ? p : mParent.InverseTransformPoint(p);
 			local = Quaternion.Inverse(mLocalRotation) * (local - mLocalPosition);
@@ -110,18 +108,6 @@ namespace UnityEngine
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			position += relativeTo == null ? translation : relativeTo.TransformDirection(translation);
-		}
 
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 		public void Rotate(Vector3 eulerAngles, Space relativeTo)
@@ -137,12 +123,6 @@ namespace UnityEngine
 		{
 			if (relativeTo == Space.Self) mLocalRotation = mLocalRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 		public void RotateAroundLocal(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 

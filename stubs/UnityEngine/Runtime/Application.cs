@@ -47,12 +47,9 @@ namespace UnityEngine
 
 		// Levels: scenes are not written, so a load is recorded and loads nothing.
 		public static readonly List<string> LevelsRequested = new List<string>();
-		public static string loadedLevelName { get; private set; }
-		public static void LoadLevel(string name) { LevelsRequested.Add(name); Engine.UnloadScene(); loadedLevelName = name; Time.LevelLoaded(); }
 		public static void LoadLevelAdditive(string name) { LevelsRequested.Add(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { LevelsRequested.Add(name); return new AsyncOperation(); }
-		public static AsyncOperation LoadLevelAdditiveAsync(string name) { LevelsRequested.Add(name); return new AsyncOperation(); }
-		internal static void ResetLevels() { LevelsRequested.Clear(); loadedLevelName = null; }
+		internal static void ResetLevels() { LevelsRequested.Clear(); }
 
 		public static void Quit() { PlayerPrefs.Save(); Engine.QuitRequested = true; }
 

@@ -22,7 +22,6 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		// Pauses the editor; a player has none.
 		public static void Break() { }
-		public static bool isDebugBuild { get { return true; } }
 
 		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
 	}

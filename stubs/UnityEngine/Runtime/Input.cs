@@ -84,7 +84,6 @@ namespace UnityEngine
 		public static bool GetKeyUp(KeyCode key) { return !sAxesReset && sUp.Contains(key.ToString()); }
 		public static bool GetButton(string name) { CheckButton(name); return !sAxesReset && sHeld.Contains("button:" + name); }
 		public static bool GetButtonDown(string name) { CheckButton(name); return !sAxesReset && sDown.Contains("button:" + name); }
-		public static bool GetButtonUp(string name) { CheckButton(name); return !sAxesReset && sUp.Contains("button:" + name); }
 		public static float GetAxis(string name) { CheckAxis(name); float v; return !sAxesReset && sAxisValues.TryGetValue(name, out v) ? v : 0f; }
 		public static void ResetInputAxes() { sAxesReset = true; }
 		public static string[] GetJoystickNames() { return (string[])sJoysticks.Clone(); }
@@ -92,7 +91,6 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; private set; }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
 		public static int touchCount { get { return sTouches.Length; } }
 		public static Touch[] touches { get { return (Touch[])sTouches.Clone(); } }

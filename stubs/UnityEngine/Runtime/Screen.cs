@@ -5,10 +5,9 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; }
 		public static int height { get; private set; }
-		public static bool fullScreen { get; set; }
 		public static float dpi { get; private set; }
 		public static int sleepTimeout { get; set; }
 		static Screen() { width = 1366; height = 768; dpi = 160f; }
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+		public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
 	}
 }

@@ -9,9 +9,7 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; }
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - sLevelLoadTime; } }
 		public static float timeScale { get { return sTimeScale; } set { sTimeScale = value < 0f ? 0f : value; } }
-		static float sLevelLoadTime;
 
 		static Time() { fixedDeltaTime = 0.02f; }
 
@@ -22,10 +20,9 @@ namespace UnityEngine
 			deltaTime = frameTime * sTimeScale;
 			time += deltaTime;
 		}
-		internal static void LevelLoaded() { sLevelLoadTime = time; }
 		internal static void Reset()
 		{
-			time = 0f; deltaTime = 0f; frameCount = 0; realtimeSinceStartup = 0f; sTimeScale = 1f; sLevelLoadTime = 0f; fixedDeltaTime = 0.02f;
+			time = 0f; deltaTime = 0f; frameCount = 0; realtimeSinceStartup = 0f; sTimeScale = 1f; fixedDeltaTime = 0.02f;
 		}
 	}
 }
