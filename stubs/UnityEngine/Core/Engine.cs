@@ -212,6 +212,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
 	}
 }
