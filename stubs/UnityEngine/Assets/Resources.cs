@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		// The host names the folder the assets live in; by default the first "Resources" folder found going up
 		// from the engine assembly's folder, else from the current directory.
-		public static void SetRoot(string folder) { sRoot = new AssetFolder(Path.GetFullPath(folder)); }
 		internal static AssetFolder Root { get { return sRoot ?? (sRoot = new AssetFolder(FindDefaultRoot())); } }
 
 		static string FindDefaultRoot()

@@ -8,7 +8,6 @@ namespace UnityEngine
 		public Shader(string name) { this.name = name; }
 		// Every shader the scripts ask for is taken as present and supported on the stand-in device.
 		public static Shader Find(string name) { return new Shader(name); }
-		public bool isSupported { get { return true; } }
 	}
 
 	public class Material : Object

@@ -22,11 +22,6 @@ namespace UnityEngine
 			if (mPixels.Length == 0) return;
 			mPixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)] = color;
 		}
-		public Color GetPixel(int x, int y)
-		{
-			if (mPixels.Length != width * height || mPixels.Length == 0) return new Color(0f, 0f, 0f, 0f);
-			return mPixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-		}
 		// Uploading to the graphics card: there is none.
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
