@@ -45,20 +45,10 @@ public static class ChapterWorld
 	// The chapter's root: chapterBase with its loader, pause and message screens; the HUD, the pools, the player.
 	static void Chapter(string name)
 	{
-		GameObject chapter = Engine.CreateInactive(name);
-		chapter.tag = "Chapter";
-		chapterBase chapterScript = chapter.AddComponent<chapterBase>();
-		chapterBaseLoader loader = chapter.AddComponent<chapterBaseLoader>();
-		loader.mRegionDesc = Enumerable.Range(0, sRegions).Select(r => new chapterBaseLoader.RegionDesc()).ToList();
-		loader.mScriptsToEnableAfterLoad = new MonoBehaviour[0];
+		GameObject chapter = ChapterRoot(name, sRegions);
+		chapterBase chapterScript = chapter.GetComponent<chapterBase>();
 		chapter.AddComponent<onslaughtPauseGUI>().enabled = false;
 		chapter.AddComponent<OnslaughtMessageGUI>().enabled = false;
-
-		GameObject hud = Child("HUD", chapter);
-		hud.tag = "HUD";
-		chapterBaseGUI gui = hud.AddComponent<chapterBaseGUI>();
-		gui.mParent = chapterScript;
-		gui.enabled = false;
 
 		GameObject text = Child("OnScreenText", chapter);
 		text.SetActive(false);
@@ -131,12 +121,6 @@ public static class ChapterWorld
 		return go;
 	}
 
-	static GameObject Child(string name, GameObject parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
 }
 
 public class ChapterFlowTests

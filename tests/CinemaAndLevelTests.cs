@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // What the player is sent: damage, the wind's push, falls.
 public class Received : MonoBehaviour
@@ -430,13 +431,6 @@ public class CinemaAndLevelTests
 		Application.RegisterLogCallback(null);
 	}
 
-	static GameObject Child(string name, GameObject parent, Vector3 localPosition = default(Vector3))
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = localPosition;
-		return go;
-	}
 
 	// A light-puzzle statue with its beam, its glow and the button that turns it.
 	static LightPuzzlePriestController Priest(string name, Vector3 at, float targetAngle, LightPuzzleConnector previous, LightPuzzleConnector next)

@@ -61,12 +61,6 @@ public class ModesTests
 		void DamageMessage(damageParams p) { hits.Add(p.mDamageAmount); }
 	}
 
-	static GameObject Child(string name, GameObject parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
 
 	// A prefab: under an inactive holder, out of the scene as assets are; its clones wake when instantiated.
 	static GameObject sPrefabs;

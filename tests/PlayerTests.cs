@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // A chapter's scene as its file would hold it, built on the first scene after Campaign asked for chapter1: the root
 // (tag Chapter) with chapterBase, its loader and children (the HUD, the actor instantiator that spawns the player and
@@ -19,12 +20,6 @@ static class PlayerScene
 		return go;
 	}
 
-	public static GameObject Child(string name, GameObject parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
 
 	// A clip for each name, with the events its handler takes: an attack opens the sword's damage window, then its
 	// combo window (an interrupt of equal priority).
@@ -114,17 +109,7 @@ static class PlayerScene
 		};
 		pools.SetActive(true);
 
-		GameObject chapter = Engine.CreateInactive("chapter1");
-		chapter.tag = "Chapter";
-		chapterBase chapterScript = chapter.AddComponent<chapterBase>();
-		chapterBaseLoader loader = chapter.AddComponent<chapterBaseLoader>();
-		loader.mRegionDesc = new List<chapterBaseLoader.RegionDesc> { new chapterBaseLoader.RegionDesc() };
-		loader.mScriptsToEnableAfterLoad = new MonoBehaviour[0];
-		GameObject hud = Child("HUD", chapter);
-		hud.tag = "HUD";
-		chapterBaseGUI gui = hud.AddComponent<chapterBaseGUI>();
-		gui.mParent = chapterScript;
-		gui.enabled = false;
+		GameObject chapter = TestGame.ChapterRoot("chapter1", 1);
 		GameObject actors = Child("Actors", chapter);
 		actors.AddComponent<ActorInstantiatorController>().mInstantiateList = new[] { new ActorInstantiatorController.InstantiateEntry { mId = ActorInstantiatorController.InstantiateIds.Amira, Parent = actors.transform } };
 		chapter.SetActive(true);
@@ -286,7 +271,7 @@ public class PlayerTests
 		// A poison zone beside the start (a health modifier under its manager), and a fire hazard beyond it.
 		GameObject zones = new GameObject("PoisonZones");
 		zones.AddComponent<HealthModifierManager>();
-		GameObject poison = PlayerScene.Child("Poison", zones);
+		GameObject poison = Child("Poison", zones);
 		poison.transform.position = new Vector3(4f, 1f, 0f);
 		poison.AddComponent<BoxCollider>().isTrigger = true;
 		poison.AddComponent<HealthModifier>().HealthParams = new BuffParams.Health { mAmount = -300, mDurationInSec = -1, mIntervalInSec = 0.5f };

@@ -23,9 +23,17 @@ public static class TestGame
 		return Onslaught.Instance;
 	}
 
-	// The root of a chapter's scene as LoadChapter asks for it (scenes are not written): chapterBase with its loader
-	// (which picks the region to load) and HUD, and the player, whose stats it returns.
-	public static characterStats ChapterScene(string name, int regions, int startAtRegion = 0)
+	public static GameObject Child(string name, GameObject parent, Vector3 localPosition = default(Vector3))
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = localPosition;
+		return go;
+	}
+
+	// The root of a chapter's scene as LoadChapter asks for it (scenes are not written), still inactive: chapterBase with
+	// its loader (which picks the region to load) and the HUD (disabled until the chapter turns it on).
+	public static GameObject ChapterRoot(string name, int regions, int startAtRegion = 0)
 	{
 		GameObject chapter = Engine.CreateInactive(name);
 		chapter.tag = "Chapter";
@@ -34,12 +42,20 @@ public static class TestGame
 		loader.mRegionDesc = Enumerable.Range(0, regions).Select(r => new chapterBaseLoader.RegionDesc()).ToList();
 		if (startAtRegion > 0) loader.mStartAtRegion = startAtRegion;
 		loader.mScriptsToEnableAfterLoad = new MonoBehaviour[0];
-		GameObject hud = Engine.CreateInactive("HUD");
+		GameObject hud = Child("HUD", chapter);
 		hud.tag = "HUD";
-		hud.transform.parent = chapter.transform;
-		hud.AddComponent<chapterBaseGUI>().enabled = false;
-		chapterScript.Player = new GameObject("Amira");
-		characterStats stats = chapterScript.Player.AddComponent<characterStats>();
+		chapterBaseGUI gui = hud.AddComponent<chapterBaseGUI>();
+		gui.mParent = chapterScript;
+		gui.enabled = false;
+		return chapter;
+	}
+
+	// A chapter's root with a plain player, woken and run a few frames; returns the player's stats.
+	public static characterStats ChapterScene(string name, int regions, int startAtRegion = 0)
+	{
+		GameObject chapter = ChapterRoot(name, regions, startAtRegion);
+		chapter.GetComponent<chapterBase>().Player = new GameObject("Amira");
+		characterStats stats = chapter.GetComponent<chapterBase>().Player.AddComponent<characterStats>();
 		chapter.SetActive(true);
 		Engine.Run(5);
 		return stats;
