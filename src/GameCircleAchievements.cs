@@ -200,6 +200,14 @@ public class GameCircleAchievements
 
 	public void Update()
 	{
+		// mLastUpdateTime gathers the time since the last timer check, which runs once it reaches
+		// mAchievementUpdateFreq.
+		mLastUpdateTime += Time.deltaTime;
+		if( mLastUpdateTime >= mAchievementUpdateFreq )
+		{
+			CheckTimerAchievements();
+			mLastUpdateTime = 0.0f;
+		}
 	}
 	
 	public void ShowAchievements()
@@ -215,6 +223,7 @@ public class GameCircleAchievements
 
 	public void StartTimers()
 	{
+		mLastUpdateTime = 0.0f;
 	}
 	
 	public void PauseTimers()
@@ -231,10 +240,23 @@ public class GameCircleAchievements
 
 	public void ResetRunnerTimerOnHit()
 	{
+		mRunnerTimer = 0.0f;
 	}
 
 	public void LevelUpAchievements( int currentLevel )
 	{
+		// The ranks share the levels evenly in their order: with a level maximum of 20, Recruit at
+		// level 3, Lieutenant 6, Captain 10, Major 13, Colonel 16 and General 20.
+		eAchievementID[] ranks = { eAchievementID.kRecruit, eAchievementID.kLieutenant, eAchievementID.kCaptain,
+			eAchievementID.kMajor, eAchievementID.kColonel, eAchievementID.kGeneral };
+		int levelMax = Onslaught.Instance.GameSettings.GetLevelMaxInfo().mLevelMax;
+		for( int i = 0 ; i < ranks.Length ; ++i )
+		{
+			if( currentLevel >= ( levelMax * ( i + 1 ) ) / ranks.Length && mAchievementProgress[(int)ranks[i]] < 100.0f )
+			{
+				SetAchievementProgress( ranks[i], 100.0f );
+			}
+		}
 	}
 
 	public void MaxSpecialAttack( int chapterIndex, int completecount, int maximum )

@@ -405,6 +405,15 @@ public class onslaughtMain : MonoBehaviour
 		Init();
 		yield return 1;
 	}
+
+	void Update()
+	{
+		// The achievements' timers run while a chapter plays.
+		if(ActiveChapter != null)
+		{
+			mAchievements.Update();
+		}
+	}
 	
 	void  Init ()
 	{
@@ -1324,6 +1333,10 @@ public class onslaughtMain : MonoBehaviour
                     mPersist.mCharacters[currentSlot].mChapter = activeChapterInfo.mName;
                     mPersist.mCharacters[currentSlot].mRegion = loader.RegionName;
                     mPersist.SetChapterRegionViewed(currentSlot, loader.RegionName);
+                    mPersist.SetPlayingTime(currentSlot, mAchievements.PlayingTime);
+                    mPersist.SetStoneSoldierKills(currentSlot, mAchievements.StoneSoldierKills);
+                    mPersist.SetVasesBroken(currentSlot, mAchievements.VasesBroken);
+                    mPersist.SetHazardHits(currentSlot, mAchievements.HazardHits);
 
                     UpdateHighestRegion(loader, currentSlot);
 
@@ -1965,6 +1978,15 @@ public class onslaughtMain : MonoBehaviour
 	}
 	public void SetPlayingTime()
 	{
+		// The slot's play goes on from its saved playing time and counts.
+		int slot = mPersist.mCurrentSlot;
+		if(!Options.IgnorePersistentData)
+		{
+			mAchievements.PlayingTime = mPersist.GetPlayingTime(slot);
+		}
+		mAchievements.ResetStoneSoldierCount(slot);
+		mAchievements.ResetVasesBrokenCount(slot);
+		mAchievements.ResetHazardCount(slot);
 	}
 	public void StartTimers()
 	{

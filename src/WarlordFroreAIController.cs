@@ -134,8 +134,7 @@ public class WarlordFroreAIController : BossAIController {
                   eStatus.kSuccess)
                 ),
               new WarlordFroreController.WarlordFroreIdleAction(Controller)
-              )
-            ),
+              ),
           new Sequence(
             "Recharge stamina",
             BehaviorTreeController,
@@ -308,7 +307,7 @@ public class WarlordFroreAIController : BossAIController {
                     new ProbabilityBehavior("Taunt",
                       0.3f,
                       BehaviorTreeController,
-                      new WarlordFroreController.WarlordFroreTauntAction(Controller)))))))),
+                      new WarlordFroreController.WarlordFroreTauntAction(Controller))))))))),
         new Sequence("Stunned Sequence",
           BehaviorTreeController,
           false, // Reset Index

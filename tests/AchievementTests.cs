@@ -90,4 +90,53 @@ public class AchievementTests
 		Assert.Equal(new[] { "Campaign", "Options", "Credits" },
 			GUI.LastFrameControls.Where(c => c.Kind == "Button").Select(c => c.StyleName).ToArray());
 	}
+
+	// The player runs to and fro on wide ground for the given seconds.
+	static void RunAround(amiraController amira, float seconds)
+	{
+		for (int leg = 0; leg * 6f < seconds; leg++)
+		{
+			KeyCode key = leg % 2 == 0 ? KeyCode.RightArrow : KeyCode.LeftArrow;
+			Input.SetKey(key, true);
+			Engine.Run((int)(Mathf.Min(6f, seconds - leg * 6f) / Engine.FrameTime));
+			Input.SetKey(key, false);
+		}
+	}
+
+	[Fact]
+	public void RunnerAndRanksMoveInPlayAndTheSlotKeepsPlayingTimeAndCountsOverRuns()
+	{
+		string data = TestGame.NewDataFolder();
+		List<string> reported = Start();
+		amiraController amira = PlayerScene.Build(data);
+		AGSAchievementsClient.UpdateAchievementSucceededEvent += reported.Add;
+		TestGame.Floor();
+		RunAround(amira, 20f);
+		Assert.InRange(Held("Runner"), 0.1f, 1f);
+		Assert.Contains("BattleHardened", reported);
+		// A hit sets Runner's timer back: 34 s of play without a hit would have reported 10%.
+		amira.SendMessage("DamageMessage", new damageParams { mDamageAmount = 1f, mDamageFlags = damageParams.kDamageFlagNormalAttack });
+		RunAround(amira, 14f);
+		Assert.InRange(Held("Runner"), 0.1f, 1f);
+
+		amira.ModifyExperience(100f);
+		Assert.DoesNotContain("Recruit", reported);
+		amira.ModifyExperience(150f);
+		Assert.Contains("Recruit", reported);
+		Assert.DoesNotContain("Lieutenant", reported);
+
+		Onslaught.Instance.CheckRockCrusherAchieved();
+		Onslaught.Instance.CheckRockCrusherAchieved();
+		Onslaught.Instance.TriggerSave(null);
+		float saved = Onslaught.Instance.PersistentData.GetPlayingTime(0);
+		Assert.InRange(saved, 30f, 35f);
+
+		amira = PlayerScene.Build(data);
+		TestGame.Floor();
+		RunAround(amira, 3f);
+		Onslaught.Instance.CheckRockCrusherAchieved();
+		Onslaught.Instance.TriggerSave(null);
+		Assert.InRange(Onslaught.Instance.PersistentData.GetPlayingTime(0), saved + 2f, saved + 5f);
+		Assert.Equal(3, Onslaught.Instance.PersistentData.GetStoneSoldierKills(0));
+	}
 }

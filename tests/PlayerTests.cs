@@ -89,10 +89,11 @@ static class PlayerScene
 
 	// The first scene after Campaign, the chapter's scene, and its region once asked for: the player stands at
 	// CheckPoint1 with the HUD on.
-	public static amiraController Build()
+	public static amiraController Build(string data = null)
 	{
-		TestGame.Start();
-		TestGame.Press("Select");
+		TestGame.Start(data);
+		// Campaign; with a saved game, Continue on the Story screen.
+		for (int i = 0; i < 2 && !Application.LevelsRequested.Contains("chapter1"); i++) TestGame.Press("Select");
 		sPrefabs = Engine.CreateInactive("Prefabs");
 		new GameObject("A*").AddComponent<AstarPath>();
 		Amira();
