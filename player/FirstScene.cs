@@ -34,10 +34,11 @@ public static class FirstScene
 		camera.AddComponent<CameraFollow>().enabled = false;
 		GameObject effects = Child("EffectsAudio", camera);
 		effects.AddComponent<AudioSource>();
-		effects.AddComponent<AudioManager>();
+		effects.AddComponent<AudioManager>().Clips = Clips("sfx_ThunderCrack", "sfx_ThunderB");
 		GameObject guiAudio = Child("GUIAudio", camera);
 		guiAudio.AddComponent<AudioSource>();
-		guiAudio.AddComponent<OnslaughtGUIAudio>();
+		guiAudio.AddComponent<OnslaughtGUIAudio>().Clips = Clips("sfx_uimove_1", "sfx_uimove_2", "sfx_uimove_3", "sfx_uiselect",
+			"sfx_strongsoldier_attack2", "sfx_selectsword", "sfx_selectarmor", "sfx_levelup");
 		Child("AmbientAudio", camera).AddComponent<AudioSource>();
 
 		GameObject gui = Child("GUI", root);
@@ -79,6 +80,15 @@ public static class FirstScene
 			popUps.Add(new PopUpManager.PopUp { Name = name, mGuis = new List<PopUpManager.PopUp.AnimatedGui> { gui } });
 		}
 		return popUps;
+	}
+
+	// The clips an AudioManager plays by name (Resources/Sounds).
+	static List<AudioClip> Clips(params string[] names)
+	{
+		var clips = new List<AudioClip>();
+		foreach (string name in names)
+			clips.Add(Resources.Load("Sounds/" + name, typeof(AudioClip)) as AudioClip);
+		return clips;
 	}
 
 	static GameObject Child(string name, GameObject parent)

@@ -38,11 +38,15 @@ public class FrontEndTests
 	}
 
 	[Fact]
-	public void StartReachesMainMenuWithItsMusic()
+	public void StartReachesMainMenuWithItsMusicAndSounds()
 	{
 		Start();
 		Assert.Equal(MainMenu, Buttons());
 		Assert.Equal("Amira_MainTheme", GameObject.Find("Music").GetComponent<AudioSource>().clip.name);
+		AudioSource sounds = GameObject.Find("GUIAudio").GetComponent<AudioSource>();
+		Assert.False(sounds.isPlaying);
+		Press(KeyCode.DownArrow);              // the move sound
+		Assert.True(sounds.isPlaying);
 	}
 
 	[Fact]

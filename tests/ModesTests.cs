@@ -53,6 +53,11 @@ public class ModesTests
 		Assert.Equal(new[] { "kWeakAttack", "kWeakAttack", "kWeakAttack", "kStrongAttack" }, log.received.Where(m => !m.StartsWith("Move")));
 		Assert.Equal("Move " + Vector3.right, log.received[log.received.Count - 2]);
 		Assert.True(Vector3.Distance(new Vector3(1.891429f, 0, 6), chapter.Player.transform.position) < 0.001f);
+		// At its end the chapter restarts and the replay plays again.
+		int played = log.received.Count;
+		Engine.Run(110);
+		Assert.Empty(Engine.Exceptions);
+		Assert.Equal("Move " + Vector3.forward, log.received[played]);
 	}
 
 	class DamageLog : MonoBehaviour
@@ -125,11 +130,11 @@ public class ModesTests
 	// dragon's camera; a click on an enemy aims the dragon, whose attack clip spawns a fireball that flies to the enemy
 	// and burns it with the settings' damage, costing flame (the overheat bar grows, then refills); with the settings'
 	// kills made (as the enemies' deaths count them) it completes, and after its end time gives the view and HUD back.
-	[Fact]
-	public void DragonMiniGameFiresAtWhatIsClickedAndEndsAfterItsKills()
+	static DragonMiniGameGUI OpenDragonMiniGame(bool gamepad = false)
 	{
 		onslaughtMain main = Start();
 		Press("Select");
+		main.Options.UseGamepad = gamepad;
 		main.StartCoroutine(main.LoadChapter("chapter2"));
 		Engine.Run(3);
 		ChapterScene("chapter2", 4, 2);
@@ -137,13 +142,22 @@ public class ModesTests
 		GameObject.FindWithTag("HUD").GetComponent<chapterBaseGUI>().mParent = chapter;
 		Amira(chapter.Player);
 		DragonMiniGameGUI gui = DragonRegion(chapter);
+		new GameObject("DragonTrigger").AddComponent<ActivateDragonMiniGameGUI>();
+		Engine.Run(3);
+		return gui;
+	}
+
+	[Fact]
+	public void DragonMiniGameFiresAtWhatIsClickedAndEndsAfterItsKills()
+	{
+		DragonMiniGameGUI gui = OpenDragonMiniGame();
 		GameObject enemy = new GameObject("Enemy");
 		enemy.layer = LayerMask.NameToLayer("Enemy");
 		enemy.transform.position = new Vector3(6, 0, 4);
 		enemy.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
 		DamageLog burns = enemy.AddComponent<DamageLog>();
-		new GameObject("DragonTrigger").AddComponent<ActivateDragonMiniGameGUI>();
-		Engine.Run(3);
+		onslaughtMain main = Onslaught.Instance;
+		chapterBase chapter = main.ActiveChapter;
 		Assert.True(gui.enabled);
 		Assert.Equal("DragonMiniGameCamera", Camera.main.name);
 
@@ -164,6 +178,27 @@ public class ModesTests
 		Assert.False(gui.enabled);
 		Assert.False(chapter.DragonTurret.activeSelf);
 		Assert.Equal("Main Camera", Camera.main.name);
+	}
+
+	// On the gamepad a cell step moves the crosshair where the dragon fires; shots fired faster than the flame refills
+	// bring it under its overheat level, where the dragon fires duds.
+	[Fact]
+	public void DragonMiniGameOnTheGamepadStepsTheCrosshairAndOverheatedFiresDuds()
+	{
+		OpenDragonMiniGame(true);
+		Transform crosshair = GameObject.Find("Crosshairs").transform;
+		float home = crosshair.position.x;
+		Press(KeyCode.RightArrow);
+		Engine.Run(10);
+		Assert.Equal(5f, Mathf.Abs(crosshair.position.x - home), 3);
+		bool dud = false;
+		for (int shot = 0; shot < 30 && !dud; shot++)
+		{
+			Press(KeyCode.A);
+			Engine.Run(10);
+			dud = GameObject.Find("DragonFireballExhaust") != null;
+		}
+		Assert.True(dud);
 	}
 
 	// The characterCustomization scene as LoadChapter asks for it: its root (tag Chapter, named as the code expects) with
@@ -200,6 +235,41 @@ public class ModesTests
 		return gui;
 	}
 
+	// A first run whose chapter 1 saves at its checkpoint; returns the data folder.
+	static string SavedGame()
+	{
+		string data = NewDataFolder();
+		onslaughtMain main = Start(data);
+		Press("Select");
+		ChapterScene("chapter1", 1);
+		main.TriggerSave(null);
+		return data;
+	}
+
+	// A new run on a saved game: Story's Character Customize asks for the scene, which is then built.
+	static CharacterCustomizationGUI OpenCustomization(string data)
+	{
+		onslaughtMain main = Start(data);
+		Press("Select");
+		Press(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.A);
+		Assert.Equal("characterCustomization", Application.LevelsRequested.Last());
+		return CustomizationScene(main);
+	}
+
+	// A costume not yet won (it unlocks at level 10) shows under the locked picture with its unlock level.
+	[Fact]
+	public void CustomizationShowsALockedCostumeWithItsUnlockLevel()
+	{
+		string data = SavedGame();
+		Assert.True(OpenCustomization(data).enabled);
+		Press(KeyCode.RightArrow, KeyCode.RightArrow);
+		Press("Select");
+		Assert.True(Shows("gui_amira_costume"));
+		Press(KeyCode.RightArrow);
+		Assert.True(Shows("item_armor_locked") && Shows("item_unlock_level_10"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// Customization from a saved game where Cragmore's Rage has been won (as chapter 4's completion unlocks, records and
 	// saves it): Story's Character Customize asks for the scene; the screen shows Amira's sword equipped, browses to
 	// Cragmore's Rage (unlocked, so it offers Equip), equips it on her and in the save (a new run reads it back); Back
@@ -207,22 +277,16 @@ public class ModesTests
 	[Fact]
 	public void CustomizationEquipsAnUnlockedWeaponIntoTheSaveAndExitsToStory()
 	{
-		string data = NewDataFolder();
-		onslaughtMain main = Start(data);
-		Press("Select");
-		ChapterScene("chapter1", 1);
-		main.TriggerSave(null);
+		string data = SavedGame();
+		onslaughtMain main = Onslaught.Instance;
 		int slot = main.Options.SaveSlot;
 		main.GameSettings.GetUnlockItemInfo("Cragmore's Rage").Unlock(slot);
 		main.Options.SetUnlockedItem("Cragmore's Rage", 1);
 		main.RecordAnyUnlockedItems(slot);
 		main.SaveCharacterData(slot);
 
-		main = Start(data);
-		Press("Select");
-		Press(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.A);
-		Assert.Equal("characterCustomization", Application.LevelsRequested.Last());
-		CharacterCustomizationGUI gui = CustomizationScene(main);
+		CharacterCustomizationGUI gui = OpenCustomization(data);
+		main = Onslaught.Instance;
 		Assert.True(gui.enabled);
 
 		Press(KeyCode.RightArrow);

@@ -28,7 +28,7 @@ public class SaveTests
 		onslaughtMain main = Start(data);
 		Press("Select");                       // Campaign with no save: Story starts chapter1
 		characterStats stats = ChapterScene("chapter1", 1);
-		stats.Experience = 15000;
+		stats.Experience = (int)main.GetLevelUpValueForNextLevel(main.GameSettings.GetLevelMaxInfo().mLevelMax - 1); // the most experience reaches
 		main.UnlockItemFromExperienceGain(stats.Experience, main.GetLevelFromExperience(stats.Experience));
 		main.ActiveChapter.Player.AddComponent<InventoryManager>().Acquire(InventoryManager.Item.kGateKey);
 		main.TriggerSave(null);                // the region's checkpoint save (region.cs)
@@ -36,7 +36,7 @@ public class SaveTests
 		Engine.Run(100);
 		main.LoadNextRegion();                 // Continue on the chapter complete screen: UpdateSavedRegion("chapter2", 1)
 		Engine.Run(3);
-		ChapterScene("chapter2", 4).Experience = 15000;
+		ChapterScene("chapter2", 4).Experience = stats.Experience;
 		main.TriggerSave(null);                // chapter2's first region saves: UpdateHighestRegion
 
 		main = Start(data);
@@ -45,7 +45,7 @@ public class SaveTests
 		Assert.Contains(GUI.LastFrameControls, c => c.StyleName == "LastSaveText" && c.Text == File.GetLastWriteTime(CharData0).ToString());
 		Assert.Equal(new[] { "Game Options", "Continue", "Chapter Select", "Character Customize", "Delete Game" }, Buttons());
 		CharacterPersistentData slot = main.PersistentData.mCharacters[0];
-		Assert.Equal(new object[] { 15000, 1, "chapter2_Region1", (int)InventoryManager.Item.kGateKey },
+		Assert.Equal(new object[] { stats.Experience, 1, "chapter2_Region1", (int)InventoryManager.Item.kGateKey },
 			new object[] { slot.mExperience, (int)slot.mCompleted[0], slot.mHighestRegion, slot.mItemList[0] });
 		Assert.True(main.GameSettings.GetUnlockItemInfo("Cragmore's Rage").IsItemUnlocked(0));
 	}

@@ -27,6 +27,7 @@ TEXTURES = {
 	'FrontEnd/m_new_game_slot': SLOT,
 	# item pictures named by GUINAME in gamesettings, and the unlock-level badges of character customization
 	'FrontEnd/gui_amira_sword': (240, 240), 'FrontEnd/gui_cragmores_rage': (240, 240), 'FrontEnd/gui_amira_costume': (240, 240),
+	'FrontEnd/gui_amira_costume3': (240, 240), 'FrontEnd/item_armor_locked': (240, 240), 'FrontEnd/item_sword_locked': (240, 240), 'FrontEnd/item_unlock_boss_death': (200, 40),
 }
 # the pop-ups of the first scene, one per name the game asks for (PopUpManager.PopUpIds)
 for popup in ['CheckPoint', 'LevelUp', 'NewWeapon', 'NewArmor'] + ['Special%s%s' % (boss, step) for boss in ('Baron', 'Bishop', 'Tombre', 'Frore')
@@ -35,7 +36,7 @@ for popup in ['CheckPoint', 'LevelUp', 'NewWeapon', 'NewArmor'] + ['Special%s%s'
 for chapter, regions in ((1, 3), (2, 4), (3, 3), (4, 3), (5, 2)):
 	for region in range(1, regions + 1):
 		TEXTURES['FrontEnd/m_chapter_%d_%d_slot' % (chapter, region)] = SLOT
-for level in range(2, 7):
+for level in range(2, 26):
 	TEXTURES['FrontEnd/item_unlock_level_%d' % level] = (200, 40)
 # style backgrounds of the GUISkins, one per size (named gui_WxH)
 for w, h in ((160, 72), (300, 80), (400, 90), (370, 70), (300, 76), (350, 250), (380, 70), (100, 60), (200, 80),
@@ -46,7 +47,8 @@ for w, h in ((160, 72), (300, 80), (400, 90), (370, 70), (300, 76), (350, 250), 
 
 CLIPS = {'Amira_MainTheme': 4.0, 'Mus_SnapDragonDemo_2': 4.0, 'Onslaught_Victory': 8.0,
 	'Onslaught_death_1': 3.0, 'Onslaught_death_2': 3.0, 'Onslaught_death_3': 3.0}
-for name in ('sfx_uiselect', 'sfx_uimove_1', 'sfx_uimove_2', 'sfx_uimove_3', 'sfx_strongsoldier_attack2'):
+for name in ('sfx_uiselect', 'sfx_uimove_1', 'sfx_uimove_2', 'sfx_uimove_3', 'sfx_strongsoldier_attack2', 'sfx_selectsword',
+		'sfx_selectarmor', 'sfx_levelup', 'sfx_ThunderCrack', 'sfx_ThunderB'):
 	CLIPS['Sounds/' + name] = 0.25
 
 def chunk(kind, data):

@@ -86,7 +86,10 @@ namespace UnityEngine
 				foreach (Component c in go.mComponents)
 					if (type.IsInstanceOfType(c) && !c.mDestroyed) found.Add(c);
 			}
-			return found.ToArray();
+			// An array of the type asked for, as the scripts cast it.
+			Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(result);
+			return result;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 	}
