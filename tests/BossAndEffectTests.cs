@@ -37,8 +37,8 @@ public class BossAndEffectTests
 	}
 
 	// An enemy as its prefab holds it: root "<model>(Clone)", the model child with its animations (a clip for each
-	// animation id of the controller) and the bones the controller looks for.
-	static enemyController Enemy(string model, Type controller, Vector3 at, params string[] bones)
+	// animation id of the controller), the bones the controller looks for and, when given, its own perception.
+	static enemyController Enemy(string model, Type controller, Vector3 at, string[] bones, Type perception = null)
 	{
 		GameObject root = Engine.CreateInactive(model + "(Clone)");
 		root.layer = LayerMask.NameToLayer("Enemy");
@@ -57,6 +57,7 @@ public class BossAndEffectTests
 		root.AddComponent<EffectManager>();
 		root.AddComponent<EnemyBuffEffectController>();
 		root.AddComponent<characterStats>();
+		if (perception != null) root.AddComponent(perception);
 		enemyController enemy = (enemyController)root.AddComponent(controller);
 		TestGame.PrefabValues(enemy);
 		return enemy;
@@ -141,8 +142,8 @@ public class BossAndEffectTests
 	static enemyController Baron(Vector3 at)
 	{
 		const string hub = "Baron/m:Compensator/m:CATRigHub001/m:CATRigSpineCATRigSpine1/m:CATRigSpine2/m:CATRigSpine3/m:CATRigHub002/";
-		enemyController baron = Enemy("Baron", typeof(enemyBaronController), at, enemyBaronController.BoneNames.CameraAttach,
-			enemyBaronController.BoneNames.FireBallAttach, hub + "m:CATRigSpine/m:CATRigHub003/m:Attach_Effect_Eye");
+		enemyController baron = Enemy("Baron", typeof(enemyBaronController), at, new[] { enemyBaronController.BoneNames.CameraAttach,
+			enemyBaronController.BoneNames.FireBallAttach, hub + "m:CATRigSpine/m:CATRigHub003/m:Attach_Effect_Eye" });
 		baron.transform.FindChild("Baron").gameObject.AddComponent<BaronEventHandler>();
 		new GameObject("BaronEyeTrail").transform.parent = baron.transform;
 		baron.gameObject.AddComponent<enemyBaronAIController>();
@@ -152,6 +153,39 @@ public class BossAndEffectTests
 		perception.mViewingDistance = 40f;
 		baron.gameObject.SetActive(true);
 		return baron;
+	}
+
+	// Warlord Frore with its own perception and the ranges of its attacks, its event handler, and its glaive: a trigger
+	// reaching in front of it that its attack clips switch on and off.
+	static enemyController Warlord(Vector3 at)
+	{
+		enemyController warlord = Enemy("WarlordFrore", typeof(WarlordFroreController), at, new[] { WarlordFroreController.BoneNames.CameraAttach },
+			typeof(WarlordFrorePerceptionController));
+		GameObject model = warlord.transform.FindChild("WarlordFrore").gameObject;
+		model.AddComponent<WarlordFroreEventHandler>();
+		foreach (AnimationState state in model.GetComponent<Animation>())
+			if (state.name.StartsWith("ATTACK"))
+			{
+				state.clip.AddEvent(new AnimationEvent { time = 0.3f, functionName = "OnDamageStartEvent" });
+				state.clip.AddEvent(new AnimationEvent { time = 0.6f, functionName = "OnDamageEndEvent" });
+			}
+		GameObject glaive = new GameObject("Glaive");
+		glaive.transform.parent = warlord.transform;
+		BoxCollider blade = glaive.AddComponent<BoxCollider>();
+		blade.isTrigger = true;
+		blade.center = new Vector3(0f, 0f, 1.5f);
+		blade.size = new Vector3(1f, 1f, 4f);
+		WeaponController weapon = glaive.AddComponent<WeaponController>();
+		weapon.mOwnerTransform = warlord.transform;
+		weapon.mAttachPointName = "";
+		BossPerceptionController perception = warlord.GetComponent<BossPerceptionController>();
+		perception.mShortAttackDistance = 2f;
+		perception.mMidAttackDistance = 4f;
+		perception.mAttackDistance = 6f;
+		perception.mPursueDistance = 20f;
+		perception.mViewingDistance = 30f;
+		warlord.gameObject.SetActive(true);
+		return warlord;
 	}
 
 	static Vector2 ScreenPoint(Transform t) { return Camera.main.WorldToScreenPoint(t.position); }
@@ -192,6 +226,38 @@ public class BossAndEffectTests
 		Engine.Run(20);
 		Assert.True(baron.IsDead);
 		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void WarlordFroreWalksUpToThePlayerStrikesHerAndTakesHitsDownToItsQuickTimeEvent()
+	{
+		amiraController amira = PlayerScene.Build();
+		TestGame.Floor();
+		Camera.main.gameObject.AddComponent<PostEffectsManager>();
+		QuickTimeEventRig();
+		// Twelve metres from her, facing her.
+		enemyController warlord = Warlord(new Vector3(0, 1, -12));
+
+		// It sees her and walks up to her, into its attack distance.
+		Engine.Run(30);
+		Assert.Equal(WarlordFroreController.AnimationIds.Walk, warlord.AnimationController.PlayingAnimationId);
+		Engine.Run(150);
+		Assert.InRange(Vector3.Distance(warlord.transform.position, amira.transform.position), 0f, 6f);
+
+		// Its attacks swing the glaive until one meets her: she staggers, hit for its 5 damage less her armor.
+		for (int i = 0; i < 600 && amira.Health == amira.kMaxHealth; i++) Engine.Run(1);
+		Assert.True(amira.IsHit, amira.AnimationController.PlayingAnimationId);
+		Assert.InRange(amira.Health, 2000f - 5f * (1f - 0.4f * 0.5f * 0.75f), 2000f - 5f * (1f - 0.4f * 0.5f * 1.25f));
+
+		// Hits take its health; brought under half of it, it starts its quick time event.
+		Hit(warlord, 30, damageParams.kDamageFlagNormalAttack);
+		Assert.Equal(70f, warlord.Health);
+		Hit(warlord, 30, damageParams.kDamageFlagNormalAttack);
+		Engine.Run(5);
+		Assert.Equal(40f, warlord.Health);
+		Assert.Equal(0.1f, Time.timeScale);
+		Assert.True(TestGame.Shows("qte_button"));
 		Assert.Empty(Engine.Exceptions);
 	}
 
