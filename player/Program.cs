@@ -17,7 +17,7 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
-		string dataFolder = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("ONSLAUGHT_DATA") ?? "data";
+		string dataFolder = args.Length > 0 ? args[0] : "data";
 		Application.SetDataFolder(dataFolder);
 		string pad = Environment.GetEnvironmentVariable("DEVICE_GAMEPAD");
 		if (!string.IsNullOrEmpty(pad)) Input.SetJoystickNames(pad);

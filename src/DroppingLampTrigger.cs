@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Drops its lamps one at a time in array order while the player stays inside, at least mDropTime
-/// seconds apart, with only one lamp falling at a time.
+/// Drops its lamps one at a time, in the order RandomizeLamps shuffles them into, while the player
+/// stays inside, at least mDropTime seconds apart, with only one lamp falling at a time.
 /// </summary>
 public class DroppingLampTrigger : MonoBehaviour, ICheckPointSupport
 {

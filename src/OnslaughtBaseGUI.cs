@@ -489,6 +489,7 @@ public class OnslaughtBaseGUI : MonoBehaviour
 		// gamepad not connected
 		GUI.DrawTexture( mGamepadReconnectRect, mGamepadReconnectTexture, ScaleMode.ScaleAndCrop, true );
 	}
+
 	/// <summary>
 	/// The saved slot's level and experience bar. The empty bar sits at (x, y) at its style's
 	/// background size; the full bar is as wide as the share of the current level's experience band,

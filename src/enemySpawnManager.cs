@@ -209,7 +209,7 @@ public class enemySpawnManager : MonoBehaviour, IMustReset, ICheckPointSupport
 
             nPoolSize[(int)enemyController.EnemyType.Weak] = Mathf.Max(spawnPoint.WeakEnemiesInSquadMax, nPoolSize[(int)enemyController.EnemyType.Weak]);
             nPoolSize[(int)enemyController.EnemyType.Strong] = Mathf.Max(spawnPoint.StrongEnemiesInSquadMax, nPoolSize[(int)enemyController.EnemyType.Strong]);
-            // The Support pool is sized from CommanderEnemiesInSquadMax.
+            // The Commander pool is sized from CommanderEnemiesInSquadMax.
             nPoolSize[(int)enemyController.EnemyType.Commander] = Mathf.Max(spawnPoint.CommanderEnemiesInSquadMax, nPoolSize[(int)enemyController.EnemyType.Commander]);
         }
 

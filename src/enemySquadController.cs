@@ -649,7 +649,7 @@ public class enemySquadController : MonoBehaviour
   public class SquadMemberList : List<SquadMember>
   {
     /// <summary>
-    /// Indexed by type value, so every type must be below MaxTypes.
+    /// Indexed by type value, so every type must be below NumEnemyTypes.
     /// </summary>
     private int[] m_members_counter = new int[(int)(enemyController.EnemyType.NumEnemyTypes)];  // Members by type.
     private Queue<SquadMember> mRemovedMemberCollector = null;   // Collects removed elements so they can be recycled.

@@ -82,16 +82,6 @@ namespace UnityEngine
 			foreach (AnimationState s in Others(state, mode)) if (s.enabled) s.FadeTo(0f, fadeLength, true);
 		}
 
-		// Fades one state towards a weight, leaving the others playing.
-		public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f)
-		{
-			Sync();
-			AnimationState state = Find(animation);
-			if (state == null) return;
-			if (!state.enabled) { state.weight = 0f; state.enabled = true; }
-			state.FadeTo(targetWeight, fadeLength, false);
-		}
-
 		// Plays the state once the others of its layer have finished (or at once with PlayNow).
 		public void PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers)
 		{

@@ -1,4 +1,4 @@
-// Stand-in engine (not the real engine): components, behaviours and scripts, with coroutines and Invoke.
+// Stand-in engine (not the real engine): components, behaviours and scripts, with coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,16 +17,11 @@ namespace UnityEngine
 		public bool CompareTag(string t) { return mGameObject.CompareTag(t); }
 
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
 		public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
 		public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
@@ -62,7 +57,7 @@ namespace UnityEngine
 			if (mAwake) Messages.Call(this, "OnDestroy");
 			mDestroyed = true;
 			var mb = this as MonoBehaviour;
-			if (mb != null) { mb.StopAllCoroutines(); mb.mInvokes.Clear(); }
+			if (mb != null) mb.StopAllCoroutines();
 			if (!mGameObject.mDestroying) mGameObject.mComponents.Remove(this);
 			OnRemoved();
 		}
@@ -95,7 +90,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal List<Coroutine> mCoroutines = new List<Coroutine>();
-		[NonSerialized] internal List<Engine.InvokeEntry> mInvokes = new List<Engine.InvokeEntry>();
 		[NonSerialized] internal bool mStarted;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
@@ -118,7 +112,6 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in mCoroutines.ToArray()) c.Stop(); }
 
-		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 
 	}
 }

@@ -67,7 +67,6 @@ namespace UnityEngine
 		internal int mDoneFrame;
 		public bool isDone { get { return Time.frameCount >= mDoneFrame; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public int priority { get; set; }
 		public bool allowSceneActivation { get; set; }
 		internal AsyncOperation() { mDoneFrame = Time.frameCount + 1; allowSceneActivation = true; }
 	}

@@ -54,7 +54,6 @@ namespace UnityEngine
 			}
 			ForEachBehaviour("Update");
 			ResumeCoroutines(c => !(c.mWait is WaitForFixedUpdate || c.mWait is WaitForEndOfFrame));
-			RunInvokes();
 			foreach (Component c in LiveComponents()) if (c.mGameObject.activeInHierarchy) Guard(() => c.EngineUpdate(Time.deltaTime));
 			ForEachBehaviour("LateUpdate");
 			GUI.BeginFrame();
@@ -171,23 +170,6 @@ namespace UnityEngine
 		{
 			foreach (Coroutine co in sCoroutines.ToList())
 				if (!co.mDone && (co.mYieldFrame < Time.frameCount || co.mWait is WaitForEndOfFrame) && phase(co) && co.Ready()) co.MoveNext();
-		}
-
-		// Invoke.
-		public class InvokeEntry { internal MonoBehaviour owner; internal string method; internal float at; }
-		internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
-		{
-			owner.mInvokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + delay });
-		}
-		static void RunInvokes()
-		{
-			foreach (MonoBehaviour mb in LiveComponents().OfType<MonoBehaviour>().Where(m => m.mInvokes.Count > 0).ToList())
-				foreach (InvokeEntry e in mb.mInvokes.ToList())
-				{
-					if (e.at > Time.time + 1e-5f || mb.mDestroyed || !mb.mInvokes.Contains(e)) continue;
-					mb.mInvokes.Remove(e);
-					Guard(() => Messages.Invoke(mb, e.method, null, false));
-				}
 		}
 
 		static void ProcessDestroys()

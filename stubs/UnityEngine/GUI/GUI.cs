@@ -109,18 +109,6 @@ namespace UnityEngine
 			return Record("Button", position, text, image, style, out area) != null && TakeClick(area);
 		}
 
-		public static bool Toggle(Rect position, bool value, string text)
-		{
-			GUIStyle style = skin.toggle;
-			Rect area;
-			GUIControl c = Record("Toggle", position, text, null, style, out area);
-			if (c == null) return value;
-			if (TakeClick(area)) value = !value;
-			if (value && style.onNormal.background != null) c.TextureName = style.onNormal.background.name;
-			c.Value = value ? "on" : "off";
-			return value;
-		}
-
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb)
 		{
 			NewFrameCheck();

@@ -1,11 +1,10 @@
 // Stand-in engine (not the real engine): GUI skins, the default skin, and skins read from .guiskin text files.
 // A .guiskin file is a list of style blocks. A block starts with the style's name in brackets: [button], [Chapter Select].
-// Standard names (box, button, label, toggle, window, horizontalSlider, horizontalSliderThumb; any case) set that style
+// Standard names (box, button, label, window, horizontalSlider, horizontalSliderThumb; any case) set that style
 // of the skin; other names become customStyles, in file order. The lines of a block are `key = value`:
-//   <state>.background = TextureName    <state>.textColor = r g b [a]  (0..1)    where <state> is normal, hover, active,
-//                                       focused, onNormal, onHover, onActive or onFocused
-//   fontSize = 20    alignment = MiddleCenter (a TextAnchor)    wordWrap = true    fixedWidth = 120    fixedHeight = 40
-//   border / margin / padding / overflow = left right top bottom
+//   <state>.background = TextureName    <state>.textColor = r g b [a]  (0..1)    where <state> is normal, active
+//                                       or focused
+//   fontSize = 20    fixedWidth = 120    fixedHeight = 40    padding = left right top bottom
 // Blank lines and lines starting with # or // are skipped. A state given no background has none (null).
 using System;
 using System.Collections.Generic;
@@ -16,14 +15,14 @@ namespace UnityEngine
 	public sealed class GUISkin : ScriptableObject
 	{
 		static GUISkin sDefault;
-		public GUIStyle box = Standard("box"), button = Standard("button"), label = Standard("label"), toggle = Standard("toggle"), window = Standard("window");
+		public GUIStyle box = Standard("box"), button = Standard("button"), label = Standard("label"), window = Standard("window");
 		public GUIStyle horizontalSlider = Standard("horizontalslider"), horizontalSliderThumb = Standard("horizontalsliderthumb");
 		public GUIStyle[] customStyles = new GUIStyle[0];
 
 		internal static GUISkin Default { get { return sDefault ?? (sDefault = new GUISkin { name = "DefaultSkin" }); } }
 		static GUIStyle Standard(string n) { return new GUIStyle { name = n }; }
 
-		GUIStyle[] StandardStyles() { return new[] { box, button, label, toggle, window, horizontalSlider, horizontalSliderThumb }; }
+		GUIStyle[] StandardStyles() { return new[] { box, button, label, window, horizontalSlider, horizontalSliderThumb }; }
 
 		public GUIStyle GetStyle(string styleName)
 		{
@@ -84,14 +83,9 @@ namespace UnityEngine
 			switch (key.ToLowerInvariant())
 			{
 				case "fontsize": style.fontSize = int.Parse(value, CultureInfo.InvariantCulture); break;
-				case "alignment": style.alignment = (TextAnchor)Enum.Parse(typeof(TextAnchor), value, true); break;
-				case "wordwrap": style.wordWrap = bool.Parse(value); break;
 				case "fixedwidth": style.fixedWidth = float.Parse(value, CultureInfo.InvariantCulture); break;
 				case "fixedheight": style.fixedHeight = float.Parse(value, CultureInfo.InvariantCulture); break;
-				case "border": style.border = Offset(value); break;
-				case "margin": style.margin = Offset(value); break;
 				case "padding": style.padding = Offset(value); break;
-				case "overflow": style.overflow = Offset(value); break;
 				default: throw new FormatException("unknown key '" + key + "'");
 			}
 		}

@@ -2,7 +2,6 @@
 namespace UnityEngine
 {
 	public enum ScaleMode { StretchToFill = 0, ScaleAndCrop = 1, ScaleToFit = 2 }
-	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
 
 	public sealed class GUIStyleState
 	{
@@ -35,16 +34,12 @@ namespace UnityEngine
 		static readonly GUIStyle sNone = new GUIStyle();
 
 		public string name = "";
-		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
-		public GUIStyleState onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState(), onFocused = new GUIStyleState();
-		public RectOffset border = new RectOffset(), margin = new RectOffset(), padding = new RectOffset(), overflow = new RectOffset();
+		public GUIStyleState normal = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
+		public RectOffset padding = new RectOffset();
 		public int fontSize;
-		public TextAnchor alignment;
-		public bool wordWrap;
 		public float fixedWidth, fixedHeight;
 
 		public static GUIStyle none { get { return sNone; } }
-		public static implicit operator GUIStyle(string styleName) { return GUI.skin.GetStyle(styleName); }
 
 		public Vector2 CalcSize(GUIContent content)
 		{
@@ -70,8 +65,7 @@ namespace UnityEngine
 		{
 			switch (stateName.ToLowerInvariant())
 			{
-				case "normal": return normal; case "hover": return hover; case "active": return active; case "focused": return focused;
-				case "onnormal": return onNormal; case "onhover": return onHover; case "onactive": return onActive; case "onfocused": return onFocused;
+				case "normal": return normal; case "active": return active; case "focused": return focused;
 				default: return null;
 			}
 		}

@@ -138,7 +138,6 @@ namespace UnityEngine
 		List<float> mEnergies = new List<float>();
 		float mEmitDebt;
 
-		public int particleCount { get { return mEnergies.Count; } }
 		// A burst of the mean of minEmission and maxEmission (runs repeat exactly).
 		public void Emit() { Emit((int)System.Math.Round((minEmission + maxEmission) * 0.5f)); }
 		public void Emit(int count) { for (int i = 0; i < count; i++) mEnergies.Add((minEnergy + maxEnergy) * 0.5f); }

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -45,7 +44,6 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key, bool held) { (held ? sHeld : sRelease).Add(key.ToString()); if (held) sDown.Add(key.ToString()); }
 		public static void PressButton(string name) { CheckButton(name); sPressOnce.Add("button:" + name); }
 		public static void SetButton(string name, bool held) { CheckButton(name); string k = "button:" + name; (held ? sHeld : sRelease).Add(k); if (held) sDown.Add(k); }
-		public static void SetAxis(string name, float value) { CheckAxis(name); sNextAxisValues[name] = value; }
 		public static void SetMouse(Vector2 screenPosition, bool button0) { mousePosition = new Vector3(screenPosition.x, screenPosition.y, 0f); SetKey(KeyCode.Mouse0, button0); }
 		public static void SetTouches(params Touch[] touches) { sNextTouches = touches; }
 		public static void SetJoystickNames(params string[] names) { sJoysticks = names ?? new string[0]; }
