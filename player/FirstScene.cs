@@ -33,10 +33,10 @@ public static class FirstScene
 		camera.AddComponent<Camera>();
 		camera.AddComponent<CameraFollow>().enabled = false;
 		GameObject effects = Child("EffectsAudio", camera);
-		effects.AddComponent<AudioSource>();
+		for (int i = 0; i < 3; i++) effects.AddComponent<AudioSource>(); // the AudioManager's sources, one a sound at once
 		effects.AddComponent<AudioManager>().Clips = Clips("sfx_ThunderCrack", "sfx_ThunderB");
 		GameObject guiAudio = Child("GUIAudio", camera);
-		guiAudio.AddComponent<AudioSource>();
+		for (int i = 0; i < 3; i++) guiAudio.AddComponent<AudioSource>(); // the AudioManager's sources, one a sound at once
 		guiAudio.AddComponent<OnslaughtGUIAudio>().Clips = Clips("sfx_uimove_1", "sfx_uimove_2", "sfx_uimove_3", "sfx_uiselect",
 			"sfx_strongsoldier_attack2", "sfx_selectsword", "sfx_selectarmor", "sfx_levelup");
 		Child("AmbientAudio", camera).AddComponent<AudioSource>();
