@@ -109,7 +109,6 @@ public class AchievementTests
 		string data = TestGame.NewDataFolder();
 		List<string> reported = Start();
 		amiraController amira = PlayerScene.Build(data);
-		AGSAchievementsClient.UpdateAchievementSucceededEvent += reported.Add;
 		TestGame.Floor();
 		RunAround(amira, 20f);
 		Assert.InRange(Held("Runner"), 0.1f, 1f);
