@@ -163,21 +163,7 @@ public class BossAndEffectTests
 			typeof(WarlordFrorePerceptionController));
 		GameObject model = warlord.transform.FindChild("WarlordFrore").gameObject;
 		model.AddComponent<WarlordFroreEventHandler>();
-		foreach (AnimationState state in model.GetComponent<Animation>())
-			if (state.name.StartsWith("ATTACK"))
-			{
-				state.clip.AddEvent(new AnimationEvent { time = 0.3f, functionName = "OnDamageStartEvent" });
-				state.clip.AddEvent(new AnimationEvent { time = 0.6f, functionName = "OnDamageEndEvent" });
-			}
-		GameObject glaive = new GameObject("Glaive");
-		glaive.transform.parent = warlord.transform;
-		BoxCollider blade = glaive.AddComponent<BoxCollider>();
-		blade.isTrigger = true;
-		blade.center = new Vector3(0f, 0f, 1.5f);
-		blade.size = new Vector3(1f, 1f, 4f);
-		WeaponController weapon = glaive.AddComponent<WeaponController>();
-		weapon.mOwnerTransform = warlord.transform;
-		weapon.mAttachPointName = "";
+		TestGame.Weapon(warlord.gameObject, model, "Glaive", new Vector3(0f, 0f, 1.5f), new Vector3(1f, 1f, 4f), "");
 		BossPerceptionController perception = warlord.GetComponent<BossPerceptionController>();
 		perception.mShortAttackDistance = 2f;
 		perception.mMidAttackDistance = 4f;
@@ -262,7 +248,7 @@ public class BossAndEffectTests
 	}
 
 	[Fact]
-	public void AFireBallBurnsTheBaronInItsPathAndABladeStormTheOneInItsCircleAndBothEnd()
+	public void AFireBallBurnsTheBaronInItsPathABladeStormTheOneInItsCircleAndASpearsParticleTheOneItReaches()
 	{
 		TestGame.Start();
 		Arena();
@@ -302,6 +288,20 @@ public class BossAndEffectTests
 		Assert.Equal(enemyBaronController.AnimationIds.Stunned, aside.AnimationController.PlayingAnimationId);
 		Engine.Run(200);
 		Assert.False(storm.activeSelf);
+
+		// A particle sent from a damaging effect (as the tombre's spears are) hurts the enemy it reaches.
+		GameObject spear = Engine.CreateInactive("SpearParticles");
+		spear.transform.position = inPath.transform.position - new Vector3(0, 0, 1.5f);
+		ParticleSystem particles = spear.AddComponent<ParticleSystem>();
+		particles.playOnAwake = false;
+		DamageOnCollisionController damage = spear.AddComponent<DamageOnCollisionController>();
+		damage.mDamage = 10f;
+		damage.mLayerMask = 1 << LayerMask.NameToLayer("Enemy");
+		damage.mDamageFlagList = new System.Collections.Generic.List<damageParams.eDamageFlag> { damageParams.eDamageFlag.kNormal };
+		spear.SetActive(true);
+		particles.Emit(1);
+		Engine.Run(60);
+		Assert.Equal(70f, inPath.Health);
 		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -42,22 +42,8 @@ public class EnemyFightTests
 		GameObject prefab = Prefab("NomadSoldier", typeof(NomadSoldierController), typeof(NomadSoldierAIController));
 		GameObject model = prefab.transform.GetChild(0).gameObject;
 		model.AddComponent<NomadSoldierEventHandler>();
-		foreach (AnimationState state in model.GetComponent<Animation>())
-			if (state.name.StartsWith("ATTACK"))
-			{
-				state.clip.AddEvent(new AnimationEvent { time = 0.3f, functionName = "OnDamageStartEvent" });
-				state.clip.AddEvent(new AnimationEvent { time = 0.6f, functionName = "OnDamageEndEvent" });
-			}
 		new GameObject("Hand").transform.parent = model.transform;
-		GameObject spear = new GameObject("Spear");
-		spear.transform.parent = prefab.transform;
-		BoxCollider blade = spear.AddComponent<BoxCollider>();
-		blade.isTrigger = true;
-		blade.size = new Vector3(0.3f, 0.3f, 4f);
-		blade.center = new Vector3(0, 1, 1.5f);
-		WeaponController weapon = spear.AddComponent<WeaponController>();
-		weapon.mOwnerTransform = prefab.transform;
-		weapon.mAttachPointName = "Hand";
+		TestGame.Weapon(prefab, model, "Spear", new Vector3(0, 1, 1.5f), new Vector3(0.3f, 0.3f, 4f), "Hand");
 		return prefab;
 	}
 

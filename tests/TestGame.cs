@@ -97,6 +97,25 @@ public static class TestGame
 		enemy.mAttackDamage.Add("hit", 1f, 1f, 1f);
 	}
 
+	// An enemy's weapon as its prefab holds it: the model's attack clips open and close its damage window, and a trigger
+	// (named as the weapon, under the enemy) reaches in front of it.
+	public static void Weapon(GameObject enemy, GameObject model, string name, Vector3 center, Vector3 size, string attachPoint)
+	{
+		foreach (AnimationState state in model.GetComponent<Animation>())
+			if (state.name.StartsWith("ATTACK"))
+			{
+				state.clip.AddEvent(new AnimationEvent { time = 0.3f, functionName = "OnDamageStartEvent" });
+				state.clip.AddEvent(new AnimationEvent { time = 0.6f, functionName = "OnDamageEndEvent" });
+			}
+		BoxCollider blade = Child(name, enemy).AddComponent<BoxCollider>();
+		blade.isTrigger = true;
+		blade.center = center;
+		blade.size = size;
+		WeaponController weapon = blade.gameObject.AddComponent<WeaponController>();
+		weapon.mOwnerTransform = enemy.transform;
+		weapon.mAttachPointName = attachPoint;
+	}
+
 	// The chapter's pool of damage numbers (tag "PoolManager"), where a hit takes its text from.
 	public static void DamageTextPool()
 	{

@@ -33,8 +33,15 @@ namespace UnityEngine
 		public bool isPlaying { get { return mPlaying; } }
 		public bool isStopped { get { return !mPlaying; } }
 		public int particleCount { get { return mParticles.Count; } }
-		public int safeCollisionEventSize { get { return 0; } }
-		public int GetCollisionEvents(GameObject go, CollisionEvent[] collisionEvents) { return 0; }
+		// This frame's collision events: a count for each object the particles hit.
+		Dictionary<GameObject, int> mCollisions = new Dictionary<GameObject, int>();
+		public int safeCollisionEventSize { get { return mCollisions.Count == 0 ? 0 : mCollisions.Values.Max(); } }
+		public int GetCollisionEvents(GameObject go, CollisionEvent[] collisionEvents)
+		{
+			int count;
+			mCollisions.TryGetValue(go, out count);
+			return Math.Min(count, collisionEvents.Length);
+		}
 
 		IEnumerable<ParticleSystem> Family(bool withChildren)
 		{
@@ -100,6 +107,7 @@ namespace UnityEngine
 				p.position += p.velocity * dt;
 				if (p.lifetime <= 0f) mParticles.RemoveAt(i); else mParticles[i] = p;
 			}
+			Collide();
 			if (mEmitting)
 			{
 				if (enableEmission)
@@ -119,9 +127,28 @@ namespace UnityEngine
 			if (!mEmitting && mParticles.Count == 0) mPlaying = false;
 		}
 
+		// Collisions are on where a script of the system takes them (OnParticleCollision): a particle that reaches a solid
+		// collider ends there, and the scripts hear once a frame of each object hit.
+		void Collide()
+		{
+			mCollisions.Clear();
+			if (!gameObject.mComponents.OfType<MonoBehaviour>().Any(mb => Messages.Find(mb.GetType(), "OnParticleCollision") != null)) return;
+			for (int i = mParticles.Count - 1; i >= 0; i--)
+			{
+				Collider hit = Physics.OverlapSphere(transform.TransformPoint(mParticles[i].position), 0.01f, ~0).FirstOrDefault(c => !c.isTrigger);
+				if (hit == null) continue;
+				int count;
+				mCollisions.TryGetValue(hit.gameObject, out count);
+				mCollisions[hit.gameObject] = count + 1;
+				mParticles.RemoveAt(i);
+			}
+			foreach (GameObject hit in mCollisions.Keys.ToList()) Messages.Send(gameObject, "OnParticleCollision", hit);
+		}
+
 		internal override void OnCloned(Func<object, object> remap)
 		{
 			mParticles = new List<Particle>(mParticles);
+			mCollisions = new Dictionary<GameObject, int>();
 			mControlled = false;
 		}
 	}
