@@ -1219,6 +1219,10 @@ public class onslaughtMain : MonoBehaviour
 		// Health is restored to max on every copy, so saved damage is not carried over.
 		characterStatsScript.Health = mPersist.mCharacters[currentslot].mMaxHealth;
 		characterStatsScript.Experience = mPersist.mCharacters[currentslot].mExperience;
+		mAchievements.PlayingTime = mPersist.GetPlayingTime(currentslot);
+		mAchievements.ResetStoneSoldierCount(currentslot);
+		mAchievements.ResetVasesBrokenCount(currentslot);
+		mAchievements.ResetHazardCount(currentslot);
 
 		Options.SaveSlot = currentslot;
 		Options.ValidSaveSlot = mPersist.mValidSlots;
@@ -1978,15 +1982,7 @@ public class onslaughtMain : MonoBehaviour
 	}
 	public void SetPlayingTime()
 	{
-		// The slot's play goes on from its saved playing time and counts.
-		int slot = mPersist.mCurrentSlot;
-		if(!Options.IgnorePersistentData)
-		{
-			mAchievements.PlayingTime = mPersist.GetPlayingTime(slot);
-		}
-		mAchievements.ResetStoneSoldierCount(slot);
-		mAchievements.ResetVasesBrokenCount(slot);
-		mAchievements.ResetHazardCount(slot);
+		mPersist.SetPlayingTime(mPersist.mCurrentSlot, mAchievements.PlayingTime);
 	}
 	public void StartTimers()
 	{

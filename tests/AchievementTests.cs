@@ -103,12 +103,23 @@ public class AchievementTests
 		}
 	}
 
+	// The region's barrier where the player stands: the next region is loaded and starts.
+	static void CrossTheRegionBarrier(amiraController amira, string next)
+	{
+		GameObject barrier = new GameObject("RegionBarrier");
+		barrier.transform.parent = GameObject.FindWithTag("Region").transform;
+		barrier.transform.position = amira.transform.position;
+		barrier.AddComponent<BoxCollider>().isTrigger = true;
+		barrier.AddComponent<loadRegionBarrier>();
+		PlayerScene.Region(next);
+	}
+
 	[Fact]
 	public void RunnerAndRanksMoveInPlayAndTheSlotKeepsPlayingTimeAndCountsOverRuns()
 	{
 		string data = TestGame.NewDataFolder();
 		List<string> reported = Start();
-		amiraController amira = PlayerScene.Build(data);
+		amiraController amira = PlayerScene.Build(data, 2);
 		TestGame.Floor();
 		RunAround(amira, 20f);
 		Assert.InRange(Held("Runner"), 0.1f, 1f);
@@ -124,17 +135,34 @@ public class AchievementTests
 		Assert.Contains("Recruit", reported);
 		Assert.DoesNotContain("Lieutenant", reported);
 
+		// Two stone soldiers die in region 1; the save at region 2's start holds them and the time played.
 		Onslaught.Instance.CheckRockCrusherAchieved();
 		Onslaught.Instance.CheckRockCrusherAchieved();
-		Onslaught.Instance.TriggerSave(null);
-		float saved = Onslaught.Instance.PersistentData.GetPlayingTime(0);
-		Assert.InRange(saved, 30f, 35f);
+		RunAround(amira, 3f);
+		CrossTheRegionBarrier(amira, "chapter1_Region2");
+		CharacterPersistentData slot = Onslaught.Instance.PersistentData.mCharacters[0];
+		Assert.Equal("chapter1_Region2", slot.mRegion);
+		float saved = slot.mPlayingTime;
+		Assert.InRange(saved, 33f, 38f);
+		Assert.Equal(2, slot.mSoldierKills);
 
-		amira = PlayerScene.Build(data);
+		// The chapter completes; Continue: chapter 2's first save still holds them.
+		Onslaught.Instance.ActiveChapter.ChapterComplete();
+		Engine.Run(300);
+		TestGame.Press("Select");
+		PlayerScene.Chapter("chapter2", 2);
+		slot = Onslaught.Instance.PersistentData.mCharacters[0];
+		Assert.Equal("chapter2_Region1", slot.mRegion);
+		Assert.InRange(slot.mPlayingTime, saved, saved + 6f);
+		Assert.Equal(2, slot.mSoldierKills);
+		saved = slot.mPlayingTime;
+
+		// A new run on the same data folder goes on from them.
+		amira = PlayerScene.Build(data, 2);
 		TestGame.Floor();
 		RunAround(amira, 3f);
 		Onslaught.Instance.CheckRockCrusherAchieved();
-		Onslaught.Instance.TriggerSave(null);
+		CrossTheRegionBarrier(amira, "chapter2_Region2");
 		Assert.InRange(Onslaught.Instance.PersistentData.GetPlayingTime(0), saved + 2f, saved + 5f);
 		Assert.Equal(3, Onslaught.Instance.PersistentData.GetStoneSoldierKills(0));
 	}

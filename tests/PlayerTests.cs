@@ -87,13 +87,12 @@ static class PlayerScene
 		return go;
 	}
 
-	// The first scene after Campaign, the chapter's scene, and its region once asked for: the player stands at
-	// CheckPoint1 with the HUD on.
-	public static amiraController Build(string data = null)
+	// The first scene after Campaign (with a saved game, Continue on the Story screen), the chapter's scene asked for
+	// and its region: the player stands at CheckPoint1 with the HUD on.
+	public static amiraController Build(string data = null, int regions = 1)
 	{
 		TestGame.Start(data);
-		// Campaign; with a saved game, Continue on the Story screen.
-		for (int i = 0; i < 2 && !Application.LevelsRequested.Contains("chapter1"); i++) TestGame.Press("Select");
+		for (int i = 0; i < 2 && Application.LevelsRequested.Count == 0; i++) TestGame.Press("Select");
 		sPrefabs = Engine.CreateInactive("Prefabs");
 		new GameObject("A*").AddComponent<AstarPath>();
 		Amira();
@@ -109,15 +108,24 @@ static class PlayerScene
 			Pool(text, 8), Pool(PickupPrefab("HealthPickup", Pickup.ePickupType.kHealth), 4), Pool(PickupPrefab("ManaPickup", Pickup.ePickupType.kMana), 4),
 		};
 		pools.SetActive(true);
+		return Chapter(Application.LevelsRequested.Last(), regions);
+	}
 
-		GameObject chapter = TestGame.ChapterRoot("chapter1", 1);
+	// The chapter's scene, with the instantiator that makes the player from the save, and its first region once asked for.
+	public static amiraController Chapter(string name, int regions = 1)
+	{
+		GameObject chapter = TestGame.ChapterRoot(name, regions);
 		GameObject actors = Child("Actors", chapter);
 		actors.AddComponent<ActorInstantiatorController>().mInstantiateList = new[] { new ActorInstantiatorController.InstantiateEntry { mId = ActorInstantiatorController.InstantiateIds.Amira, Parent = actors.transform } };
 		chapter.SetActive(true);
-		for (int i = 0; i < 20 && !Application.LevelsRequested.Contains("chapter1_region1"); i++) Engine.Run(1);
+		return Region(name + "_Region1");
+	}
 
-		// The region's scene, as LoadLevelAsync would bring it in.
-		GameObject region = Engine.CreateInactive("chapter1_Region1");
+	// The region's scene once asked for, as LoadLevelAsync would bring it in.
+	public static amiraController Region(string name)
+	{
+		for (int i = 0; i < 20 && !Application.LevelsRequested.Contains(name); i++) Engine.Run(1);
+		GameObject region = Engine.CreateInactive(name);
 		region.tag = "Region";
 		region.AddComponent<region>();
 		region.AddComponent<regionLoader>();
