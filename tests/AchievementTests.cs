@@ -135,16 +135,20 @@ public class AchievementTests
 		Assert.Contains("Recruit", reported);
 		Assert.DoesNotContain("Lieutenant", reported);
 
-		// Two stone soldiers die in region 1; the save at region 2's start holds them and the time played.
-		Onslaught.Instance.CheckRockCrusherAchieved();
-		Onslaught.Instance.CheckRockCrusherAchieved();
+		// A stone soldier dies in region 1; the save at region 2's start holds the kill and the time played.
+		enemyController stone = PlayerScene.Soldier(amira.transform.position + new Vector3(0f, 0f, 2f));
+		stone.gameObject.name = "StoneSoldier";
+		Engine.Run(15);
+		stone.SendMessage("DamageMessage", new damageParams { mDamageAmount = 1000f, mDamageFlags = damageParams.kDamageFlagNormalAttack | damageParams.kDamageFlagGroundAttack, mDamageDirection = Vector3.forward });
+		Engine.Run(5);
+		Assert.Equal(0f, stone.Health);
 		RunAround(amira, 3f);
 		CrossTheRegionBarrier(amira, "chapter1_Region2");
 		CharacterPersistentData slot = Onslaught.Instance.PersistentData.mCharacters[0];
 		Assert.Equal("chapter1_Region2", slot.mRegion);
 		float saved = slot.mPlayingTime;
 		Assert.InRange(saved, 33f, 38f);
-		Assert.Equal(2, slot.mSoldierKills);
+		Assert.Equal(1, slot.mSoldierKills);
 
 		// The chapter completes; Continue: chapter 2's first save still holds them.
 		Onslaught.Instance.ActiveChapter.ChapterComplete();
@@ -154,7 +158,7 @@ public class AchievementTests
 		slot = Onslaught.Instance.PersistentData.mCharacters[0];
 		Assert.Equal("chapter2_Region1", slot.mRegion);
 		Assert.InRange(slot.mPlayingTime, saved, saved + 6f);
-		Assert.Equal(2, slot.mSoldierKills);
+		Assert.Equal(1, slot.mSoldierKills);
 		saved = slot.mPlayingTime;
 
 		// A new run on the same data folder goes on from them.
@@ -164,6 +168,6 @@ public class AchievementTests
 		Onslaught.Instance.CheckRockCrusherAchieved();
 		CrossTheRegionBarrier(amira, "chapter2_Region2");
 		Assert.InRange(Onslaught.Instance.PersistentData.GetPlayingTime(0), saved + 2f, saved + 5f);
-		Assert.Equal(3, Onslaught.Instance.PersistentData.GetStoneSoldierKills(0));
+		Assert.Equal(2, Onslaught.Instance.PersistentData.GetStoneSoldierKills(0));
 	}
 }
