@@ -473,6 +473,10 @@ public abstract class AIController : MonoBehaviour
     public void Reset()
     {
         mPaused = false;
+        if (mBehaviorTreeController == null || mPerception == null)
+        {
+            return;
+        }
         BehaviorTreeController.Reset();
         Perception.Reset();
     }
