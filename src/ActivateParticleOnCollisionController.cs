@@ -107,6 +107,8 @@ public class ActivateParticleOnCollisionController : MonoBehaviour , ICheckPoint
 	
 	private void OnParticleDeactivateListener(effectInstanceManager effect)
 	{
+		if( effect == mTriggeredEffect )
+			mTriggeredEffect = null;
 		// add the particle effect to our queue
 		mParticleQueue.Enqueue(effect);
 	}
@@ -127,7 +129,7 @@ public class ActivateParticleOnCollisionController : MonoBehaviour , ICheckPoint
 		}
 		
 		// With an empty queue the enter is ignored and mTriggeredEffect keeps any earlier effect.
-		if( enabled == true && 
+		if( enabled == true && mTriggeredEffect == null &&
 			mParticleQueue.Count > 0 )
 		{
 			mTriggeredEffect = mParticleQueue.Dequeue(); 
