@@ -38,6 +38,7 @@ public class AmbientAudioController : MonoBehaviour, IMustReset
 		// mActivated stops repeated entries from restarting the clip.
 		if( !mActivated && other.CompareTag("Player"))
 		{
+			mAudioSource.clip = mAmbientClip;
 			if(mDebug)
 			{
 				Debug.Log( "Starting ambient audio: " + mAudioSource.clip.name );
