@@ -96,6 +96,7 @@ public class AnimationActivateable : MonoBehaviour, IActivateable, ICheckPointSu
         // keeps its end state.
         if( cpsd.bValid && !cpsd.bCompleted )
         {
+            bCompleted = false;
             ao.Reset();        
         }
         else
