@@ -55,6 +55,8 @@ public class AnimationTransformer
             transformable.ApplyAnimationTranslation(translation);
             m_animation_previous_translation = animation_current_translation;
         }
+        else if (translation.magnitude >= 0.9f)
+            m_animation_previous_translation = animation_current_translation;
     }
 
     private void ApplyAnimationRotation(Transform game_object_transform, 
@@ -66,10 +68,13 @@ public class AnimationTransformer
         if (animation_changed)
             m_animation_previous_rotation = animation_current_rotation;
 
-        // Only the angle is used, turned about the object's up axis, so rotation is always in one
-        // direction whatever the axis of the animated turn.
+        // Only the angle is used, signed by the yaw of the animated turn and turned about the
+        // object's up axis.
         float angle = Quaternion.Angle(m_animation_previous_rotation,
                                        animation_current_rotation);
+        if (Mathf.DeltaAngle(0f, (Quaternion.Inverse(m_animation_previous_rotation) *
+                                  animation_current_rotation).eulerAngles.y) < 0f)
+            angle = -angle;
         Quaternion rotation = Quaternion.AngleAxis(angle, game_object_transform.up);
         Vector3 euler = rotation.eulerAngles;
         
