@@ -163,7 +163,7 @@ public class BarricadeController : MonoBehaviour, IMustReset, ICheckPointSupport
         }
 
         // A barricade saved as destroyed is not reset; anything else is returned to full health.
-        if (!isDestroyed)
+        if (!mCheckPointData.mSaved || !isDestroyed)
         {
             Reset();
         }
