@@ -204,7 +204,7 @@ public class BarricadeDebrisController : MonoBehaviour , IMustReset , ICheckPoin
         else
         {
             m_health = m_health_per_state;
-            mCurrentSet = mSetOrderList.Count - 1;
+            mCurrentSet = 0;
         }
 
         Reset ();
