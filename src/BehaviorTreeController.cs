@@ -77,7 +77,7 @@ public sealed class BehaviorTreeController : MonoBehaviour
         behavior.Status = status;
         if (mDebug)
         {
-            Debug.Log("Terminating behavior : " + (behavior.Name == String.Empty ? behavior.GetType().DeclaringType.ToString() : behavior.Name) + " status : " + status);                     
+            Debug.Log("Terminating behavior : " + (behavior.Name == String.Empty ? (behavior.GetType().DeclaringType ?? behavior.GetType()).ToString() : behavior.Name) + " status : " + status);                     
         }          
         behavior.Exit();
     }
