@@ -27,8 +27,8 @@ public class CameraViewer : MonoBehaviour
     private void Start()
     {
 		Vector3 angles = transform.eulerAngles;
-		mXRot = angles.x;
-		mYRot = angles.y;
+		mXRot = angles.y;
+		mYRot = angles.x;
 	}
 
     private void PinchZoom()
