@@ -1393,6 +1393,7 @@ public class CharacterCustomizationGUI : OnslaughtBaseGUI
 						
 						//instantiate the new weapon at the attach point
 						GameObject currWeapon = manager.InstantiateGameObject( mCurrWeaponAsset, Vector3.zero, Quaternion.identity, parent ) as GameObject;
+						currWeapon.transform.parent = attachPointTransform;
 						currWeapon.transform.localPosition = Vector3.zero;
 						currWeapon.transform.localRotation = Quaternion.identity;
 						
