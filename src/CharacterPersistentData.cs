@@ -146,10 +146,11 @@ public class CharacterPersistentData {
     StreamReader srLines = new StreamReader(memoryStream);
 
     if (srLines != null) {
+      this.mLineList.Clear();
       string fileLine = srLines.ReadLine();
       while (fileLine != null) {
-        // Lines are appended to mLineList without clearing it first, so a second load on the same
-        // object also walks the earlier lines again.
+        // Lines are appended to mLineList, which is cleared first so only this file's lines are
+        // walked.
         mLineList.Add(fileLine);
         fileLine = srLines.ReadLine();
       }
@@ -292,11 +293,11 @@ public class CharacterPersistentData {
         if (temp[0] == "HAZARD_HITS") {
           this.mHazardHits = ConfigStringToInt(temp[1], line);
         }
-        // Any key containing CHAPTER, REGION and VIEWED is kept as a region-viewed flag; Add
-        // throws if the same key appears twice.
+        // Any key containing CHAPTER, REGION and VIEWED is kept as a region-viewed flag; a repeated
+        // key keeps the last value read.
         if (temp[0].Contains("CHAPTER") && temp[0].Contains("REGION") && temp[0].Contains("VIEWED")) {
           //this is to handle the Region_Viewed_Star notifications
-          mRegionsViewed.Add(temp[0], ConfigStringToBool(temp[1], line));
+          mRegionsViewed[temp[0]] = ConfigStringToBool(temp[1], line);
         }
 
         if (temp[0] == "UNLOCKNOTSEEN") {
