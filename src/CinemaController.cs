@@ -87,8 +87,15 @@ public class CinemaController : MonoBehaviour, IMustReset
         mPlayPaused = false;
         mPlayTime = 0.0f;
 
-        // Starts at once; Update also starts the player after PlayDelay if it has not started yet.
-        StartCinema();
+        // Starts at once when there is no PlayDelay; otherwise Update starts the player after PlayDelay.
+        if (PlayDelay <= 0.0f)
+        {
+            StartCinema();
+        }
+        else if (mCinemaPlayer != null)
+        {
+            mCinemaPlayer.Reset();
+        }
     }
 
     public void PauseCinema()
