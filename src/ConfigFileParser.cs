@@ -32,13 +32,13 @@ public static class ConfigFileParser
     }
     public static float ConfigStringToFloat(string s)
     {
-        // A parse failure is logged and returns 0. float.Parse uses the current culture, so
-        // decimal separators depend on the locale.
+        // A parse failure is logged and returns 0. float.Parse uses the invariant culture, so
+        // the decimal separator does not depend on the locale.
         float result = 0;
 
         try
         {
-            result = float.Parse(s);
+            result = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception)
         {
