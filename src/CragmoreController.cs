@@ -765,7 +765,7 @@ public class CragmoreController : enemyAirController
 
 	public sealed class AttackWingSpawn3xAction : AttackLongAction
 	{
-		public const string mId = "AttackWingSpawnAction";
+		public const string mId = "AttackWingSpawn3xAction";
 		
 		effectInstanceManager mGrenadeEffectManager1;
 		effectInstanceManager mGrenadeEffectManager2;
