@@ -88,6 +88,7 @@ public class DragonFireballController : MonoBehaviour
 		{
 			mDragonTurretController.FireballSpawned = false;
 		}
+		Object.Destroy(gameObject);
 	}
 	
 	private void ProcessCollision(Collider collider)

@@ -107,7 +107,7 @@ public class ModesTests
 		dragon.AddComponent<dragonTurretController>();
 		dragon.SetActive(true);
 		GameObject perch = Child("DragonTurretPerch", region);
-		perch.transform.position = new Vector3(0, 0, -12);
+		perch.transform.position = new Vector3(0, 8, -12);
 		GameObject camera = Child("DragonMiniGameCamera", region);
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0, 30, 0);
@@ -167,8 +167,9 @@ public class ModesTests
 		Engine.Run(2);
 		GUITexture overheat = GameObject.Find("DragonStatsDragonOverheatBarTexture").GetComponent<GUITexture>();
 		Assert.True(overheat.pixelInset.width > 0);
-		Engine.Run(50);
+		Engine.Run(60);
 		Assert.Equal(new[] { 50f }, burns.hits);
+		Assert.Null(GameObject.Find("DragonFireball"));
 		Assert.Equal(0, overheat.pixelInset.width);
 
 		for (int kill = 0; kill < main.GameSettings.GetDragonMiniGameInfo().mEnemyKillsToProgress; kill++) main.IncrementChapterKillCount();
