@@ -174,9 +174,10 @@ public class DroppingLampTrigger : MonoBehaviour, ICheckPointSupport
 			}
 			else
 			{
-				// Any stay event that does not start a drop moves the crosshair back to its
-				// parking spot.
-				DeactivateCrosshair();
+				// Once the crosshair time has passed, a stay event that does not start a drop
+				// moves the crosshair back to its parking spot.
+				if(Time.time - mCrosshairStartTime >= mCrosshairTime)
+					DeactivateCrosshair();
 			}
 		}
 	}
@@ -250,6 +251,7 @@ public class DroppingLampTrigger : MonoBehaviour, ICheckPointSupport
 		if(mImpactObjects.Count >= mMaxImpactObjects)
 		{
 			Debug.LogWarning("Already spawned max number of impact objects ["+mMaxImpactObjects.ToString()+"]");
+			mLampController = null;
 			return;
 		}
 
