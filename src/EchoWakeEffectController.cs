@@ -125,9 +125,9 @@ public class EchoWakeEffectController : effectInstanceManager
 			for(int i=0; i < colliders.Length; i++)
 			{
 				Collider c = colliders[i];
-				// Hits are keyed by the hash of the collider's name, so enemies that share a name
-				// are damaged only once per activation.
-				if (mCollidersHitDictionary.ContainsKey(c.name.GetHashCode())) {
+				// Hits are keyed by the collider's instance id, so each enemy is damaged only once
+				// per activation.
+				if (mCollidersHitDictionary.ContainsKey(c.GetInstanceID())) {
 					continue;
 				}
 
@@ -150,12 +150,12 @@ public class EchoWakeEffectController : effectInstanceManager
 				Vector3 vecTo = c.gameObject.transform.position - this.transform.position;
 				// Damage falls off with squared distance: at half radius, 1 - 0.25 = 75% of
 				// mAttackDamage.
-				parms.mDamageAmount = mAttackDamage * (1.0f - vecTo.sqrMagnitude / (mAttackRadius * mAttackRadius));
+				parms.mDamageAmount = mAttackDamage * Mathf.Max(0.0f, 1.0f - vecTo.sqrMagnitude / (mAttackRadius * mAttackRadius));
 				
 				// RequireReceiver reports an error if no object up the hierarchy handles
 				// DamageMessage.
 				c.SendMessageUpwards("DamageMessage", parms, SendMessageOptions.RequireReceiver);
-				mCollidersHitDictionary.Add(c.name.GetHashCode(), c);
+				mCollidersHitDictionary.Add(c.GetInstanceID(), c);
 				mCollidersHitList.Add( c );
 				
 			}

@@ -18,6 +18,7 @@ namespace UnityEngine
 
 		public virtual string name { get { return mName; } set { mName = value ?? ""; } }
 		public HideFlags hideFlags { get; set; }
+		public int GetInstanceID() { return mInstanceId; }
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object o) { return o is Object ? this == (Object)o : (o == null && !this); }
