@@ -44,7 +44,7 @@ public class EvadeAction : BaseAction
 			
 			// This is the y of forward crossed with mDirection in the XZ plane. A negative value
 			// means left.
-			float REQUIREDQUANTITY =  (UXSinTheta *  VZCosTheta) - (COSTheta * VZSinTheta);
+			float REQUIREDQUANTITY =  (COSTheta * VZSinTheta) - (UXSinTheta *  VZCosTheta);
 			// REQUIREDQUANTITY < 0  => Evade Left
 			// REQUIREDQUANTITY > 0  => Evade Right
 			mDirectionType = REQUIREDQUANTITY < 0.0f ? amiraController.eDirectionType.kLeft : amiraController.eDirectionType.kRight;
