@@ -584,13 +584,12 @@ public class FlameHarpyController : enemyGroundController
 					
 					RaycastHit rayCastHit 				= new RaycastHit();
 
-					// The ray starts one unit plus the capsule radius ahead of the body centre and
-					// reaches one radius further, so it can hit only the harpy's own colliders
-					// through the checks below. Example: radius 0.5 probes from 1.5 to 2.0 units
-					// ahead.
-					Vector3 origin 	 = Controller.GetPosition() + Controller.CharacterController.center + (direction * (Controller.CharacterController.radius + 1f));
+					// The ray starts at the body centre and reaches one unit plus the capsule
+					// radius ahead; the harpy's own colliders are skipped by the checks below.
+					// Example: radius 0.5 probes up to 1.5 units ahead.
+					Vector3 origin 	 = Controller.GetPosition() + Controller.CharacterController.center;
 					
-					if (Physics.Raycast(origin, direction, out rayCastHit, Controller.CharacterController.radius, mLayerMask))
+					if (Physics.Raycast(origin, direction, out rayCastHit, Controller.CharacterController.radius + 1f, mLayerMask))
 					{
 						// Skips the harpy's own damage collider and character controller, which
 						// share the Enemy layer in the mask.
@@ -622,7 +621,7 @@ public class FlameHarpyController : enemyGroundController
 					}
 					else if (Controller.DebugEnemy)
 					{
-						Debug.DrawLine(origin, origin + (direction * Controller.CharacterController.radius), Color.yellow, 2.0f);
+						Debug.DrawLine(origin, origin + (direction * (Controller.CharacterController.radius + 1f)), Color.yellow, 2.0f);
 					}
 				}
 			}
