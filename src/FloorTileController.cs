@@ -63,7 +63,7 @@ public class FloorTileController : MonoBehaviour, ICheckPointSupport {
             lastWaveStartTime[i] = Time.time;
             started[i] = true;
           }
-          else
+          else if (iObj == 0)
           {
             started[i] = false;
           }
@@ -73,7 +73,7 @@ public class FloorTileController : MonoBehaviour, ICheckPointSupport {
           Spinable tile = obj.GetComponent<Spinable>();
           tile.Speed = TileFlipSpeeds[i];
           tile.ReverseRotation = ReverseDirection[i];
-          if (started[i])
+          if (iObj == 0 && started[i])
           {
             int index = tile.TileIndex;
             tileStartTimes[i, index] = tile.StartTime;
