@@ -149,10 +149,9 @@ public class FlyingEyesController : MonoBehaviour, IMustReset, ICheckPointSuppor
         transform.localPosition = mSavedLocalPosition;
         transform.localRotation = mSavedLocalRotation;
 
-        // The local pose is also written as the world pose, which matches only while the parent
-        // sits at the origin unrotated.
-        mTransform.position = mSavedLocalPosition;
-        mTransform.rotation = mSavedLocalRotation;
+        // The local pose is also written through the cached transform.
+        mTransform.localPosition = mSavedLocalPosition;
+        mTransform.localRotation = mSavedLocalRotation;
 
         ResetParticles();
         mRot = 0.0f;
