@@ -51,6 +51,7 @@ public class FlyingEyesTrigger : MonoBehaviour, IMustReset, ICheckPointSupport
     {
         public bool mActive;
         public bool mSaved;
+        public bool mColliderEnabled;
     };
 
     CheckPointData mCheckPointData;
@@ -60,9 +61,9 @@ public class FlyingEyesTrigger : MonoBehaviour, IMustReset, ICheckPointSupport
     {
         if (mCheckPointData.mSaved)
         {
-            // Restores only the active state; the collider's enabled flag is not part of the
-            // checkpoint.
+            // Restores the active state and the collider's enabled flag.
             gameObject.SetActive(mCheckPointData.mActive);
+            gameObject.GetComponent<Collider>().enabled = mCheckPointData.mColliderEnabled;
         }
     }
 
@@ -71,6 +72,7 @@ public class FlyingEyesTrigger : MonoBehaviour, IMustReset, ICheckPointSupport
     {
         mCheckPointData.mSaved  = true;
         mCheckPointData.mActive = gameObject.activeSelf;
+        mCheckPointData.mColliderEnabled = gameObject.GetComponent<Collider>().enabled;
     }
 
     public void OnDrawGizmos()
