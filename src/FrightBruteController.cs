@@ -124,8 +124,8 @@ public class FrightBruteController : enemyGroundController
         {
             base.Enter();
 
-            // ClampForever holds the last frame if the approach outlasts the clip.
-            CrossFadeAnimation(AnimationIds.Run, WrapMode.ClampForever, 1.0f, 0.0f);
+            // Loops the run clip so it keeps playing for however long the approach lasts.
+            CrossFadeAnimation(AnimationIds.Run, WrapMode.Loop, 1.0f, 0.0f);
         }
 
         protected override void OnMove(Vector3 direction)
@@ -870,6 +870,6 @@ public class FrightBruteController : enemyGroundController
     protected override void OnAttackBuffApplied()
     {
         mAudioManager.PlayOneShot(SoundEffectBags.Buff[0]);
-        mEffectManager.Emit(EffectIds.ArmorBuffUp, false);
+        mEffectManager.Emit(EffectIds.AttackBuffUp, false);
     }
 }
