@@ -268,7 +268,7 @@ public class GamePlaySettings
 	}
 	
 	/// <summary>
-	/// Returns 0 and logs if s is not a valid float for the current culture, so a bad value
+	/// Returns 0 and logs if s is not a valid float for the invariant culture, so a bad value
 	/// silently becomes zero.
 	/// </summary>
 	private float ConfigStringToFloat(string s, string line)
@@ -277,7 +277,7 @@ public class GamePlaySettings
 		
 		try
 		{
-			result = float.Parse(s);
+			result = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch(Exception ex)
 		{
