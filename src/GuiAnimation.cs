@@ -211,8 +211,9 @@ public class GuiAnimation : MonoBehaviour
 
 		if(mOnEndCallback != null)
 		{
-			mOnEndCallback(animationId);
+			OnEndCallback callback = mOnEndCallback;
 			mOnEndCallback = null;
+			callback(animationId);
 		}
 	}
 }
