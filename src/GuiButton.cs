@@ -114,9 +114,9 @@ public class GuiButton : GuiObject
 			return;
 		}
 
-		// The x factor is negated, mirroring the button horizontally around its centre, and is
+		// The button scale is applied around its centre and is
 		// combined with the layout scale.
-		GUIUtility.ScaleAroundPivot(new Vector2(-mScale * sf.x, mScale * sf.y), mRect.center);
+		GUIUtility.ScaleAroundPivot(new Vector2(mScale * sf.x, mScale * sf.y), mRect.center);
 
 		realcolor = mColor;
 		// Opacity replaces the colour's own alpha.
