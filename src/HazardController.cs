@@ -22,6 +22,9 @@ public class HazardController : MonoBehaviour, IActivateable
 	// Cache damage param for speed.
 	private damageParams damage = new damageParams();
 
+	// Set while the enable coroutine started by Activate still waits.
+	private bool mEnablePending = false;
+
 	/// <summary>
 	/// Builds the cached damage once, so changes to damageAmount or damageFlags after Awake have no
 	/// effect.
@@ -81,12 +84,19 @@ public class HazardController : MonoBehaviour, IActivateable
 	{
 		// Pre-activate actions start now. After colliderActivateDelay they are swapped for
 		// onActivated and the collider turns on.
+		mEnablePending = true;
 		StartCoroutine("WaitAndEnableCollider", colliderActivateDelay);
 		onPreActivate.Activate();
 	}
 
 	public void Deactivate()
 	{
+		if(mEnablePending)
+		{
+			StopCoroutine("WaitAndEnableCollider");
+			mEnablePending = false;
+			onPreActivate.Deactivate();
+		}
 		onActivated.Deactivate();
 
 		StartCoroutine("WaitAndDisableCollider", colliderDeactivateDelay);
@@ -100,6 +110,7 @@ public class HazardController : MonoBehaviour, IActivateable
 	IEnumerator WaitAndEnableCollider(float waitTime) {
 
 		yield return new WaitForSeconds(waitTime);
+		mEnablePending = false;
 		onPreActivate.Deactivate();
 		onActivated.Activate();
 		collider.enabled = true;
