@@ -102,12 +102,13 @@ public class InstancedPSActivateable : MonoBehaviour, IActivateable, ICheckPoint
     /// </summary>
     public void OnCheckPointRestore()
     {
+        bool bRestoreActive = bIsActive;
         if( cpsd.bValid )
         {
-            bIsActive = cpsd.bIsActive;
+            bRestoreActive = cpsd.bIsActive;
         }
 
-        if( bIsActive )
+        if( bRestoreActive )
         {
             Activate();
         }
