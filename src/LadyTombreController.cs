@@ -844,6 +844,10 @@ public class LadyTombreController : enemyGroundController
 			Quaternion deltaRot = Quaternion.identity;
 			
 			Vector3 directionAccumulator = (mPerception.Knowledge.TargetMovingDirection + mPerception.Knowledge.TargetFacingDirection).normalized;
+			if (directionAccumulator == Vector3.zero)
+			{
+				directionAccumulator = mPerception.Knowledge.TargetFacingDirection.normalized;
+			}
 			Vector3 position = targetPosition;
 			bool goodMove = false;
 			// Keeps stepping away from the target until the new point is at least 1 unit (squared
