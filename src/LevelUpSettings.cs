@@ -146,9 +146,13 @@ public class LevelUpSettings
                     // Also remove any ""
                     splitLine[1] = splitLine[1].Replace ("\"", string.Empty);
                     
-                    // With no underscore IndexOf gives -1, so lastIndex is 0 and the whole key is
-                    // parsed as the index; valueType then takes Substring(0, -1), which throws.
+                    // With no underscore IndexOf gives -1, so lastIndex is 0 and the key has no
+                    // index part; such lines are skipped.
                     int lastIndex = splitLine[0].IndexOf("_") + 1;
+                    if (lastIndex == 0)
+                    {
+                        continue;
+                    }
                     int length = splitLine[0].Length;
                     // For "LEVEL_3", lastIndex is 6 and length 7, so the index text is "3" and
                     // valueType is "LEVEL".
