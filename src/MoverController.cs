@@ -160,24 +160,26 @@ public class MoverController : MonoBehaviour
             // of the keys matters.
             if (mPlayingBackwards == false)
             {
-                for (int i = mCurrentIndex; i < newIndex; i++)
+                int end = (mCurrentAnimationState.wrapMode == WrapMode.Loop && newIndex < mCurrentIndex) ? newIndex + mCurrentAnimationData.mKeys.Count : newIndex;
+                for (int i = mCurrentIndex; i < end; i++)
                 {
+                    int k = i % mCurrentAnimationData.mKeys.Count;
 
                     if(mDebug.Slots == true)
                     {
-                        Debug.Log("Applying slot:" + i.ToString() + ". Available slots: " + mCurrentAnimationData.mKeys.Count);
+                        Debug.Log("Applying slot:" + k.ToString() + ". Available slots: " + mCurrentAnimationData.mKeys.Count);
                     }
 
                     // A slot out of range is only logged; the index below still runs and throws if
                     // it is outside the list.
-                    if(i >= mCurrentAnimationData.mKeys.Count || i < 0)
+                    if(k >= mCurrentAnimationData.mKeys.Count || k < 0)
                     {
-                        Debug.LogError("Slot: " + i + " out of range in animation: " + mCurrentAnimationState.name + ". Check that your animlist doesn't trigger events outside of its animation range to avoid empty keys.");
+                        Debug.LogError("Slot: " + k + " out of range in animation: " + mCurrentAnimationState.name + ". Check that your animlist doesn't trigger events outside of its animation range to avoid empty keys.");
                     }
 
-                    ApplyRotation(transformable, mCurrentAnimationData.mKeys[i].mLocalRotation);
+                    ApplyRotation(transformable, mCurrentAnimationData.mKeys[k].mLocalRotation);
 
-                    ApplyTranslation(transformable, mCurrentAnimationData.mKeys[i].mLocalPosition);
+                    ApplyTranslation(transformable, mCurrentAnimationData.mKeys[k].mLocalPosition);
 
                 }
 
@@ -185,18 +187,21 @@ public class MoverController : MonoBehaviour
             }
             else
             {
-                // Going backwards, the key at the start index is applied and the one at newIndex
-                // is not, the reverse of the forward range.
-                for (int i = mCurrentIndex; i > newIndex; i--)
+                // Going backwards, the keys from newIndex up to the one before the start index are
+                // undone, the same range the forward pass applies.
+                int end = (mCurrentAnimationState.wrapMode == WrapMode.Loop && newIndex > mCurrentIndex) ? newIndex - mCurrentAnimationData.mKeys.Count : newIndex;
+                for (int i = mCurrentIndex - 1; i >= end; i--)
                 {
+                    int k = (i + mCurrentAnimationData.mKeys.Count) % mCurrentAnimationData.mKeys.Count;
+
                     if(mDebug.Slots == true)
                     {
-                        Debug.Log("Mover applying slot[" + i.ToString() + "]");
+                        Debug.Log("Mover applying slot[" + k.ToString() + "]");
                     }
                     
-                    ApplyRotation(transformable, mCurrentAnimationData.mKeys[i].mLocalRotation);
+                    ApplyRotation(transformable, mCurrentAnimationData.mKeys[k].mLocalRotation);
 
-                    ApplyTranslation(transformable, mCurrentAnimationData.mKeys[i].mLocalPosition);
+                    ApplyTranslation(transformable, mCurrentAnimationData.mKeys[k].mLocalPosition);
 
                 }
 
@@ -277,9 +282,8 @@ public class MoverController : MonoBehaviour
                 
                 newSlot = (int)(adjustedTime / mSampleRate);
                 
-                // When the loop wraps and the new slot falls below the current index, restart from
-                // 0 so that the forward loop applies the keys from the start.
-                mCurrentIndex = mCurrentIndex > newSlot ? 0 : mCurrentIndex;
+                // When the loop wraps, Apply plays the keys through the end of the list and then
+                // continues from the other end.
 
                 break;
 
