@@ -242,7 +242,7 @@ public class OnslaughtCreditsGUI : OnslaughtBaseGUI {
         float offset = 0;
 		// Scrolling only begins after scrollDelay seconds; at 25 pixels per second the items move
 		// up by that much each second.
-		if (Time.time - mStartTime > scrollDelay) {
+		if (Event.current.type == EventType.Repaint && Time.time - mStartTime > scrollDelay) {
             scrollPosition -= scrollSpeed * Time.deltaTime;
         }
         // begin a scrolling area

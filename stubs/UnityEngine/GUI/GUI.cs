@@ -266,4 +266,13 @@ namespace UnityEngine
 		public static Vector2 GUIToScreenPoint(Vector2 guiPoint) { return GUI.matrix.MultiplyPoint3x4(GUI.Origin() + guiPoint); }
 		public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) { return (Vector2)GUI.matrix.inverse.MultiplyPoint3x4(screenPoint) - GUI.Origin(); }
 	}
+
+	// The event an OnGUI call handles: the engine calls each OnGUI once a frame, as the pass that draws.
+	public enum EventType { Repaint }
+	public sealed class Event
+	{
+		static readonly Event sCurrent = new Event();
+		public static Event current { get { return sCurrent; } }
+		public EventType type { get { return EventType.Repaint; } }
+	}
 }
