@@ -42,6 +42,15 @@ public class OnslaughtPostEffects : PostEffectsBase
 		dst = RenderTexture.GetTemporary((int)Onslaught.mRenderWidth, (int)Onslaught.mRenderHeight);
 	}
 
+  private void OnDestroy()
+  {
+    if (dst != null)
+    {
+      RenderTexture.ReleaseTemporary(dst);
+      dst = null;
+    }
+  }
+
   private void CreateMaterials()
   {
     mPostEffectMaterial = CheckShaderAndCreateMaterial(mPostEffectShader,mPostEffectMaterial);
@@ -82,7 +91,7 @@ public class OnslaughtPostEffects : PostEffectsBase
 		      mPostEffectMaterial.SetFloat("_LightningIntensity", lightningCurve.Evaluate(animTime));
 		      // Lightning stays on until the curve's time length has passed. The frame that
 		      // evaluates past the end still sets the intensity.
-		      mLightningEnabled = (animTime <= lightningCurve.length) ? true : false;
+		      mLightningEnabled = (lightningCurve.length > 0 && animTime <= lightningCurve[lightningCurve.length - 1].time) ? true : false;
 		}
 		
 		if ( bSSAAEnabled )
