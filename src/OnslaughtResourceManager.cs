@@ -218,7 +218,7 @@ public class OnslaughtResourceManager
 			// destroyed objects as null.
 			foreach( KeyValuePair<string, OnslaughtRsrc> pair in mResources )
 			{
-				if (pair.Value.mResource == null)
+				if (pair.Value.mBundleRequest != null ? (pair.Value.mBundleRequest.isDone && pair.Value.mBundleRequest.asset == null) : pair.Value.mResource == null)
 				{
 					keysToRemove.Add(pair.Key);
 				}
@@ -288,8 +288,7 @@ public class OnslaughtResourceManager
 			}
 		}
 		
-		// A name already registered ends the coroutine at that point, so remaining objects stay
-		// unregistered.
+		// A name already registered is skipped; the remaining objects are still registered.
 		UnityEngine.Object[] loadedObjects = rsrcBundle.Bundle.LoadAll();
 		
 		foreach (UnityEngine.Object obj in loadedObjects)
@@ -300,7 +299,7 @@ public class OnslaughtResourceManager
 			{
 				Debug.Log(string.Format("Request to load previously loaded resource {0}", obj.name));
 				--mLoadingInProgressCount;
-				yield break;
+				continue;
 			}
 			rsrc = new OnslaughtRsrc();
 			rsrc.SrcBundle = rsrcBundle;
@@ -552,8 +551,7 @@ public class OnslaughtResourceManager
 	}
 	
 	/// <summary>
-	/// Destroys every registered object and unloads every bundle, but leaves both collections
-	/// holding the now-destroyed entries.
+	/// Destroys every registered object and unloads every bundle, then clears both collections.
 	/// </summary>
 	public void UnloadBundles()
 	{
@@ -568,5 +566,8 @@ public class OnslaughtResourceManager
 			rsrcBundle.Bundle.Unload( false );
 			UnityEngine.Object.Destroy(rsrcBundle.Bundle);
 		}
+		
+		mResources.Clear();
+		mBundles.Clear();
 	}
 }
