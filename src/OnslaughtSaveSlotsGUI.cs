@@ -212,7 +212,7 @@ public class OnslaughtSaveSlotsGUI : OnslaughtBaseGUI
         {
             mSelectedControlIndex = (int)eControlIds.kSaveSlot3; 
         }
-        else if (mSelectedControlIndex >= (int)eControlIds.kEnd)
+        else if (mSelectedControlIndex >= (int)eControlIds.kBack)
         {
             mSelectedControlIndex = (int)eControlIds.kSaveSlot1;
         }
@@ -539,6 +539,12 @@ public class OnslaughtSaveSlotsGUI : OnslaughtBaseGUI
 
     private void NewOrContinueGame(GUIStyle slotStyle, int slot)
     {
+        // The blank style has nothing to start or continue, so the menu stays as it is.
+        if (slotStyle == mBlankStyle)
+        {
+            return;
+        }
+
         //for anyone listening to the save slot events
         em.Options.SaveSlot = slot;
 
