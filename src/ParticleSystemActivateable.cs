@@ -127,6 +127,7 @@ public class ParticleSystemActivateable : MonoBehaviour, IActivateable, ICheckPo
             // Set before Activate so the restored effect resumes silently.
             bRestoredFromCheckpoint = true;
             Activate();
+            bRestoredFromCheckpoint = false;
         }
         else
         {
