@@ -939,10 +939,8 @@ public class PerceptionController : MonoBehaviour{
 		}
 		else{
 			enemyController controller = mTargetGo.GetComponent<enemyController>();
-			if(controller!=null){
-				// This is only ever set to true here. Only Reset clears it.
-				mKnowledge.TargetSameSpecies = true;
-			}
+			// This is set on every new target, to true only when the target is an enemy too.
+			mKnowledge.TargetSameSpecies = (controller!=null);
 			
 			if(mInitialized){
 				// Coroutines cannot start on an inactive game object. In that case OnEnable starts
@@ -991,9 +989,9 @@ public class PerceptionController : MonoBehaviour{
 		while(true){
 			
 			// if there is no target then stop evaluation
-			if(mTargetGo==null && !mAIController.enabled){
-				// The loop exits only when there is no target and the AI controller is also
-				// disabled. Either condition alone keeps it running.
+			if(mTargetGo==null){
+				// The loop exits when there is no target, whatever the state of the AI
+				// controller.
 				yield break; // break from coroutine
 			}
 			
@@ -1113,7 +1111,7 @@ public class PerceptionController : MonoBehaviour{
 			mKnowledge.TargetDistance = targetOffset.magnitude;
 			mKnowledge.TargetDistanceSqrd = targetOffset.sqrMagnitude;
 			
-			float targetFacingAngle = Vector3.Angle(mKnowledge.TargetDirection, enemyPosition-targetLocation);
+			float targetFacingAngle = Vector3.Angle(mTargetGo.transform.forward, enemyPosition-targetLocation);
 			mKnowledge.TargetFacingMe = (targetFacingAngle<mTargetFacingAngleRange) ? true: false;
 			mKnowledge.TargetFacingDirection = mTargetGo.transform.forward;
 			
