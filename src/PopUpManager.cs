@@ -336,7 +336,7 @@ public class PopUpManager : MonoBehaviour
 
   /// <summary>
   /// Stopping the coroutines skips their volume restore and their release of the queue delay, so
-  /// those keep whatever values they held.
+  /// both are restored here.
   /// </summary>
   public void Reset()
   {
@@ -345,6 +345,11 @@ public class PopUpManager : MonoBehaviour
     {
       mPopUpsPlayingList[i].Stop();
     }
+    if (mPopUpsPlayingList.Count > 0)
+    {
+      Onslaught.Instance.MusicController.SetVolumeMultiplier(1.0f);
+    }
+    mTriggerDelayTime = 0.0f;
     mPopUpsPlayingList.Clear();
   }
 }
