@@ -87,6 +87,17 @@ public class PowerPodController : MonoBehaviour, ICheckPointSupport
     if (cpsd.bValid)
     {
       currentStage = cpsd.currentStage;
+      for (int i = 0; i < stages.Length; ++i)
+      {
+        if (i < currentStage - 1)
+        {
+          stages[i].Activate();
+        }
+        else if (i >= currentStage)
+        {
+          stages[i].Deactivate();
+        }
+      }
     }
     // Runs even with no save, so the pod's visuals and sound are rebuilt for whatever stage it is
     // at.
