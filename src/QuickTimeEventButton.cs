@@ -671,8 +671,8 @@ public class QuickTimeEventButton : MonoBehaviour
             // again. A zero scale matrix would also not be usable.
             if (currentData.mScale < float.Epsilon) return;
 
-            // The x scale is negated, which mirrors each texture horizontally about its centre.
-            GUIUtility.ScaleAroundPivot(new Vector2(-currentData.mScale * ScaleFactor.x, currentData.mScale * ScaleFactor.y), mRect.center);
+            // Scales each texture about its centre by the animated scale and the layout scale factor.
+            GUIUtility.ScaleAroundPivot(new Vector2(currentData.mScale * ScaleFactor.x, currentData.mScale * ScaleFactor.y), mRect.center);
            
             Color tempColor = GUI.color;
 
