@@ -278,6 +278,7 @@ public class QuickTimeEventButtonGamepad : MonoBehaviour
     mProgressSliceCount = 0;
     mTimeSliceCount = mTimeSliceTotal;
     mProgressDepletionForceRate = 9999.9f;
+    mPlayingAnimationCount = 0;
     
     
     if(oldStateId == StateIds.kSuccess && mSuccessCallback != null)
@@ -307,7 +308,7 @@ public class QuickTimeEventButtonGamepad : MonoBehaviour
    }
    
    //Then check if we ended in failure
-   if(mTimeSliceCount == 0)
+   if(mTimeSliceCount <= 0)
    {
     SetState(StateIds.kFailure);
     return ;
