@@ -6,6 +6,7 @@ public class RavenTrigger : MonoBehaviour, IMustReset, ICheckPointSupport {
     {
         public bool mActive;
         public bool mSaved;
+        public bool mColliderEnabled;
     }
 
 	private RavenController[] ravens;
@@ -24,7 +25,7 @@ public class RavenTrigger : MonoBehaviour, IMustReset, ICheckPointSupport {
 
     public void Reset()
     {
-        // Reset re-enables the collider but not the object, which OnTriggerEnter deactivated.
+        // Reset re-enables the collider, which OnTriggerEnter disabled.
         gameObject.GetComponent<Collider>().enabled = true;
 
         foreach (RavenController raven in ravens)
@@ -44,7 +45,7 @@ public class RavenTrigger : MonoBehaviour, IMustReset, ICheckPointSupport {
 			}
 
 			// The trigger fires only once until it is reset or restored from a checkpoint.
-			gameObject.SetActive(false);
+			gameObject.GetComponent<Collider>().enabled = false;
 		}
 	}
 
@@ -53,6 +54,7 @@ public class RavenTrigger : MonoBehaviour, IMustReset, ICheckPointSupport {
         if (mCheckPointData.mSaved)
         {
             gameObject.SetActive(mCheckPointData.mActive);
+            gameObject.GetComponent<Collider>().enabled = mCheckPointData.mColliderEnabled;
         }
     }
 
@@ -60,6 +62,7 @@ public class RavenTrigger : MonoBehaviour, IMustReset, ICheckPointSupport {
     {
         mCheckPointData.mSaved = true;
         mCheckPointData.mActive = gameObject.activeSelf;
+        mCheckPointData.mColliderEnabled = gameObject.GetComponent<Collider>().enabled;
     }
 
     public void OnDrawGizmos()
