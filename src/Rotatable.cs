@@ -64,7 +64,7 @@ public class Rotatable : MonoBehaviour, IActivateable, ICheckPointSupport
 			
 			// Deactivate only sets the target to zero; the script stops itself here once the eased
 			// speed has fallen to zero.
-			if (currentSpeed <= float.Epsilon)
+			if (currentSpeed <= float.Epsilon && targetSpeed <= float.Epsilon)
 			{
 				bRotate = false;
 				enabled = false;
