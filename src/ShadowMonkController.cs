@@ -374,6 +374,11 @@ public class ShadowMonkController : enemyGroundController {
                         foundPosition = true;
                     }
                     else {
+                        // no floor under a clear candidate, retry...
+                        if(hit.collider == null) {
+                            currentRetry++;
+                            continue;
+                        }
                         // something hit, set position aroud it
                         buddyPosition = new Vector3(hit.point.x, 0.1f, hit.point.z);
                         buddyPosition += hit.normal * buddyPositionOffset;
