@@ -48,6 +48,8 @@ public class ShurikenActivateableEffectAdapter : IActivateableEffect
 			for(int i=0; i < mChildren.Length; i++)
 			{
 				ParticleSystem child = mChildren[i];
+				if (child == null)
+					continue;
 				child.enableEmission = true;
 				
 				child.Play(false);
