@@ -139,6 +139,7 @@ public class SimpleStateMachine : MonoBehaviour, IMustReset
     /// </summary>
     public virtual void Reset()
     {
+        StopCoroutine("ChangeState");
         for (int i = 0, c = affectedObjects.Length; i < c; ++i)
         {
             affectedObjects[i].Reset();
