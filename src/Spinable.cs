@@ -219,6 +219,7 @@ public class Spinable : MonoBehaviour, IActivateable, ICheckPointSupport
 		}
 		
 		gameObject.transform.localRotation = originalRot;
+		bRotate = false;
 		enabled = false;
 		
 		if( collider != null )
