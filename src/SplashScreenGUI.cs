@@ -40,8 +40,8 @@ public class SplashScreenGUI : MonoBehaviour
 
     void OnDestroy()
     {
-        // Destroys the texture assets themselves, which allowDestroyingAssets=true permits.
-        GameObject.DestroyImmediate(mSplashScreenTexture, true);
-        GameObject.DestroyImmediate(mUnityLogoTexture, true);
+        // Unloads the texture assets from memory; they are reloaded from disk when next used.
+        Resources.UnloadAsset(mSplashScreenTexture);
+        Resources.UnloadAsset(mUnityLogoTexture);
     }
 }
