@@ -3,11 +3,13 @@ using UnityEngine;
 public class SwordPlant_ShockWave : effectInstanceManager
 {
 	private float mRadius = 4f;
-	private LayerMask mTargetLayer = (1 << LayerMask.NameToLayer("Enemy")) | (1 << LayerMask.NameToLayer("Breakable"));
+	private LayerMask mTargetLayer;
 	
 	protected override void OnAwake()
 	{
 		base.OnAwake();
+		
+		mTargetLayer = (1 << LayerMask.NameToLayer("Enemy")) | (1 << LayerMask.NameToLayer("Breakable"));
 		
 		// Tints the shockwave particles with the player's weapon trail colour. If there is no
 		// player or no trail manager, the prefab colours stay.
