@@ -39,6 +39,7 @@ public class SymbolBlockTrigger : MonoBehaviour, IMustReset {
 	}
 
 	private void On() {
+		buttonEffect.enableEmission = true;
 		buttonEffect.Play(true);
 	}
 
