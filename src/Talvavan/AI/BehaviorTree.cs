@@ -81,7 +81,7 @@ namespace Talvavan.AI
         public override void Reset()
         {
             mStartTime = 0.0f;
-            mSeconds = 0.0f;
+            base.Reset();
         }
 
         public override eResult Update(BehaviorTreeController manager)
@@ -291,6 +291,10 @@ namespace Talvavan.AI
 
         public override void Reset()
         {
+            if (mRunning)
+            {
+                mChildren[mCurrentIndex].Reset();
+            }
             mRunning = false;
         }
 
@@ -462,7 +466,11 @@ namespace Talvavan.AI
 
         public override void Reset()
         {
-            base.Reset();
+            foreach (Node child in mChildren)
+            {
+                child.Reset();
+            }
+            mCurrentIndex = 0;
 
             mMasterNode.Reset();
             // The master status goes back to failure, so a fresh start is not read as a master
@@ -502,8 +510,8 @@ namespace Talvavan.AI
             // Loop through children nodes
             for (int i = 0; i < mChildren.Count; ++i)
             {
-                // Every child is updated each tick. Only the one-fail and one-complete policies
-                // can end the node early; otherwise it stays running.
+                // Every child is updated each tick. The one-fail and one-complete policies can
+                // end the node early; the all-fail and all-complete policies are checked below.
                 eResult childResult = mChildren[i].Update(manager);
                 if (childResult == eResult.kFailure)
                 {
@@ -530,6 +538,17 @@ namespace Talvavan.AI
                     successCount += 1;
                     continue;
                 }
+            }
+
+            if (mChildren.Count > 0 && mFailurePolicy == eFailurePolicy.kAllFail && failCount == mChildren.Count)
+            {
+                Reset();
+                return eResult.kFailure;
+            }
+            if (mChildren.Count > 0 && mCompletionPolicy == eCompletionPolicy.kAllComplete && successCount == mChildren.Count)
+            {
+                Reset();
+                return eResult.kSuccess;
             }
 
             return result;
