@@ -185,6 +185,9 @@ public class UIButton : UIControl {
 		
 		if(isEnabled) {
 			guiTexture = mNormalGuiTexture;
+			if(mLockedGuiTexture != null) {
+				mLockedGuiTexture.enabled = false;
+			}
 		} else {
 			// A disabled button draws the locked texture, so LockedTexture must be set before a
 			// disabled button is shown.
