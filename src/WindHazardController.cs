@@ -116,13 +116,13 @@ public class WindHazardController : MonoBehaviour
 	
     private object GetWindZoneValue(string name) 
     {		
-        return mWindZoneType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Instance, null, mWindZone, null);
+        return mWindZoneType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, mWindZone, null);
     }
  
 	private void SetWindZoneValue(string name, float value) 
 	{
 		mWindZoneArgs[0] = value;
-		mWindZoneType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Instance, null, mWindZone, mWindZoneArgs);
+		mWindZoneType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, mWindZone, mWindZoneArgs);
 	}
 	
 	private Vector3 GetWindZoneForce()
