@@ -257,8 +257,8 @@ public class amiraController : MonoBehaviour, IAnimationTransformable, IObservab
 	}
 	public Transform PelvisTransform
 	{
-		// This returns the weapon transform, not mPelvisTransform.
-		get { return mWeaponTransform; }
+		// Returns the pelvis attach point found in Start.
+		get { return mPelvisTransform; }
 	}
 
 
@@ -1808,6 +1808,12 @@ public class amiraController : MonoBehaviour, IAnimationTransformable, IObservab
 		// Stops buffs, flicker and freeze coroutines, but their flags are reset below by hand.
 		StopAllCoroutines();
 		
+		if (mIsPetriFrozen)
+		{
+			mIsPetriFrozen = false;
+			EffectManager.Stop(EffectIds.Frozen, true);
+		}
+		
 		if (mActionManager != null)
 		{
 			mActionManager.Reset();
@@ -2178,6 +2184,12 @@ public class amiraController : MonoBehaviour, IAnimationTransformable, IObservab
 			
 			// Stops running buffs after their flags have been cleared above.
 			StopAllCoroutines();
+			
+			if (mIsPetriFrozen)
+			{
+				mIsPetriFrozen = false;
+				EffectManager.Stop(EffectIds.Frozen, true);
+			}
 		}
 		else
 		{
