@@ -253,7 +253,7 @@ public class benchmark : MonoBehaviour
 		}
 
 		// In one-frame mode only the first counted frame is measured, then counting stops.
-		if (OneFrameBenchmark && mSequenceNumFrames == 1)
+		if (OneFrameBenchmark && mSequenceNumFrames == 1 && mState == eBenchmarkState.kLogging)
 		{
 			return;
 		}
