@@ -723,7 +723,7 @@ public class benchmarkCinematicController : MonoBehaviour, IMustReset
             MoveEnemies(enemyController.EnemyType.Strong, mEnemiesLookAtDirection);
 
             // Transition to game camera
-            float alpha = Mathf.Sin((Time.time - mStateTimeStarted));
+            float alpha = Mathf.Sin(Mathf.Min(Time.time - mStateTimeStarted, Mathf.PI * 0.5f));
             mMainCamera.transform.position = Vector3.Slerp(mCameraActorGo.transform.position, mCameraFollowPosition, alpha);
             mMainCamera.transform.rotation = Quaternion.Slerp(mCameraActorGo.transform.rotation, mCameraFollowRotation, alpha);
 
