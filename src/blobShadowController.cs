@@ -95,7 +95,7 @@ public class blobShadowController : MonoBehaviour
 
     void Update()
     {
-        if (mBlobShadowPrefab != null)
+        if (mBlobShadowPrefab != null && mMaterial != null)
         {
             // Falls back to this object's position when the attach point was not found.
             Vector3 position = (mAttachPointTransform != null) ? mAttachPointTransform.position : transform.position;
