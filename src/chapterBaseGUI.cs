@@ -272,6 +272,7 @@ public class chapterBaseGUI : MonoBehaviour, IMustReset
 				mReplay = gameReplayObtj.Replay;
 				mReplayPlayer.SetReplay(mReplay);
 			}
+			mPlaybackReplay = (mReplay != null);
 		}
 		mCameraFollowScript = Onslaught.Instance.GetComponentInChildren<CameraFollow>();
 		if (mCameraFollowScript == null)
