@@ -153,6 +153,7 @@ public class dragonTurretController : MonoBehaviour, IMustReset
         }
 
         this.mFireBallSpawned = false;
+        this.mPendingAttack = false;
 
         // Grab the Head Look Controller
         this.mHeadLookController = gameObject.GetComponentInChildren<HeadLookController>();
@@ -223,8 +224,8 @@ public class dragonTurretController : MonoBehaviour, IMustReset
     }
 
     /// <summary>
-    /// Returns true only when a new attack starts. mPendingAttack clears only through SpawnFireBall
-    /// or the setter, so until then every request just retargets the head.
+    /// Returns true only when a new attack starts. mPendingAttack clears only through SpawnFireBall,
+    /// Reset or the setter, so until then every request just retargets the head.
     /// </summary>
     public bool RequestAttack(Vector3 location, bool exhausted)
     {
