@@ -106,7 +106,6 @@ public class dragonflyController : MonoBehaviour, IMustReset
 
 				if (bSlowdown && distance < mkMaxArriveRadius) {
 					speed = mkMaxSpeed * (distance / mkMaxArriveRadius);
-					desired *= speed;
 				}
 					
 				desired *= speed;
