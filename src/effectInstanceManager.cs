@@ -263,9 +263,9 @@ public class effectInstanceManager : MonoBehaviour, IActivateableEffect
 		bool stillPlaying = false;
 
 		// Legacy emitters have no stop state to poll, so they count as playing for a fixed time,
-		// and only when not looping. With the default 1.0, the first Update after one second of
+		// or until deactivated when looping. With the default 1.0, the first Update after one second of
 		// activity can end the effect.
-		if(mLegacyParticleStarted && mActiveTimeLapsed < mLegacyParticleEmitDuration && !mLoop)
+		if(mLegacyParticleStarted && (mLoop ? !mDeactivating : mActiveTimeLapsed < mLegacyParticleEmitDuration))
 		{
 			stillPlaying = true;
 		}
