@@ -635,7 +635,7 @@ public class enemyAirController : enemyController
 				// slot. If every try fails, the last candidate is still returned and is not zero.
 				if (!HazardHit(direction, out hit)
 					&&
-					!Physics.Raycast(mPerception.Knowledge.TargetPosition, direction, out hit, engageMagnitude, mLayerMask))
+					!Physics.Raycast(mPerception.Knowledge.TargetPosition, (engagePosition - mPerception.Knowledge.TargetPosition).normalized, out hit, (engagePosition - mPerception.Knowledge.TargetPosition).magnitude, mLayerMask))
 				{
 					// we have a valid retreat position!
 					found = true;
