@@ -308,6 +308,7 @@ public class enemyCommanderController : enemyGroundController
 		//---------------------------------------------------------------------
 		// Members
 		private bool mAttackStarted = false;
+		private bool mRun = false;
 		private string mAnimationId;
 		
 		//---------------------------------------------------------------------
@@ -327,6 +328,8 @@ public class enemyCommanderController : enemyGroundController
 		{
 			base.Enter();
 			mAttackStarted = false;
+			// Whether to run when the target faces away is drawn once per approach.
+			mRun = (Controller.RandomGenerator.Range(0, 2) == 1);
 		}
 
 		//---------------------------------------------------------------------
@@ -355,7 +358,7 @@ public class enemyCommanderController : enemyGroundController
 			{
 				// Walk faster towards the target if we are facing away from them.
 				if ( (Vector3.Dot(Controller.transform.forward, mPerception.Knowledge.TargetFacingDirection) < 0.0f) &&
-					(Controller.RandomGenerator.Range(0, 1) == 1) )
+					mRun )
 				{
 					// Run!
 					mAnimationId = AnimationIds.Run;
@@ -817,7 +820,7 @@ public class enemyCommanderController : enemyGroundController
 			// radius, so the commander's capsule still fits.
 			if (Physics.Linecast(mPerception.Knowledge.TargetPosition, mGoalPosition, out hit, mWallMask))
 			{
-				mGoalPosition = hit.point - hit.normal * Controller.CharacterController.radius;
+				mGoalPosition = hit.point + hit.normal * Controller.CharacterController.radius;
 			}
 
 			Controller.RequestNavigatorTrackingPath(mGoalPosition, Controller.mWalkSpeed);
