@@ -979,7 +979,7 @@ public abstract class enemyController : MonoBehaviour, IAnimationTransformable, 
 			
 			Vector3 relative_coordinates = current_camera.WorldToViewportPoint(position);
 
-			if(relative_coordinates.x >=0 && relative_coordinates.x <= 1.0f && relative_coordinates.y >= 0 && relative_coordinates.y <=1.0f)
+			if(relative_coordinates.z > 0 && relative_coordinates.x >=0 && relative_coordinates.x <= 1.0f && relative_coordinates.y >= 0 && relative_coordinates.y <=1.0f)
 			{
 				result = true;
 			}
@@ -1017,7 +1017,7 @@ public abstract class enemyController : MonoBehaviour, IAnimationTransformable, 
 	
 	public void DisplayText(string text, Color color, float outline, float size = 0.125f)
 	{
-		if(mHeadTransform != null)
+		if(mHeadTransform != null && mTextPool != null)
 		{
 			GameObject textGo = mTextPool.GetPoolItem(null);
 			textGo.transform.position = mHeadTransform.position;
@@ -1067,13 +1067,13 @@ public abstract class enemyController : MonoBehaviour, IAnimationTransformable, 
 			GameObject pickupGo = null;
 			Pickup.ePickupType pickupType = mPickupType.Pick().value;
 			
-			if(pickupType == Pickup.ePickupType.kHealth)
+			if(pickupType == Pickup.ePickupType.kHealth && mHealthPool != null)
 			{
 				pickupGo = mHealthPool.GetPoolItemDontRecycle(null);
 				pickup = pickupGo.GetComponent<Pickup>();
 				pickup.Enable(transform.position, true, mHealthPool);
 			}
-			else if(pickupType == Pickup.ePickupType.kMana)
+			else if(pickupType == Pickup.ePickupType.kMana && mManaPool != null)
 			{
 				pickupGo = mManaPool.GetPoolItemDontRecycle(null);
 				pickup = pickupGo.GetComponent<Pickup>();
