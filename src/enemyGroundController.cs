@@ -366,6 +366,11 @@ public class enemyGroundController : enemyController
         {
             base.Enter();
             mCurrentGoalPosition = GetRandomApproachPosition();
+            if (mCurrentGoalPosition == Vector3.zero)
+            {
+                Status = eStatus.kFailure;
+                return;
+            }
             Controller.RequestNavigatorTrackingPath(mCurrentGoalPosition, Controller.CharacterController.radius);
         }
 
@@ -523,7 +528,7 @@ public class enemyGroundController : enemyController
             // Check if target are not visible
             if (Physics.Raycast(Controller.GetPosition(), mPerception.Knowledge.TargetDirection,
                 mPerception.Knowledge.TargetDistance,
-                mLayerMask))
+                mLayerMask & ~(1 << LayerMask.NameToLayer("Player"))))
             {
                 // run towards
                 mLookAtTarget = false;
@@ -551,7 +556,7 @@ public class enemyGroundController : enemyController
                     // Check if target are not visible
                     if (Physics.Raycast(Controller.GetPosition(), mPerception.Knowledge.TargetDirection,
                         mPerception.Knowledge.TargetDistance,
-                        mLayerMask))
+                        mLayerMask & ~(1 << LayerMask.NameToLayer("Player"))))
                     {
                         // run towards
                         mLookAtTarget = false;
