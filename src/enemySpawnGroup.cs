@@ -17,8 +17,9 @@ public class enemySpawnGroup : MonoBehaviour
     void Start()
     {
         memberKills = 0;
-        // Start overwrites any Inspector value with 12.
-        requiredKills = 12;
+        // Start uses 12 when no positive value is set in the Inspector.
+        if (requiredKills <= 0)
+            requiredKills = 12;
         bAlreadyExecuted = false;
 
         GameObject chapterGo = Onslaught.Instance.ActiveChapter.gameObject;
