@@ -135,11 +135,11 @@ public class enemySquadController : MonoBehaviour
     }
 
     new_squad_member.Controller = squad_member_controller;
-    // The formation index is the member count before this add, so the first member takes slot 0.
-    // Indices are not reassigned when members leave, so later adds can reuse an index already
-    // held.
-    new_squad_member.PursueFormationId = mSquad_members.Count;
-    new_squad_member.EngageFormationId = mSquad_members.Count;
+    // The formation index is the lowest index no current member holds, so the first member takes
+    // slot 0. Indices are not reassigned when members leave.
+    int free_formation_id = GetFreeFormationId();
+    new_squad_member.PursueFormationId = free_formation_id;
+    new_squad_member.EngageFormationId = free_formation_id;
     // Drawn from the squad's seeded sequence, so the same order of adds gives the same patience
     // values after a reset.
     new_squad_member.Patience = mRandom.Range(1.0f, 3.0f);
@@ -149,6 +149,18 @@ public class enemySquadController : MonoBehaviour
     // Reshaping after every add rerolls all formation offsets, so existing members' slots move
     // whenever one joins.
     UpdateFormationShapes();
+  }
+
+
+  // Lowest formation index not held by any current member.
+  private int GetFreeFormationId()
+  {
+    int id = 0;
+    while (mSquad_members.Exists(m => m.PursueFormationId == id || m.EngageFormationId == id))
+    {
+      id++;
+    }
+    return id;
   }
 
 
