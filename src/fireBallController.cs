@@ -12,6 +12,7 @@ public class fireBallController : MonoBehaviour
     private bool mControlled = true;
     public float mDestructInSec = 3.0f;
     private float mDamageAmount = 5.0f;
+    private bool mHasHit = false;
     
 	public Vector3 Direction 
     { 
@@ -72,11 +73,12 @@ public class fireBallController : MonoBehaviour
     public void OnTriggerEnter(Collider collider)
     {
         // Check if the collider hit is a type collider we would like to inflict damage on
-        if (!(collider is CharacterController))
+        if (!mHasHit && !(collider is CharacterController))
         {
+            mHasHit = true;
             ProcessCollision(collider);
-            // Stopping emission does not disable the trigger, so a later contact can deal damage
-            // again.
+            // Stopping emission does not disable the trigger, so the hit is recorded to deal damage
+            // only once.
             Destroy();
         }
     }
