@@ -44,8 +44,8 @@ public class fireRingAttackController : MonoBehaviour, IMustReset
             // Temp fix.
             GameObject effect = Instantiate(mEffect, transform.position, Quaternion.identity) as GameObject;
             effect.transform.parent = transform.parent;
-            // This reads the emitter of the loaded prefab, not of the instance made above.
-            ParticleEmitter rayEmit = mEffect.GetComponent<ParticleEmitter>();
+            // This reads the emitter of the instance made above.
+            ParticleEmitter rayEmit = effect.GetComponent<ParticleEmitter>();
 
             rayEmit.emit = true;
             mDelayDamage = false;
