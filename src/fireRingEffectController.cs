@@ -158,9 +158,9 @@ public class fireRingEffectController : effectInstanceManager
                 if (col is CharacterController)
                     continue;
 
-                // Hits are keyed by the collider name's hash, so colliders sharing a name count as
-                // one target.
-                if (mCollidersHit.ContainsKey(col.name.GetHashCode()) == true)  // skip all damaged colliders
+                // Hits are keyed by the collider's instance ID, so each collider counts as its own
+                // target.
+                if (mCollidersHit.ContainsKey(col.GetInstanceID()) == true)  // skip all damaged colliders
                     continue;
 
                 damageParams damageInfo = new damageParams();
@@ -171,11 +171,11 @@ public class fireRingEffectController : effectInstanceManager
                 Vector3 delta = col.gameObject.transform.position - transform.position;
                 // Damage falls off with squared distance. At distance 4 in a radius of 8: 1 -
                 // 16/64 = 0.75, so 400 becomes 300.
-                damageInfo.mDamageAmount = mAttackDamage * (1.0f - delta.sqrMagnitude / (mAttackRadius * mAttackRadius));
+                damageInfo.mDamageAmount = mAttackDamage * Mathf.Max(0.0f, 1.0f - delta.sqrMagnitude / (mAttackRadius * mAttackRadius));
 
                 col.SendMessageUpwards("DamageMessage", damageInfo);
 
-                mCollidersHit.Add(col.name.GetHashCode(), col);
+                mCollidersHit.Add(col.GetInstanceID(), col);
             }
         }
     }
