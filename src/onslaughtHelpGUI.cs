@@ -31,7 +31,7 @@ public class onslaughtHelpGUI : OnslaughtBaseGUI
 	{
 		base.Start();
 		mBackgroundMusic = null;
-		mSelectedControlIndex = (int)eControlIds.kBack;
+		mSelectedControlIndex = (int)eControlIds.kNext;
 		
 		mRightArrowStyle = mFrontEndSkin.GetStyle("Right Arrow");
 		mLeftArrowStyle = mFrontEndSkin.GetStyle("Left Arrow");

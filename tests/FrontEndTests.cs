@@ -166,7 +166,9 @@ public class FrontEndTests
 		Onslaught.Instance.ActivateHelpGUI(() => ended = true);
 		Engine.Run(3);
 		Assert.True(Shows("HelpScreen1"));
-		Press(KeyCode.RightArrow, KeyCode.RightArrow);
+		Press(KeyCode.A); // the first showing too starts on Next
+		Assert.True(Shows("HelpScreen2"));
+		Press(KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.RightArrow);
 		Assert.True(Shows("HelpScreen3"));
 		Press(KeyCode.LeftArrow);
 		Assert.True(Shows("HelpScreen2"));
