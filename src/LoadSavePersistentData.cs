@@ -587,12 +587,11 @@ public class LoadSavePersistentData {
         StreamReader sr = new StreamReader( ms );
         if( sr != null)
         {
+            mLineList.Clear();
             string contentsLine = sr.ReadLine ();
 			
             while ( contentsLine != null )
             {
-                // mLineList is not cleared before loading, so a second load parses the earlier
-                // lines again along with the new ones.
                 mLineList.Add ( contentsLine );
                 contentsLine = sr.ReadLine ();
             }
