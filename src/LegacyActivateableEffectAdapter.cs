@@ -40,6 +40,8 @@ public class LegacyActivateableEffectAdapter : IActivateableEffect
 			for(int i=0; i < mChildren.Length; i++)
 			{
 				ParticleEmitter child = mChildren[i];
+				if (child == null)
+					continue;
 				child.enabled = true;
 				child.Emit();
 				
@@ -66,6 +68,8 @@ public class LegacyActivateableEffectAdapter : IActivateableEffect
 			for(int i=0; i < mChildren.Length; i++)
 			{
 				ParticleEmitter child = mChildren[i];
+				if (child == null)
+					continue;
 				child.emit = false;
 				
 				if (clear) {
