@@ -54,6 +54,7 @@ public class SymbolBlockController : MonoBehaviour, IMustReset {
 	}
 
 	public void Reset() {
+		StopCoroutine("TurnBackWithDelay");
 		bRotate = false;
 		direction = 1;
 		OnDeactivated();
