@@ -18,14 +18,14 @@ public class WeaponController : MonoBehaviour
 	public bool DamageActive
 	{
 		// Enabling flushes every hit recorded for this owner, so each new swing can hit a collider
-		// again. Keys are the owner's name hash, so owners with the same name share one record.
+		// again. Keys are the owner's instance id, so each owner keeps its own record.
 		set {
 			mDamageActive = value;
 			mCollider.enabled = value;
 			
 			// Flush out stale entries.
 			if ( true == value ) {
-			    WeaponCollisionManager.ClearHits( mOwnerTransform.name.GetHashCode() );
+			    WeaponCollisionManager.ClearHits( mOwnerTransform.GetInstanceID() );
 			}
 		} get {
 			return mDamageActive;
@@ -85,9 +85,9 @@ public class WeaponController : MonoBehaviour
 		}
 
 		// Only send out hit messages if the weapon is active and hasn't already hit a collider.
-		if ( mDamageActive && !WeaponCollisionManager.IsHitRegistered( mOwnerTransform.name.GetHashCode(), collider.name.GetHashCode() ) ) 
+		if ( mDamageActive && !WeaponCollisionManager.IsHitRegistered( mOwnerTransform.GetInstanceID(), collider.GetInstanceID() ) ) 
 		{
-			WeaponCollisionManager.RegisterHit( mOwnerTransform.name.GetHashCode(), collider.name.GetHashCode() );
+			WeaponCollisionManager.RegisterHit( mOwnerTransform.GetInstanceID(), collider.GetInstanceID() );
 			// This message will get captured by an enemy listening for messages from their weapon.
 			SendMessageUpwards( "WeaponDamageMessage", collider );
 		}
@@ -102,9 +102,9 @@ public class WeaponController : MonoBehaviour
 		}
 
 		// Only send out hit messages if the weapon is active and hasn't already hit a collider.
-		if ( mDamageActive && !WeaponCollisionManager.IsHitRegistered( mOwnerTransform.name.GetHashCode(), collider.name.GetHashCode() ) ) 
+		if ( mDamageActive && !WeaponCollisionManager.IsHitRegistered( mOwnerTransform.GetInstanceID(), collider.GetInstanceID() ) ) 
 		{
-			WeaponCollisionManager.RegisterHit( mOwnerTransform.name.GetHashCode(), collider.name.GetHashCode() );
+			WeaponCollisionManager.RegisterHit( mOwnerTransform.GetInstanceID(), collider.GetInstanceID() );
 			// This message will get captured by an enemy listening for messages from their weapon.
 			SendMessageUpwards( "WeaponDamageMessage", collider );
 		}
@@ -119,7 +119,7 @@ public class WeaponController : MonoBehaviour
 		}
 
 		// Only send out hit messages if the weapon is active and hasn't already hit a collider.
-		if ( mDamageActive && !WeaponCollisionManager.IsHitRegistered( mOwnerTransform.name.GetHashCode(), collider.name.GetHashCode() ) ) 
+		if ( mDamageActive && !WeaponCollisionManager.IsHitRegistered( mOwnerTransform.GetInstanceID(), collider.GetInstanceID() ) ) 
 		{
 			// This message will get captured by an enemy listening for messages from their weapon.
 			SendMessageUpwards( "WeaponDamageMessage", collider );
@@ -144,7 +144,7 @@ public class WeaponController : MonoBehaviour
 	// Called when a weapon is destroyed so we can clear out collision data.
 	private void OnDestroy()
 	{
-		// Drops the hit records of every weapon whose owner has this name.
-		WeaponCollisionManager.Remove( mOwnerTransform.name.GetHashCode() );
+		// Drops the hit records of this weapon's owner.
+		WeaponCollisionManager.Remove( mOwnerTransform.GetInstanceID() );
 	}
 }
