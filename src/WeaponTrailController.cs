@@ -113,11 +113,11 @@ public class WeaponTrailController : MonoBehaviour
     
     public void OnTriggerEnter(Collider collider)
     {
-		// Each collider name is reported once per activation; the set is emptied in Activate.
-		if (mActivated && !mColliders.ContainsKey(collider.name.GetHashCode()))
+		// Each collider is reported once per activation; the set is emptied in Activate.
+		if (mActivated && !mColliders.ContainsKey(collider.GetInstanceID()))
 		{
 			SendMessageUpwards("WeaponDamageMessage", collider);
-			mColliders.Add(collider.name.GetHashCode(), collider);
+			mColliders.Add(collider.GetInstanceID(), collider);
 		}
     }
 }
