@@ -155,9 +155,10 @@ public class GuiAnimationClip
 
 			if((mIsPlaying == false) && (mOnEndCallback != null))
 			{
-				mOnEndCallback(Name);
+				OnEndCallback callback = mOnEndCallback;
 				// The listener is one-shot, so each Play has to set it again.
 				mOnEndCallback = null;
+				callback(Name);
 			}
 		}
 	}
