@@ -27,8 +27,9 @@ public class SplashScreenGUI : MonoBehaviour
         GL.Clear(false, true, Color.black);
         GUI.DrawTexture(new Rect(0.0f, 0.0f, 1366.0f, 768.0f), mSplashScreenTexture);
 
-        // Alpha rises by half the frame time, reaching full opacity after 2 seconds.
-        mAlphaOpacity += Time.deltaTime * 0.5f;
+        // In the repaint pass alpha rises by half the frame time, reaching full opacity after 2 seconds.
+        if (Event.current.type == EventType.Repaint)
+            mAlphaOpacity += Time.deltaTime * 0.5f;
 
         Color oldColor = GUI.color;
         oldColor.a = mAlphaOpacity;
