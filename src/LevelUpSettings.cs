@@ -50,7 +50,7 @@ public class LevelUpSettings
         float toReturn = 0;
         try
         {
-            toReturn = float.Parse (s);
+            toReturn = float.Parse (s, System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e)
         {
