@@ -281,8 +281,7 @@ public class enemyStrongAController : enemyController
     protected override void OnAttackBuffApplied()
     {
         m_audio_manager.PlayOneShot(SoundEffectBags.Buff[0]);
-        // Attack buff shows the armor buff effect; AttackBuffUp is never emitted here.
-        mEffectManager.Emit(EffectIds.ArmorBuffUp, false);
+        mEffectManager.Emit(EffectIds.AttackBuffUp, false);
     }
 
     public class StrongIdleState : IdleState
