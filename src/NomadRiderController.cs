@@ -127,7 +127,7 @@ public class NomadRiderController : enemyGroundController
         /// <summary>
         /// GetId returns this value.
         /// </summary>
-        public const string mId = "NomadSoldierIdleAction";
+        public const string mId = "NomadRiderIdleAction";
         
         public NomadRiderIdleAction(enemyController controller) : base(controller)
         {
