@@ -389,7 +389,7 @@ public class HarpyController : enemyAirController
 		{
 			base.Enter();
             
-            CrossFadeAnimation(AnimationIds.Fly, WrapMode.ClampForever);
+            CrossFadeAnimation(AnimationIds.Fly, WrapMode.Loop);
 		}
 		
 		
