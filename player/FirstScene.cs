@@ -1,4 +1,4 @@
-// The start's first scene, made in code as the engine would load it from the scene file (shared/front-end.md, part 1).
+// The start's first scene, made in code as the engine would load it from the scene file.
 using System.Collections.Generic;
 using UnityEngine;
 

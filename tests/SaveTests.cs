@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// Issue 6: progress in the save files and options in PlayerPrefs survive a restart of the start program.
+// Progress in the save files and options in PlayerPrefs survive a restart of the start program.
 public class SaveTests
 {
 	static string CharData0 { get { return Path.Combine(onslaughtMain.SaveFileBasePath, "CharData0.txt"); } }
