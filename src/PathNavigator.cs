@@ -42,7 +42,7 @@ public class PathNavigator
 
 	private bool mIsStuck;
 
-	private float[] mNextWaypointDistances = new float[10];
+	private float[] mNextWaypointDistances = new float[mNumWaypointDistanceSlots];
 
 	private int mNumWaypointDistances;
 
@@ -183,7 +183,7 @@ public class PathNavigator
 
 	public Vector3 Update()
 	{
-		Vector3 zero = Vector3.zero;
+		Vector3 direction = Vector3.zero;
 		// Re-assigning the same position makes the count grow whenever the caller has not set a
 		// new position since the last update.
 		CurrentPosition = mCurrentPosition;
@@ -194,16 +194,16 @@ public class PathNavigator
 			List<Vector3> vectorPath = mNavPath.vectorPath;
 			if (vectorPath != null)
 			{
-				Vector3 vector = vectorPath[mWaypointIndex];
-				float num = Vector3.Distance(mCurrentPosition, vector);
+				Vector3 waypoint = vectorPath[mWaypointIndex];
+				float distance = Vector3.Distance(mCurrentPosition, waypoint);
 				// Advances at most one waypoint per update.
-				if (num <= mWaypointThreshold)
+				if (distance <= mWaypointThreshold)
 				{
 					mWaypointIndex++;
 					ResetWaypointTracking();
 					if (mWaypointIndex < vectorPath.Count)
 					{
-						vector = vectorPath[mWaypointIndex];
+						waypoint = vectorPath[mWaypointIndex];
 					}
 				}
 				if (mWaypointIndex >= vectorPath.Count)
@@ -213,11 +213,11 @@ public class PathNavigator
 				}
 				else
 				{
-					zero = vector - mCurrentPosition;
+					direction = waypoint - mCurrentPosition;
 					// Steering is horizontal only; the height difference is dropped before
 					// normalizing.
-					zero.y = 0f;
-					zero.Normalize();
+					direction.y = 0f;
+					direction.Normalize();
 					UpdateWaypointTracking();
 				}
 			}
@@ -226,7 +226,7 @@ public class PathNavigator
 				mIsStuck = true;
 			}
 		}
-		return zero;
+		return direction;
 	}
 
 	private void UpdateWaypointTracking()
@@ -235,9 +235,9 @@ public class PathNavigator
 		{
 			// A sliding window of the last 10 distances to the current waypoint: the oldest is
 			// shifted out once the window is full.
-			if (mNumWaypointDistances == 10)
+			if (mNumWaypointDistances == mNumWaypointDistanceSlots)
 			{
-				for (int i = 0; i < 9; i++)
+				for (int i = 0; i < mNumWaypointDistanceSlots - 1; i++)
 				{
 					mNextWaypointDistances[i] = mNextWaypointDistances[i + 1];
 				}
@@ -245,23 +245,19 @@ public class PathNavigator
 			List<Vector3> vectorPath = mNavPath.vectorPath;
 			if (vectorPath != null)
 			{
-				Vector3 vector = vectorPath[mWaypointIndex];
-				float num = Vector3.Distance(mCurrentPosition, vector);
-				if (mNumWaypointDistances < 10)
+				Vector3 waypoint = vectorPath[mWaypointIndex];
+				float distance = Vector3.Distance(mCurrentPosition, waypoint);
+				if (mNumWaypointDistances < mNumWaypointDistanceSlots)
 				{
 					mNumWaypointDistances++;
 				}
-				int num2 = mNumWaypointDistances - 1;
-				mNextWaypointDistances[num2] = num;
+				mNextWaypointDistances[mNumWaypointDistances - 1] = distance;
 			}
-			if (mNumWaypointDistances == 10)
+			if (mNumWaypointDistances == mNumWaypointDistanceSlots)
 			{
-				float num3 = mNextWaypointDistances[0];
-				float num4 = mNextWaypointDistances[9];
 				// If the distance changed by under 0.05 across 10 samples, for example from 3.02
 				// to 3.00, the agent is considered stuck.
-				float num5 = Mathf.Abs(num3 - num4);
-				if (num5 < mIsStuckThreshold)
+				if (Mathf.Abs(mNextWaypointDistances[0] - mNextWaypointDistances[mNumWaypointDistanceSlots - 1]) < mIsStuckThreshold)
 				{
 					mIsStuck = true;
 				}
