@@ -122,11 +122,11 @@ public class OnslaughtStoryGUI : OnslaughtBaseGUI
 		// SetupControlRects forces slot 0 and decides mSaveFileExists, which GetTextForSlot and
 		// OnGUI then rely on.
 		SetupControlRects();
-		float num = 675f;
-		mControlRects[1] = new Rect(num, 167f, mContinueStyle.normal.background.width, mContinueStyle.normal.background.height);
-		mControlRects[2] = new Rect(num, 282f, mChapterSelectStyle.normal.background.width, mChapterSelectStyle.normal.background.height);
-		mControlRects[3] = new Rect(num, 397f, mCharCustomStyle.normal.background.width, mCharCustomStyle.normal.background.height);
-		mControlRects[4] = new Rect(num, 512f, mDeleteStyle.normal.background.width, mDeleteStyle.normal.background.height);
+		float buttonX = 675f;
+		mControlRects[1] = new Rect(buttonX, 167f, mContinueStyle.normal.background.width, mContinueStyle.normal.background.height);
+		mControlRects[2] = new Rect(buttonX, 282f, mChapterSelectStyle.normal.background.width, mChapterSelectStyle.normal.background.height);
+		mControlRects[3] = new Rect(buttonX, 397f, mCharCustomStyle.normal.background.width, mCharCustomStyle.normal.background.height);
+		mControlRects[4] = new Rect(buttonX, 512f, mDeleteStyle.normal.background.width, mDeleteStyle.normal.background.height);
 		GetTextForSlot();
 		int saveSlot;
 		// A null texture name means the slot has no valid chapter from 1 to 5, so this starts a
@@ -361,9 +361,9 @@ public class OnslaughtStoryGUI : OnslaughtBaseGUI
 		em.Options.SaveSlot = (em.PersistentData.mCurrentSlot = 0);
 		// True when slot 0's bit is set in ValidSaveSlot, for example ValidSaveSlot 0b101 gives
 		// true for slot 0.
-		bool flag = (em.Options.ValidSaveSlot & (1 << em.Options.SaveSlot)) == 1 << em.Options.SaveSlot;
+		bool slotValid = (em.Options.ValidSaveSlot & (1 << em.Options.SaveSlot)) == 1 << em.Options.SaveSlot;
 		mSaveFileExists = false;
-		if (flag)
+		if (slotValid)
 		{
 			// A slot still at "chapter0" counts as having no save.
 			mSaveFileExists = ((!(em.PersistentData.mCharacters[em.Options.SaveSlot].mChapter == "chapter0")) ? true : false);
@@ -379,7 +379,7 @@ public class OnslaughtStoryGUI : OnslaughtBaseGUI
 			mSelectedControlIndex = 2;
 			mControlEnables[1] = false;
 			mControlEnables[4] = false;
-			if (flag)
+			if (slotValid)
 			{
 				// Clears the slot's valid bit when the slot is flagged valid but has no progress,
 				// so later checks treat it as empty.
@@ -393,34 +393,34 @@ public class OnslaughtStoryGUI : OnslaughtBaseGUI
 		int saveSlot = em.Options.SaveSlot;
 		string saveFileBasePath = onslaughtMain.SaveFileBasePath;
 		LoadSavePersistentData persistentData = em.PersistentData;
-		bool num = (em.Options.ValidSaveSlot & 1) == 1;
-		string value = "chapter1";
+		bool firstSlotValid = (em.Options.ValidSaveSlot & 1) == 1;
+		string chapterName = "chapter1";
 		// Parses mChapter from the text after the 'r' in the chapter name, so "chapter3" gives 3.
 		// The region is parsed from the part after the '_' and then after the 'n'. A failed parse
 		// is only logged, leaving -1 and 0.
-		if (num && File.Exists(saveFileBasePath + "/CharData0.txt") && persistentData.mCharacters[0].mChapter != "chapter0")
+		if (firstSlotValid && File.Exists(saveFileBasePath + "/CharData0.txt") && persistentData.mCharacters[0].mChapter != "chapter0")
 		{
-			value = persistentData.mCharacters[saveSlot].mChapter;
-			string[] array = value.Split('r');
+			chapterName = persistentData.mCharacters[saveSlot].mChapter;
+			string[] parts = chapterName.Split('r');
 			mChapter = -1;
 			try
 			{
-				mChapter = int.Parse(array[1]);
+				mChapter = int.Parse(parts[1]);
 			}
 			catch (Exception)
 			{
-				Debug.Log("Unable to convert chapter string to int:" + array[1]);
+				Debug.Log("Unable to convert chapter string to int:" + parts[1]);
 			}
-			array = persistentData.mCharacters[saveSlot].mRegion.Split('_');
-			array = array[1].Split('n');
+			parts = persistentData.mCharacters[saveSlot].mRegion.Split('_');
+			parts = parts[1].Split('n');
 			mRegion = 0;
 			try
 			{
-				mRegion = int.Parse(array[1]);
+				mRegion = int.Parse(parts[1]);
 			}
 			catch (Exception)
 			{
-				Debug.Log("Unable to convert region string to int:" + array[1]);
+				Debug.Log("Unable to convert region string to int:" + parts[1]);
 			}
 		}
 		else
@@ -430,7 +430,7 @@ public class OnslaughtStoryGUI : OnslaughtBaseGUI
 		}
 		// Availability comes from the parsed chapter name, or from "chapter1" when there is no
 		// save.
-		ChapterInfo chapterInfo = Onslaught.Instance.GameSettings.GetChapterInfo(value);
+		ChapterInfo chapterInfo = Onslaught.Instance.GameSettings.GetChapterInfo(chapterName);
 		mbAvailable = chapterInfo.mbAvailable;
 		// Only chapters 1 to 5 have a slot picture. The region is part of the name but is not
 		// checked.
@@ -449,22 +449,19 @@ public class OnslaughtStoryGUI : OnslaughtBaseGUI
 			case 0:
 				if ((em.Options.ValidSaveSlot & 1) == 1 && em.PersistentData.mCharacters[0].mChapter != "chapter0")
 				{
-					DateTime lastWriteTime2 = File.GetLastWriteTime(saveFileBasePath + "/CharData0.txt");
-					mText = lastWriteTime2.ToString();
+					mText = File.GetLastWriteTime(saveFileBasePath + "/CharData0.txt").ToString();
 				}
 				break;
 			case 1:
 				if ((em.Options.ValidSaveSlot & 2) == 2 && em.PersistentData.mCharacters[1].mChapter != "chapter0")
 				{
-					DateTime lastWriteTime3 = File.GetLastWriteTime(saveFileBasePath + "/CharData1.txt");
-					mText = lastWriteTime3.ToString();
+					mText = File.GetLastWriteTime(saveFileBasePath + "/CharData1.txt").ToString();
 				}
 				break;
 			case 2:
 				if ((em.Options.ValidSaveSlot & 4) == 4 && em.PersistentData.mCharacters[2].mChapter != "chapter0")
 				{
-					DateTime lastWriteTime = File.GetLastWriteTime(saveFileBasePath + "/CharData2.txt");
-					mText = lastWriteTime.ToString();
+					mText = File.GetLastWriteTime(saveFileBasePath + "/CharData2.txt").ToString();
 				}
 				break;
 			default:
