@@ -80,7 +80,7 @@ public class DragonFireballController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Clears the turret's spawned flag.
+	/// Clears the turret's spawned flag and destroys the fireball.
 	/// </summary>
 	void Destroy()
 	{
