@@ -112,7 +112,7 @@ public class LadyTombreAIController : BossAIController
 							new Talvavan.BehaviorTree.Condition("IsWithinPursueDistance",
 							                                    new Talvavan.BehaviorTree.ConditionFn(Perception.IsTargetWithinPursueDistance),
 							                                    Talvavan.BehaviorTree.eStatus.kSuccess),
-							new LadyTombreController.LadyTombreDanceAction(Controller),
+							new LadyTombreController.LadyTombreApproachTargetAction(Controller),
 						}),
 					}),
 					new Talvavan.BehaviorTree.Parallel("Pursue With Conditions", BehaviorTreeController,

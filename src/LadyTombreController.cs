@@ -131,6 +131,7 @@ public class LadyTombreController : enemyGroundController
 
 		public override void Enter()
 		{
+			base.Enter();
 			mStatus = Talvavan.BehaviorTree.eStatus.kRunning;
 			CrossFadeAnimation("WALK_FORWARD_LEFT", WrapMode.ClampForever, 1.0f, 0.0f);
 		}

@@ -72,4 +72,25 @@ public class AirEnemyAndBossTests
 		Assert.Equal(7, enemies.Length);
 		Assert.All(enemies, e => Assert.False(string.IsNullOrEmpty(e.AnimationController.PlayingAnimationId)));
 	}
+
+	// Out of her attack range but within pursue distance, the tombre walks up to the player.
+	[Fact]
+	public void LadyTombreWalksUpToThePlayerWhenSheIsInPursueRange()
+	{
+		TestGame.Start();
+		new GameObject("A*").AddComponent<AstarPath>();
+		new GameObject("Region").tag = "Region";
+		GameObject player = new GameObject("Player");
+		player.tag = "Player";
+		player.AddComponent<CharacterController>();
+		player.AddComponent<StandingPlayer>();
+		GameObject spear = Engine.CreateInactive("Spear");
+		spear.AddComponent<effectInstanceManager>();
+		GameObject tombre = Enemy("LadyTombre", new Vector3(0, 0, 8), new[] { new EffectRecord { Name = "Spear", EffectGoPrefab = spear, AttachPointName = "" } }, typeof(LadyTombreController));
+		Engine.Run(40);
+
+		Assert.StartsWith("WALK_FORWARD", tombre.GetComponent<enemyController>().AnimationController.PlayingAnimationId);
+		Assert.InRange(tombre.transform.position.z, 0f, 6.5f);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
