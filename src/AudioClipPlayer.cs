@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays through an AudioManager when present, otherwise a plain AudioSource, which ignores the
-/// clip and loop arguments and uses its own settings.
+/// Plays a given clip through an AudioManager when present; with no clip, or no AudioManager, the
+/// object's AudioSource plays with its own clip and settings.
 /// </summary>
 public class AudioClipPlayer
 {
@@ -14,16 +14,13 @@ public class AudioClipPlayer
 		if(go != null)
 		{
 			audioManager = go.GetComponent<AudioManager>();
-			// audioSource is looked up only when no AudioManager exists, so at most one of them is
-			// set.
-			if(audioManager == null)
-				audioSource = go.GetComponent<AudioSource>();
+			audioSource = go.GetComponent<AudioSource>();
 		}
 	}
 	
 	public void Play (AudioClip audioClip = null, bool loop = false)
 	{
-		if(audioManager != null)
+		if(audioManager != null && audioClip != null)
 		{
 			audioManager.Play(audioClip, loop);
 		}
@@ -35,7 +32,7 @@ public class AudioClipPlayer
 	
 	public void Stop (AudioClip audioClip = null)
 	{
-		if(audioManager != null)
+		if(audioManager != null && audioClip != null)
 		{
 			audioManager.Stop(audioClip);
 		}

@@ -386,8 +386,9 @@ public class ModesTests
 	// Sound at the options' volumes and messages in the device's language: the Options screen turns music and effects
 	// down a step each (the music, and the listener the effects play through); a chapter 3 boss region's music
 	// controller plays its boss theme while the boss intro cinema is not playing; an ambient zone starts the camera's
-	// ambient loop when Amira walks in; an AudioClipPlayer plays a loop through its object's AudioManager. The popup
-	// messages are English on an English device, and the not-supported notice on another.
+	// ambient loop when Amira walks in; an AudioClipPlayer plays a loop through its object's AudioManager, and a
+	// switched sound there its source's clip. The popup messages are English on an English device, and the
+	// not-supported notice on another.
 	[Fact]
 	public void AudioPlaysAtTheOptionsVolumesAndMessagesFollowTheDeviceLanguage()
 	{
@@ -436,6 +437,17 @@ public class ModesTests
 		player.Play(wind, true);
 		Assert.Same(wind, torch.audio.clip);
 		Assert.True(torch.audio.isPlaying && torch.audio.loop);
+		// A switched sound on such an object plays its source's own clip, and stops it.
+		GameObject bell = Engine.CreateInactive("Bell");
+		bell.AddComponent<AudioSource>().clip = wind;
+		bell.AddComponent<AudioManager>();
+		AudioActivateable ring = bell.AddComponent<AudioActivateable>();
+		bell.SetActive(true);
+		ring.Activate();
+		Assert.Same(wind, bell.audio.clip);
+		Assert.True(bell.audio.isPlaying);
+		ring.Deactivate();
+		Assert.False(bell.audio.isPlaying);
 
 		System.Environment.SetEnvironmentVariable("DEVICE_LANGUAGE", "Deutsch");
 		try { main = Start(); }
