@@ -92,10 +92,10 @@ public class CinemaSkipCinemaClip : CinemaClipBase {
         //Super
         bool bFinished = base.OnUpdateClip(mode);
 
-        // While time is paused (deltaTime near zero) no input is read and the clip never reports
-        // finished.
+        // While time is paused (deltaTime near zero) no input is read; a skip already sent still
+        // finishes the clip, so a fast-forward can end.
         if (Time.deltaTime < Mathf.Epsilon) {
-            return false;
+            return mSkipActivated == true && mSkipCommandSent == true;
         }
 
         bool bKeyDown = Input.GetKeyDown(KeyCode.A);

@@ -283,6 +283,23 @@ public class CinemaAndLevelTests
 		Assert.Null(GameObject.Find("CinemaFadeScreen"));
 		Assert.False(outro.IsPlaying);
 		Assert.False(CinemaManager.IsCinemaPlaying);
+
+		// A skip clicked on the frame before time stops, with no skip cinema beside it: the cinema still runs to its
+		// end on the next frame (a frame of its own, so a fast-forward that never ends fails the test).
+		var endTrack = new CinemaTrack();
+		Clip<CinemaSkipCinemaClip>(endTrack, 0, 300).SkipButtonTexture = Texture("EndSkip", 100, 40);
+		CinemaController ending = Cinema("Ending", cinemas.transform, endTrack);
+		ending.PlayCinema();
+		Engine.Run(3);
+		Input.SetMouse(new Vector2(50f * Screen.width / 1366f, Screen.height - 20f * Screen.height / 768f), false);
+		Input.PressKey(KeyCode.Mouse0);
+		Engine.Run(1);
+		Time.timeScale = 0f;
+		var frame = new System.Threading.Thread(() => Engine.Run(1)) { IsBackground = true };
+		frame.Start();
+		Assert.True(frame.Join(5000));
+		Time.timeScale = 1f;
+		Assert.True(ending.IsFinished);
 		Assert.Empty(Engine.Exceptions);
 		Application.RegisterLogCallback(null);
 	}
