@@ -53,9 +53,6 @@ public class PrefabManager : ScriptableObject {
 				Onslaught.Instance.ResourceManager.RemoveResource(prefab);
 			}
 		}
-		
-		// The list is cleared even when nothing could be unregistered.
-		mPrefabs.Clear();
 	}
 }
 

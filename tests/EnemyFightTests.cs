@@ -159,6 +159,17 @@ public class EnemyFightTests
 		Assert.Equal(new[] { "weak", "strong", "commanders", "all" }, fired);
 		Assert.False(areaGo.activeSelf);
 		Assert.Equal(0, manager.GetSpawnedEnemies(enemyController.EnemyType.Weak).Count);
+
+		// The chapter's scene unloads and loads again: its prefab list registers the same prefabs once more.
+		GameObject prefabList = GameObject.Find("Prefabs");
+		PrefabManager prefabs = prefabList.GetComponent<PrefabManagerController>().PrefabManager;
+		UnityEngine.Object.Destroy(prefabList);
+		Engine.Run(1);
+		Assert.False(Onslaught.Instance.ResourceManager.ResourceExists("NomadRider"));
+		prefabList = Engine.CreateInactive("Prefabs");
+		prefabList.AddComponent<PrefabManagerController>().PrefabManager = prefabs;
+		prefabList.SetActive(true);
+		Assert.True(Onslaught.Instance.ResourceManager.ResourceExists("NomadRider"));
 		Assert.Empty(Engine.Exceptions);
 	}
 
