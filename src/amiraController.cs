@@ -693,7 +693,8 @@ public class amiraController : MonoBehaviour, IAnimationTransformable, IObservab
 	{
 		Vector3 difference = position - transform.position;
 		Vector3 normalized = difference.normalized;
-		// The object is pointed away from the target position, not toward it.
+		// Pointing away first gives the up vector that the right vector is crossed with; setting right
+		// then sets the whole rotation, which leaves her facing the target on the ground plane.
 		transform.forward = -1 * normalized;
 		transform.right = Vector3.Cross(transform.forward, transform.up);
 	}
